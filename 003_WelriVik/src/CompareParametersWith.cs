@@ -1,0 +1,12 @@
+namespace WelriVik
+{
+	/// <summary>
+	/// Nothing means no comparison baseline.
+	/// </summary>
+	public enum CompareParametersWith
+	{
+		Nothing,
+		DDF,
+		User,
+	}
+}

@@ -1,0 +1,36 @@
+using ES_CommonLibrary.ES_CommonLibrary;
+using ES_Bluetooth_Comms.ES_Bluetooth_Comms;
+using ES_Bluetooth_Comms;
+using Xamarin.Forms;
+
+using WelriVik.Globalisation;
+
+namespace WelriVik
+{
+    /// <summary>
+    /// Adds no behaviour beyond the base update class; the type itself distinguishes the secure
+    /// entry step.
+    /// </summary>
+    class CopyStick_Update_EnterSecurePBL : CopyStick_Update_Over_Bluetooth
+    {
+
+        public CopyStick_Update_EnterSecurePBL(BTDevice btDevice, OptiStick_Update Screen)
+             : base(btDevice, Screen)
+        {
+
+        }
+    }
+
+    /// <summary>
+    /// Adds no behaviour beyond the base update class.
+    /// </summary>
+    class CopyStick_Update_EnterPBL : CopyStick_Update_Over_Bluetooth
+    {
+       
+        public CopyStick_Update_EnterPBL(BTDevice btDevice, OptiStick_Update Screen)
+             : base(btDevice, Screen)
+        {
+            
+        }
+    }
+}

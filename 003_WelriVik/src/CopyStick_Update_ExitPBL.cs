@@ -1,0 +1,22 @@
+using ES_CommonLibrary.ES_CommonLibrary;
+using ES_Bluetooth_Comms.ES_Bluetooth_Comms;
+using ES_Bluetooth_Comms;
+using Xamarin.Forms;
+
+using WelriVik.Globalisation;
+
+namespace WelriVik
+{
+    /// <summary>
+    /// Adds no behaviour beyond the base update class; the type names the exit step.
+    /// </summary>
+    class CopyStick_Update_ExitPBL : CopyStick_Update_Over_Bluetooth
+    {
+       
+        public CopyStick_Update_ExitPBL(BTDevice btDevice, OptiStick_Update Screen)
+             : base(btDevice, Screen)
+        {
+            
+        }        
+    }
+}

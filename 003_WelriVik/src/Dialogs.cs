@@ -1,0 +1,46 @@
+using WelriVik.Helpers;
+using System.Runtime.CompilerServices;
+using WelriVik.Definitions;
+using System.Drawing;
+using Plugin.DeviceInfo.Abstractions;
+using Acr.UserDialogs;
+using WelriVik.Messaging;
+using WelriVik.optibus;
+using WelriVik.Utility;
+using WelriVik.View.Helper;
+using PointF = System.Drawing.PointF;
+using System.Linq.Expressions;
+using Xamarin.Forms.Internals;
+
+namespace WelriVik
+{
+    namespace Screens
+    {
+        /// <summary>
+        /// Nothing is 0, so an unset choice means no comparison.
+        /// </summary>
+        public enum CompareParametersWith
+        {
+            Nothing,
+            DDF,
+            User
+        }
+
+    }
+
+    namespace optibus
+    {
+        /// <summary>
+        /// GetCurrentStatus is 0, so an unset value of this type is GetCurrentStatus rather than
+        /// any lock change.
+        /// </summary>
+        public enum OptistickSmartRemoteUnLock
+        {
+            GetCurrentStatus,
+            UnLock,
+            ReLock,
+            IsLocked,
+            IsUnlocked
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+
+namespace WelriVik
+{
+    /// <summary>
+    /// Holds no members and declares nothing, so it carries no state.
+    /// </summary>
+    public class ProgressBarColours
+    {
+        public ProgressBarColours()
+        {
+        }
+
+
+    }
+}

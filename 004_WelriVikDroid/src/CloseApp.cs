@@ -1,0 +1,18 @@
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using WelriVik.Helpers;
+
+namespace WelriVik.Droid
+{
+    public class CloseApp : ICloseApp
+    {
+        public void CloseApplication()
+        {
+            var Activity = Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity;
+            // Finishes this activity and every activity below it in the same task.
+            Activity.FinishAffinity();
+        }
+    }
+}

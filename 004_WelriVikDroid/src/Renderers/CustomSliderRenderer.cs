@@ -1,0 +1,92 @@
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Java.Lang;
+using WelriVik;
+using WelriVik.Droid.Renderers;
+using System;
+using System.ComponentModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using static Java.Util.Jar.Attributes;
+using Color = Android.Graphics.Color;
+
+[assembly: ExportRenderer(typeof(CustomSlider), typeof(CustomSliderRenderer))]
+namespace WelriVik.Droid.Renderers
+{
+    /// <summary>
+    /// Android renderer for CustomSlider that recolours the progress, secondary and background bars
+    /// and either tints the thumb or replaces it with a transparent drawable.
+    /// </summary>
+    public class CustomSliderRenderer : SliderRenderer
+    {
+        public CustomSliderRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            // Any property change reapplies the whole setup, so colours and thumb visibility stay
+            // in step with the element without tracking which property changed.
+            if (sender is CustomSlider)
+            {
+                 Setup(sender as CustomSlider);
+            }
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Slider> e)
+        {
+            base.OnElementChanged(e);
+
+            if (e.NewElement != null)
+            {
+                // If the new element is a plain Slider, the cast yields null and Setup will fail
+                // on the first member access.
+                Setup(e.NewElement as CustomSlider);
+            }
+        }
+
+        private void Setup(CustomSlider slid)
+        {
+            //Change Progress bar
+            Control.ProgressDrawable.SetColorFilter(new PorterDuffColorFilter(slid.ProgressColor.ToAndroid(), PorterDuff.Mode.SrcIn));
+
+            //Change Secondary Progress
+            Control.SecondaryProgress = slid.secondaryProgressValue;
+            Control.SecondaryProgressTintList = ColorStateList.ValueOf(slid.SecondaryColor.ToAndroid());
+            Control.SecondaryProgressTintMode = PorterDuff.Mode.SrcIn;
+
+#pragma warning disable 618
+            // Both the colour filter and the tint list carry the progress colour, so either path
+            // shows the same colour.
+            Control.ProgressTintList = ColorStateList.ValueOf(slid.ProgressColor.ToAndroid());
+#pragma warning restore 618
+
+            Control.ProgressTintMode = PorterDuff.Mode.SrcIn;
+
+            Control.ProgressBackgroundTintList = ColorStateList.ValueOf(slid.backgroundProgressBarColor.ToAndroid());
+            Control.ProgressBackgroundTintMode = PorterDuff.Mode.SrcIn;
+
+            // A slider switched to no thumb keeps the transparent drawable; a later change back to
+            // hasThumb only tints that drawable and does not restore the original thumb.
+            if (slid.hasThumb)
+            {
+                // Change Thumb Color
+                BlendModeColorFilter thumb = new BlendModeColorFilter(slid.thumbColor.ToAndroid(), BlendMode.Color);
+                Control.Thumb.SetColorFilter(thumb);
+            }
+            else
+            {
+                //Hide Thumb
+                BlendModeColorFilter thumb = new BlendModeColorFilter(Xamarin.Forms.Color.Transparent.ToAndroid(), BlendMode.Color);
+                Control.Thumb.SetColorFilter(thumb);
+                // The filter alone can leave the thumb's shape visible, so the drawable itself is
+                // swapped for a transparent one.
+                Control.SetThumb(new ColorDrawable(Android.Graphics.Color.Transparent));
+            }
+
+        }
+    }
+}
