@@ -1,13 +1,6 @@
-using WelriVik.Helpers;
 using System.Runtime.CompilerServices;
-using WelriVik.Definitions;
 using System.Drawing;
-using Plugin.DeviceInfo.Abstractions;
-using Acr.UserDialogs;
-using WelriVik.Messaging;
 using WelriVik.optibus;
-using WelriVik.Utility;
-using WelriVik.View.Helper;
 using PointF = System.Drawing.PointF;
 using System.Linq.Expressions;
 using Xamarin.Forms.Internals;

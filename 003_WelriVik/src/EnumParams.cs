@@ -1,4 +1,3 @@
-using WelriVik.Messaging;
 using WelriVik.optibus;
 namespace WelriVik
 {

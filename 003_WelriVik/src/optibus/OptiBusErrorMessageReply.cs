@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Xamarin.Essentials;
 
 using WelriVik.Globalisation;
 

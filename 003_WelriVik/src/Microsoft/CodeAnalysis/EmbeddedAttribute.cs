@@ -5,7 +5,7 @@ namespace Microsoft.CodeAnalysis
     /// <summary>
     /// Compiled in only when the Embedded symbol is defined.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Enum, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Interface | AttributeTargets.Delegate, AllowMultiple = false)]
     [System.Diagnostics.Conditional("Embedded")]
     internal sealed class EmbeddedAttribute : Attribute
     {
