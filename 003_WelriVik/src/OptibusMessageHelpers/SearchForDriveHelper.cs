@@ -1,7 +1,6 @@
 using WelriVik.optibus;
 using WelriVik.Parameter;
 using WelriVik.Screens;
-using Plugin.DeviceInfo;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
