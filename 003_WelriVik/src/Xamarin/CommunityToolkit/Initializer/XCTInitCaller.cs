@@ -1,5 +1,3 @@
-using Xamarin.CommunityToolkit;
-
 namespace Xamarin.CommunityToolkit.Initializer
 {
     /// <summary>
