@@ -1,4 +1,3 @@
-using WelriVik.Views;
 using System;
 using Xamarin.Forms;
 

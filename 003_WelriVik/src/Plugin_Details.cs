@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Text;
 using WelriVik.Globalisation;
 
 namespace WelriVik
@@ -36,6 +38,64 @@ namespace WelriVik
             Author = "";
             LicenceType = "";
             PluginGroup = "";
+        }
+
+        /// <summary>
+        /// One row of InstalledPackages.csv: Plugin, Version, LicenceUrl, CopyrightUrl, Author,
+        /// LicenceType, PluginGroup. A field in double quotes may hold commas ("" is a quote);
+        /// missing trailing fields stay empty.
+        /// </summary>
+        public static Plugin_Details FromCsv(string line)
+        {
+            var fields = new List<string>();
+            var field = new StringBuilder();
+            bool quoted = false;
+            for (int i = 0; i < line.Length; i++)
+            {
+                char c = line[i];
+                if (quoted)
+                {
+                    if (c == '"' && i + 1 < line.Length && line[i + 1] == '"')
+                    {
+                        field.Append('"');
+                        i++;
+                    }
+                    else if (c == '"')
+                    {
+                        quoted = false;
+                    }
+                    else
+                    {
+                        field.Append(c);
+                    }
+                }
+                else if (c == '"')
+                {
+                    quoted = true;
+                }
+                else if (c == ',')
+                {
+                    fields.Add(field.ToString());
+                    field.Clear();
+                }
+                else
+                {
+                    field.Append(c);
+                }
+            }
+            fields.Add(field.ToString());
+
+            string Field(int index) => index < fields.Count ? fields[index].Trim() : "";
+            return new Plugin_Details
+            {
+                Plugin = Field(0),
+                Version = Field(1),
+                LicenceUrl = Field(2),
+                CopyrightUrl = Field(3),
+                Author = Field(4),
+                LicenceType = Field(5),
+                PluginGroup = Field(6)
+            };
         }
     }
 }

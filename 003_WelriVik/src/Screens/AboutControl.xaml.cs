@@ -1,4 +1,3 @@
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -32,7 +31,7 @@ namespace WelriVik.Screens
             NextImage.SetBinding(IsVisibleProperty, "HasNavigation");
             NextImage.SetBinding(IsEnabledProperty, "HasNavigation");
             NextImage.SetBinding(Image.SourceProperty, "NextImageSource");
-            SetBinding(BackgroundColorProperty, "GridBackGroundColor");
+            this.SetBinding(BackgroundColorProperty, "GridBackGroundColor");
         }
     }
 }
