@@ -1,3 +1,5 @@
+using Xamarin.Forms;
+
 namespace WelriVik.Screens
 {
     [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
