@@ -1,12 +1,13 @@
     using System;
     using System.Collections.Generic;
+    using WelriVik.Parameter;
 
 namespace WelriVik
 {
-    public class DDFQuickRead
+    public class DdfQuickRead
     {
 
-        public DDFQuickRead (string Filename)
+        public DdfQuickRead (string Filename)
         {
             this.Filename = Filename;
         }
@@ -35,7 +36,7 @@ namespace WelriVik
                 {
                     // Below section of code to clean out any XML errors within DDF file to ensure that it can be easily read & modified by downstream operations
                     // ---------------------------------------------------------------------------
-                    string xmlString = xmlDoc = sigDataTrans.Data;
+                    string xmlString = xmlDoc = System.Text.Encoding.UTF8.GetString(sigDataTrans.Data);
                     string badLineStartsWith = @"<?xml version=""1.0"" encoding=""utf-8""?>" + "\r\n";
                     if (xmlString.StartsWith(badLineStartsWith))
                     {
@@ -57,15 +58,23 @@ namespace WelriVik
                     }
                     if (xmlElements.Attribute("driveID") != null)
                     {
-                        DriveID = (string)xmlElements.Attribute("driveID");
+                        DriveId = (string)xmlElements.Attribute("driveID");
                     }
                     if (xmlElements.Attribute("driveTypeCode") != null)
                     {
-                        DriveTypeCode = (new DDF_functions()).ParseHexValue((string)xmlElements.Attribute("driveTypeCode"));
+                        DriveTypeCode = DDF_functions.ParseHexValue((string)xmlElements.Attribute("driveTypeCode"));
                     }
-                    if (xmlElements.Attribute("DriveFileVersion") != null)
+                    if (xmlElements.Attribute("fileVersion") != null)
                     {
-                        DriveFileVersion = (int)xmlElements.Attribute("DriveFileVersion");
+                        DriveFileVersion = (int)xmlElements.Attribute("fileVersion");
+                    }
+                    if (xmlElements.Attribute("isBluetoothBuiltIn") != null)
+                    {
+                        IsBleBuiltIn = (bool)xmlElements.Attribute("isBluetoothBuiltIn");
+                    }
+                    if (xmlElements.Attribute("defaultParameterIndex") != null)
+                    {
+                        DefaultParameterIndex = (int)xmlElements.Attribute("defaultParameterIndex");
                     }
                 }
 
@@ -79,13 +88,18 @@ namespace WelriVik
         public int DriveFileVersion { get; private set; }
         public decimal FirmwareVersion { get; private set; }
         public int OutputPhases { get; private set; }
-        public string DriveID { get; private set; }
+        public string DriveId { get; private set; }
         public int DriveTypeCode { get; private set; }
+        public bool IsBleBuiltIn { get; private set; }
+        /// <summary>
+        /// The definition's defaultParameterIndex; -1 when it names none.
+        /// </summary>
+        public int DefaultParameterIndex { get; private set; } = -1;
 
         private void GetDDF()
         {
             DDF_functions ddf_functions = new DDF_functions();
-            DriveDefinition driveDef = ddf_functions.getDriveDefinition(System.Xml.Linq.XDocument.Parse(xmlDoc));
+            DriveDefinition driveDef = ddf_functions.GetDriveDefinition(System.Xml.Linq.XDocument.Parse(xmlDoc));
 
             _definition = driveDef;
         }
