@@ -145,19 +145,10 @@ namespace WelriVik
         #region files and NFC
         public static OpenedByFile OpenedByFile { get; set; }
         public static bool IsFirstRun { get; private set; }
-        public static bool EnableScope => Features.Supports_PLC;
+        public static bool EnableScope { get; set; }
         public static InfcHelper NfcHelper => DependencyService.Get<InfcHelper>();
         public static NdefDetailsCollection NdefDetailsList { get; set; } = new NdefDetailsCollection();
         #endregion
-
-        private static string LogFolder => Path.Combine(new fileHelper().folderPath(true), "Logs");
-
-        /// <summary>Zips the log folder for sharing.</summary>
-        public static bool CompressLogFolder(out string path)
-        {
-            LogManager.Flush();
-            return fileHelper.CompressFolder(LogFolder, BrandingStrings.AppName + "_Logs.zip", out path);
-        }
 
         public App()
         {
@@ -170,20 +161,6 @@ namespace WelriVik
             }
 
             MainPage = new IntroPage_00_Master();
-        }
-
-        private static void SetUpLogging()
-        {
-            var config = new LoggingConfiguration();
-            var file = new FileTarget("logfile")
-            {
-                FileName = Path.Combine(LogFolder, "app.log"),
-                ArchiveAboveSize = 1024 * 1024,
-                MaxArchiveFiles = 5,
-                Layout = "${longdate}|${level:uppercase=true}|${logger}|${message} ${exception:format=tostring}"
-            };
-            config.AddRule(LogLevel.Debug, LogLevel.Fatal, file);
-            LogManager.Configuration = config;
         }
     }
 }

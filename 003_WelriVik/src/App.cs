@@ -1,6 +1,9 @@
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using NLog;
+using NLog.Config;
+using NLog.Targets;
 using WelriVik.Globalisation;
 using WelriVik.Helpers;
 using Xamarin.Forms;
@@ -44,6 +47,29 @@ namespace WelriVik
         public static Keyboard SelectNumericKeyboard()
         {
             return Settings.NumericKeyboardSettings == 4 ? Keyboard.Numeric : Keyboard.Default;
+        }
+
+        private static string LogFolder => Path.Combine(new fileHelper().folderPath(true), "Logs");
+
+        /// <summary>Zips the log folder for sharing.</summary>
+        public static bool CompressLogFolder(out string path)
+        {
+            LogManager.Flush();
+            return fileHelper.CompressFolder(LogFolder, BrandingStrings.AppName + "_Logs.zip", out path);
+        }
+
+        private static void SetUpLogging()
+        {
+            var config = new LoggingConfiguration();
+            var file = new FileTarget("logfile")
+            {
+                FileName = Path.Combine(LogFolder, "app.log"),
+                ArchiveAboveSize = 1024 * 1024,
+                MaxArchiveFiles = 5,
+                Layout = "${longdate}|${level:uppercase=true}|${logger}|${message} ${exception:format=tostring}"
+            };
+            config.AddRule(LogLevel.Debug, LogLevel.Fatal, file);
+            LogManager.Configuration = config;
         }
     }
 }
