@@ -3,6 +3,7 @@ using WelriVik.Downloads;
 using WelriVik.Helpers;
 using System.Linq;
 using System.Net;
+using SignedDataTransfer = WelriVik.Downloads.SignedDataTransfer;
 
 namespace WelriVik.Droid
 {

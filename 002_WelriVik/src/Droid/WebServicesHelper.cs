@@ -1,18 +1,17 @@
 using System;
-using Android.OS;
 using System.IO;
 using System.Net;
 using System.Collections.Generic;
-using Java.Net;
-using Xamarin.Forms;
 using System.Threading;
 using System.Threading.Tasks;
-using WelriVik.Droid.Downloads;
+using WelriVik.Downloads;
+using WelriVik.Screens;
+using WebReference = WelriVik.Droid.WebReference;
 using System.Security.Cryptography;
 
-namespace WelriVik.Droid
+namespace WelriVik.Helpers
 {
-    public class WebServicesHelper : IWebServicesHelper
+    public class WebServicesHelper
     {
         private fileHelper MyFileHelper = new fileHelper();
 
@@ -32,7 +31,7 @@ namespace WelriVik.Droid
 
             // Check Folder exists if it doesn't try to create the folder.
             bool mySuccess = CheckFolderExists(FileSavePath);
-            UpdateStatusEnum myResult = UpdateStatusEnum.NoUpdateFound;
+            UpdateStatusEnum myResult = UpdateStatusEnum.None;
             List<string> localFileList = new List<string>();
 
             // Clear any existing files that won't pass signature check
@@ -58,7 +57,7 @@ namespace WelriVik.Droid
                         catch
                         {
                             mySuccess = false;
-                            myResult = UpdateStatusEnum.ProcessFail;
+                            myResult = UpdateStatusEnum.ErrorUnknown;
                         }
                     }
                     else
@@ -128,7 +127,7 @@ namespace WelriVik.Droid
             List<string> nsPhoneFiles = new List<string>();
 
             //Set UI State  
-            UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.Downloading));
+            UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.DownloadingFiles));
             NumberOfFilesToDownload?.Invoke(this, new NumberOfFilesToDownloadEventArgs(downloadList.Count));
 
             mySuccess = token.IsCancellationRequested == false;
@@ -239,7 +238,7 @@ namespace WelriVik.Droid
                         mySuccess = true;
                     }
                     // Any write failure recorded in the loop is overwritten here, so only an
-                    // exception reaching the outer catch ends in ProcessFail.
+                    // exception reaching the outer catch ends in ErrorUnknown.
                     mySuccess = true;
                 }
                 else
@@ -250,16 +249,16 @@ namespace WelriVik.Droid
                 mySuccess = false;
             }
 
-            // Ending in ProcessFail is announced through UpdateStatus. ProcessCompleted is only
+            // Ending in ErrorUnknown is announced through UpdateStatus. Finished is only
             // returned and never announced.
             if (!mySuccess)
             {
-                UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.ProcessFail));
-                myResult = UpdateStatusEnum.ProcessFail;
+                UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.ErrorUnknown));
+                myResult = UpdateStatusEnum.ErrorUnknown;
             }
             else
             {
-                myResult = UpdateStatusEnum.ProcessCompleted;
+                myResult = UpdateStatusEnum.Finished;
             }
 
             return myResult;
@@ -267,7 +266,7 @@ namespace WelriVik.Droid
 
         public async Task<UpdateStatusEnum> DownloadOptistickFirmware(string Company, string URL, string Key, CancellationToken token)
         { 
-            UpdateStatusEnum myResult = UpdateStatusEnum.NoUpdateFound;
+            UpdateStatusEnum myResult = UpdateStatusEnum.None;
 
             // check there is firmware for Optistick if not then there is nothing to download.
 
@@ -302,7 +301,7 @@ namespace WelriVik.Droid
                             catch
                             {
                                 mySuccess = false;
-                                myResult = UpdateStatusEnum.ProcessFail;
+                                myResult = UpdateStatusEnum.ErrorUnknown;
                             }
                         }
                         else
@@ -367,7 +366,7 @@ namespace WelriVik.Droid
                 List<string> nsPhoneFiles = new List<string>();
 
                 //Set UI State  
-                UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.Downloading));
+                UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.DownloadingFiles));
                 NumberOfFilesToDownload?.Invoke(this, new NumberOfFilesToDownloadEventArgs(downloadList.Count));
 
                 mySuccess = token.IsCancellationRequested == false;
@@ -439,12 +438,12 @@ namespace WelriVik.Droid
 
                 if (!mySuccess)
                 {
-                    UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.ProcessFail));
-                    myResult = UpdateStatusEnum.ProcessFail;
+                    UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.ErrorUnknown));
+                    myResult = UpdateStatusEnum.ErrorUnknown;
                 }
                 else
                 {
-                    myResult = UpdateStatusEnum.ProcessCompleted;
+                    myResult = UpdateStatusEnum.Finished;
                 }
             }
             return myResult;
@@ -454,13 +453,14 @@ namespace WelriVik.Droid
         {
 
             // The path ends in "/", so a file name can be appended directly, as the save on the
-            // line that builds filepath does.
-            String FileSavePath = MyFileHelper.folderPath(true) + "/" + Globalisation.APP_Resource.DDFSFolderName_Phone + "/";
+            // line that builds filepath does. The file helper reads the definitions from "/ddfs/";
+            // the phone's storage ignores case, other file systems do not.
+            String FileSavePath = MyFileHelper.folderPath(true) + "/" + Globalisation.APP_Resource.DDFSFolderName_Phone.ToLowerInvariant() + "/";
             
 
             // Check Folder exists if it doesn't try to create the folder.
             bool mySuccess = CheckFolderExists(FileSavePath);
-            UpdateStatusEnum myResult = UpdateStatusEnum.NoUpdateFound;
+            UpdateStatusEnum myResult = UpdateStatusEnum.None;
             List<string> localFileList = new List<string>();
 
             // Clear any existing files that won't pass signature check
@@ -484,7 +484,7 @@ namespace WelriVik.Droid
                         catch
                         {
                             mySuccess = false;
-                            myResult = UpdateStatusEnum.ProcessFail;
+                            myResult = UpdateStatusEnum.ErrorUnknown;
                         }
                     }
                     else
@@ -549,7 +549,7 @@ namespace WelriVik.Droid
             List<string> nsPhoneFiles = new List<string>();
 
             //Set UI State  
-            UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.Downloading));
+            UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.DownloadingFiles));
             NumberOfFilesToDownload?.Invoke(this, new NumberOfFilesToDownloadEventArgs(downloadList.Count));
 
             mySuccess = token.IsCancellationRequested == false;
@@ -651,15 +651,59 @@ namespace WelriVik.Droid
             
             if (!mySuccess)
             {
-                UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.ProcessFail));
-                myResult = UpdateStatusEnum.ProcessFail;
+                UpdateStatus?.Invoke(this, new UpdateStatusEventArgs(UpdateStatusEnum.ErrorUnknown));
+                myResult = UpdateStatusEnum.ErrorUnknown;
             }
             else
             {
-                myResult = UpdateStatusEnum.ProcessCompleted;
+                myResult = UpdateStatusEnum.Finished;
             }
 
             return myResult;
+        }
+
+        /// <summary>
+        /// Compares the server's definition list with the verified definitions on the phone, as
+        /// DownloadDDfs does, without downloading. Local files that fail the signature check are
+        /// not current; they are deleted only when deleteInvalidFiles is set.
+        /// </summary>
+        public async Task<DdfsUpdateStatus> IsDdfsUpdatesAsync(string Company, string URL, string Key, CancellationToken token, bool deleteInvalidFiles)
+        {
+            String FileSavePath = MyFileHelper.folderPath(true) + "/" + Globalisation.APP_Resource.DDFSFolderName_Phone.ToLowerInvariant() + "/";
+            var status = new DdfsUpdateStatus { currentFiles = new List<string>(), neededFiles = new List<string>() };
+            this.Company = Company;
+            this.FileURL = URL;
+            this.Key = Key;
+
+            try
+            {
+                if (CheckFolderExists(FileSavePath))
+                    foreach (FileInfo Fleinfo in new DirectoryInfo(FileSavePath).GetFiles())
+                    {
+                        if (CheckSignKey(FileSavePath, Fleinfo.Name) == "")
+                            status.currentFiles.Add(Fleinfo.Name);
+                        else if (deleteInvalidFiles)
+                            System.IO.File.Delete(FileSavePath + Fleinfo.Name);
+                    }
+
+                System.Net.ServicePointManager.Expect100Continue = false;
+                using (var optiService = new WebReference.DownloadService { Url = FileURL })
+                {
+                    WebReference.DefinitionFileDetails[] files = optiService.GetDefinitionFileList(Company);
+                    status.isOk = files != null && token.IsCancellationRequested == false;
+                    if (status.isOk)
+                        foreach (WebReference.DefinitionFileDetails serverfile in files)
+                            if (IsInsideFolder(FileSavePath, serverfile.filename) && !status.currentFiles.Contains(serverfile.filename))
+                                status.neededFiles.Add(serverfile.filename);
+                }
+            }
+            catch
+            {
+                status.isOk = false;
+            }
+
+            status.isUpdateAvailable = status.isOk && status.neededFiles.Count > 0;
+            return status;
         }
 
         /// <summary>
