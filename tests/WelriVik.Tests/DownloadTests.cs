@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using WelriVik.Downloads;
+using DownloadService = WelriVik.Droid.WebReference.DownloadService;
+using WelriVik.Helpers;
+using Xunit;
+
+namespace WelriVik.Tests
+{
+    /// <summary>
+    /// Downloading the drive definitions (DownloadPage's job): DDFUpdateHelper and WebServicesHelper fetch them from
+    /// the download server stand-in into the phone's definitions folder, then App loads the signed ones. Each test
+    /// serves its own copy of the sample store and uses a fresh phone folder.
+    /// </summary>
+    public class DownloadTests : IDisposable
+    {
+        private const string EDrive = "E3-230V_01_V0310.ddfs";
+        private static readonly string SampleStore = DownloadService.StoreFolder;
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "download-" + Guid.NewGuid().ToString("N"));
+        private readonly string _store;
+
+        public DownloadTests()
+        {
+            // The phone: its storage is a folder here; fileHelper finds the Android head's file helper through
+            // DependencyService, so that assembly is loaded first.
+            Android.App.Instrumentation.Current.DataDirectory = Path.Combine(_root, "phone");
+            Xamarin.Forms.Forms.Init(Android.App.Application.Context, null);
+            _ = typeof(WelriVik.Droid.MainActivity).Assembly;
+
+            _store = Path.Combine(_root, "store");
+            Directory.CreateDirectory(_store);
+            foreach (string file in Directory.GetFiles(SampleStore, "*.ddfs"))
+                File.Copy(file, Path.Combine(_store, Path.GetFileName(file)));
+            DownloadService.StoreFolder = _store;
+        }
+
+        public void Dispose()
+        {
+            DownloadService.StoreFolder = SampleStore;
+            Directory.Delete(_root, true);
+        }
+
+        /// <summary>One run of the page's download; returns the number of files it announced.</summary>
+        private static async Task<int> Download()
+        {
+            int announced = -1;
+            var updater = new DDFUpdateHelper();
+            updater.NumberOfFilesToDownloadUpdate += (sender, e) => announced = ((NumberOfFilesToDownloadEventArgs)e).NumberOfFiles;
+            Assert.True(await updater.UpdateAndReloadDDFs());
+            await App.GetDdFs;
+            return announced;
+        }
+
+        private static string[] PhoneDefinitions()
+        {
+            return new fileHelper().GetDDFSFiles().Select(Path.GetFileName).OrderBy(name => name).ToArray();
+        }
+
+        [Fact]
+        public async Task DefinitionsArriveLoadAndASecondRunFindsNothingNew()
+        {
+            string[] served = Directory.GetFiles(_store).Select(Path.GetFileName).OrderBy(name => name).ToArray();
+
+            Assert.Equal(served.Length, await Download());
+            Assert.Equal(served, PhoneDefinitions());
+            Assert.Equal(served.Length, App.DriveDefinitionsList.Count);
+
+            Assert.Equal(0, await Download());
+            Assert.Equal(served, PhoneDefinitions());
+        }
+
+        [Fact]
+        public async Task DefinitionChangedInTheStoreAfterSigningIsRefused()
+        {
+            string path = Path.Combine(_store, EDrive);
+            var signed = SignedDataTransfer.Deserialize(path);
+            signed.Data = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(signed.Data).Replace("firmwareVersion=\"3.10\"", "firmwareVersion=\"3.20\""));
+            signed.Serialize(path);
+
+            await Download();
+
+            Assert.DoesNotContain(App.DriveDefinitionsList, ddf => Path.GetFileName(ddf.Filename) == EDrive);
+            Assert.Single(App.DriveDefinitionsList);
+            // The refused copy does not count as present: the update check still asks for it.
+            Assert.Equal(new[] { EDrive }, (await new DDFUpdateHelper().IsDdfUpdateAvailable()).neededFiles);
+        }
+
+        [Fact]
+        public async Task NewerFileVersionReplacesTheOlderOne()
+        {
+            await Download();
+            File.Move(Path.Combine(_store, EDrive), Path.Combine(_store, "E3-230V_02_V0310.ddfs"));
+
+            Assert.Equal(1, await Download());
+
+            Assert.Contains("E3-230V_02_V0310.ddfs", PhoneDefinitions());
+            Assert.DoesNotContain(EDrive, PhoneDefinitions());
+        }
+    }
+}
