@@ -123,8 +123,8 @@ namespace WelriVik
 
             // The first monitor definition is the default, and the last entry matching the display
             // language wins. An empty monitor list throws at index 0.
-            monitorDefinition monitor = Drive.Drive_Definition.monitor[0];
-            foreach (monitorDefinition monitorItem in Drive.Drive_Definition.monitor)
+            monitorDefinition monitor = Drive.DriveDefinition.monitor[0];
+            foreach (monitorDefinition monitorItem in Drive.DriveDefinition.monitor)
             {
                 if (monitorItem.language == WelriVik.Helpers.Settings.DisplayLanguage)
                 {

@@ -196,7 +196,8 @@ namespace WelriVik
             Param_Pdrive,
             Param_Vdrive,
             PLC_drive,
-            Pairing
+            Pairing,
+            ClearTag
         }
 
         public enum E_WriteStatus

@@ -571,7 +571,7 @@ namespace WelriVik
                     DriveName = DriveNameEntry.Text,
                     DriveSize = int.Parse(Selected_size),
                     PowerRating = double.Parse(Selected_powerRating),
-                    Drive_Definition = drive_def,
+                    DriveDefinition = drive_def,
                     OutPhase = drive_def.outputPhases.ToString(),
                     InPhase = (Is_one_phaseInput?1:0).ToString(),
                 };
