@@ -136,8 +136,8 @@ namespace WelriVik
         }
 
         /// <summary>
-        /// Gives each parameter its short and long text from the definition's descriptions in the
-        /// display language (else the first language).
+        /// Gives each parameter its long text from the definition's descriptions in the display
+        /// language (else the first language); the short text is the parameter's name.
         /// </summary>
         public void SetParameterDescriptions()
         {
@@ -147,14 +147,13 @@ namespace WelriVik
                 return;
             }
             var set = sets.FirstOrDefault(s => s.language == Settings.DisplayLanguage) ?? sets[0];
-            foreach (var description in set.description ?? new paramDescriptionType[0])
+            foreach (var description in set.description ?? new descriptionType[0])
             {
-                foreach (var p in GroupParameters.Where(g => g.groupNumber == description.group).SelectMany(g => g.driveParams)
+                foreach (var p in GroupParameters.Where(g => g.groupNumber == description.groupNumber).SelectMany(g => g.driveParams)
                              .SelectMany(p => p is CompositeParameter c ? c.SubParams.Prepend(p) : new[] { p })
-                             .Where(p => p.ParameterNumber == description.param))
+                             .Where(p => p.ParameterNumber == description.paramNumber))
                 {
-                    p.ShortDescription = description.shortDescription;
-                    p.LongDescription = description.longDescription;
+                    p.LongDescription = description.Value?.Trim();
                 }
             }
         }

@@ -27,6 +27,9 @@ namespace WelriVik.Parameter
             OwningGroup = owningGroup;
             DriveDescription = driveDescription;
             ParameterNumber = definition.paramNumber;
+            ShortDescription = definition.name;
+            PropagationDefinition = definition.propagation;
+            ShowAuto = definition.showAuto;
             // A PLC user parameter is one that carries PLC units in its definition.
             IsPLC = definition is rangeType range && range.plcUnits != null;
         }
@@ -38,39 +41,15 @@ namespace WelriVik.Parameter
         public int GroupNumber => OwningGroup.groupNumber;
 
         /// <summary>
-        /// Slot of the value in the drive's bulk transfer image: the position of the parameter
-        /// among those of the drive's writable groups, in DDF order, counted from 1 on an E drive
-        /// and from 0 otherwise. A part of a composite shares the slot of its composite.
+        /// Slot of the value in the drive's bulk transfer image, from the definition; a part of
+        /// a composite shares the slot of its composite.
         /// </summary>
-        public int BulkTransferIndex
-        {
-            get
-            {
-                if (CompositeParam != null)
-                {
-                    return CompositeParam.BulkTransferIndex;
-                }
-                var drive = OwningGroup.OwningDrive;
-                int index = drive.DriveType == DriveTypeEnum.Edrive ? 1 : 0;
-                foreach (var group in drive.GroupParameters.Where(g => !g.isReadOnlyGroup))
-                {
-                    foreach (var p in group.driveParams)
-                    {
-                        if (p == this)
-                        {
-                            return index;
-                        }
-                        index++;
-                    }
-                }
-                return -1;
-            }
-        }
+        public int BulkTransferIndex => CompositeParam?.BulkTransferIndex ?? _definition.bulkTransferIndex;
 
         /// <summary>
         /// A parameter that the drive only serves through the bulk set reads.
         /// </summary>
-        public bool IsBulkOnlyTransfer => BulkTransferPriority;
+        public bool IsBulkOnlyTransfer => _definition.bulkOnlyTransfer;
 
         /// <summary>
         /// A log holds one value per sub-index, read one by one.
