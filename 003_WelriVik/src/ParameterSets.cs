@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Transactions;
 using System.Xml.Serialization;
-using WelriVik.Definitions;
 using WelriVik.Helpers;
 using WelriVik.optibus;
 using WelriVik.Screens;

@@ -62,7 +62,8 @@ namespace WelriVik.Downloads
 				//decompress fixed number of bytes until all decompressed
 				do {
 					readBlock = new byte[OUTPUT_BLOCK_SIZE];
-					read = gz2.Read(readBlock, 0, OUTPUT_BLOCK_SIZE);
+					// A stream read may return fewer bytes than asked before the end, so each block is filled.
+					read = gz2.ReadAtLeast(readBlock, OUTPUT_BLOCK_SIZE, false);
 					blockList.Add(readBlock);
 				} while (read == OUTPUT_BLOCK_SIZE);
 

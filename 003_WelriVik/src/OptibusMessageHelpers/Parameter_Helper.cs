@@ -93,8 +93,7 @@ namespace WelriVik.OptibusMessageHelpers
             {
                 return null;
             }
-            var searchHelper = new SearchForDriveHelper();
-            var code = searchHelper.GetDriveCodeInfo(definition, set.DriveRatingCode);
+            var code = definition.paramSet[0].driveCode.FirstOrDefault(c => DDF_functions.ParseHexValue(c.code) == set.DriveRatingCode);
             var drive = new DriveDetails
             {
                 DriveType = GetDriveTypeEnum(DDF_functions.ParseHexValue(definition.driveTypeCode)),
@@ -111,16 +110,18 @@ namespace WelriVik.OptibusMessageHelpers
                 DrivesSpecificIcon = "Composite_GenDrive.png",
                 IconSource_2 = "Composite_GenDrive.png",
                 DisplayName = set.DriveType,
+                DriveDescription = set.DriveType,
                 IsOnline = false,
             };
             if (code != null)
             {
+                // The same rating text as a drive found online: "400V 3~ 1.5kW".
+                string power = drive.IsKw ? code.power_kW : code.power_HP;
                 drive.DriveSize = code.size;
-                drive.PowerRating = double.Parse(drive.IsKw ? code.power_kW : code.power_HP, System.Globalization.CultureInfo.InvariantCulture);
-                drive.Detail = searchHelper.GenerateDetail(code, drive);
+                drive.PowerRating = double.Parse(power, System.Globalization.CultureInfo.InvariantCulture);
+                drive.Detail = $"{(drive.IsKw ? code.voltage_kW : code.voltage_HP)}V {((DDF_functions.ParseHexValue(code.code) & 0x40) != 0 ? 1 : 3)}~ {power}{drive.PowerUnit}";
                 drive.DisplayName = $"FS{code.size} {set.DriveType}";
             }
-            drive.DriveDescription = searchHelper.GenerateDriveDescription(set.DriveType, drive.Detail, set.DriveVersion, false);
 
             new DDF_functions().GetParameterGroupsFromDDF(drive);
             if (drive.GroupParameters == null)

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
-using AntlrDDFEvaluator;
-using WelriVik.IoLayer;
-using WelriVik.TypeExtensions;
-using Plugin.Settings;
 using WelriVik.Globalisation;
 
 namespace WelriVik.Parameter
