@@ -2,47 +2,54 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Plugin.BLE;
 using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;
+using WelriVik.Communications;
 
 
 
 namespace WelriVik
 {
-    public class BLEConnections
+    /// <summary>
+    /// Scans for BLE adverts and raises DiscoveredConnection with an OptistickSmart, DriveBLE or
+    /// UnknownBle for each device whose advertised name passes the checks.
+    /// </summary>
+    public partial class BLEDeviceDiscovery
     {
 
         public List<IDevice> pairList;
 
+        private readonly List<IDevice> ideviceList = new List<IDevice>();
 
-        public BLEConnections()
+        public BLEDeviceDiscovery()
         {
             return;
         }
 
         /// <summary>
-        /// async void, so callers cannot await it or catch what it throws; results show up in
-        /// App.BluetoothDeviceList as devices are found.
+        /// async void, so callers cannot await it or catch what it throws; results arrive through
+        /// DiscoveredConnection as devices are found.
         /// </summary>
         public async void DiscoverDevices()
         {
-            App.BluetoothDeviceList.Clear();
+            ideviceList.Clear();
 
-            await App.BTAdapter.StopScanningForDevicesAsync();
+            await Adapter.StopScanningForDevicesAsync();
 
             Guid OS_ID = Guid.Parse("00001101-0000-1000-8000-00805F9B34FB");
-            pairList = App.BTAdapter.GetSystemConnectedOrPairedDevices(new Guid[] { OS_ID });
+            pairList = Adapter.GetSystemConnectedOrPairedDevices(new Guid[] { OS_ID });
 
             // Subscribes again on every call without unsubscribing, so repeated discovery adds
             // more handlers.
-            App.BTAdapter.DeviceDiscovered += this.BTAdapter_DeviceDiscovered;
+            Adapter.DeviceDiscovered += this.BTAdapter_DeviceDiscovered;
             // Scans stop by themselves after 30 seconds.
-            App.BTAdapter.ScanTimeout = 30000;
+            Adapter.ScanTimeout = 30000;
 
             try
             {
-                await App.BTAdapter.StartScanningForDevicesAsync();
+                await Adapter.StartScanningForDevicesAsync();
             }
             catch (Exception)
             {
@@ -64,17 +71,11 @@ namespace WelriVik
         {
             if (e.Device.Name != null)
             {
-                WelriVik.BTDevice btDevice = new BTDevice()
-                {
-                    Device = e.Device,
-                    HasNavigation = false
-                };
-
                 // Each device is handled only the first time it is seen, so a later advert with a
                 // valid name is not checked.
-                if (!App.ideviceList.Contains(e.Device))
+                if (!ideviceList.Contains(e.Device))
                 {
-                    App.ideviceList.Add(e.Device);
+                    ideviceList.Add(e.Device);
 
 
                     #region Screen Name Code
@@ -149,13 +150,12 @@ namespace WelriVik
 
                             if (Msg_OK)
                             {
-                                btDevice.ScreenName = ScreenName;
-                                btDevice.BrandCode = Brand;
-                                btDevice.RssiTaskRun = true;
+                                BLEDevice btDevice = CreateConnection(e.Device, ScreenName, Brand, CheckSum, record.Data[record.Data.Length - 5]);
+                                btDevice.RSSITimerControl(true);
 
                                 // Only adverts that pass the length, parse and checksum checks are
                                 // listed, with RSSI polling switched on.
-                                App.BluetoothDeviceList.Add(btDevice, false);
+                                DiscoveredConnection?.Invoke(this, new DiscoveredConnectionEventArgs(btDevice));
                             }
 
                         }

@@ -5,7 +5,8 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
-using WelriVik.Globalisation;
+using WelriVik.Communications;
+using WelriVik.optibus;
 using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Xamarin.Forms;
@@ -15,9 +16,9 @@ namespace WelriVik
     /// <summary>
     /// Wraps one connected BLE device and does message exchange over a single characteristic;
     /// SetupDevice must complete before any send, because character stays null until then and every
-    /// send returns null or an empty list.
+    /// send returns null.
     /// </summary>
-    public class BleComms
+    public partial class BLEDevice : Connection
     {
 
         #region Private Member Variables
@@ -36,7 +37,7 @@ namespace WelriVik
 
         #endregion
 
-        public BleComms(IDevice BTdevice)
+        public BLEDevice(IDevice BTdevice)
         {
             device = BTdevice;
 
@@ -52,12 +53,13 @@ namespace WelriVik
         #region Bluetooth Transmission Functions to send and Receive
 
         /// <summary>
-        /// Send and Receive one OptiBus Message
+        /// Send and Receive one OptiBus Message; the message queue calls this for one request at a
+        /// time.
         /// </summary>
         /// <param name="MessageToSend"></param>
         /// <param name="timeToWait_ms"></param>
         /// <returns></returns>
-        public async Task<OptiBusMessage> SendAndReceiveMessage(OptiBusMessage MessageToSend, int timeToWait_ms = 1000)
+        public async Task<OptiBusMessage> Request(OptiBusMessage MessageToSend, int timeToWait_ms = 1000)
         {
             int counter = 0;
             // A fresh completion source per call; Character_ValueUpdated completes whichever one
@@ -81,11 +83,11 @@ namespace WelriVik
 
                     // Only Android splits writes to the MTU; other platforms pass the whole
                     // message in one write.
-                    if (Device.RuntimePlatform == Device.Android && MessageToSend.getMessageBytes().Length > MessageByteLength)
+                    if (Device.RuntimePlatform == Device.Android && MessageToSend.GetMessageBytes().Length > MessageByteLength)
                     {
                         stopwatch_Create.Start();
 
-                        var MessageAsBytes = MessageToSend.getMessageBytes();
+                        var MessageAsBytes = MessageToSend.GetMessageBytes();
 
                         int startPos = 0;
 
@@ -149,7 +151,7 @@ namespace WelriVik
 
                         if (charWriteResult)
                         {
-                            this.PrintDebug(string.Format("Sent => {0}", Encoding.UTF8.GetString(MessageToSend.getMessageBytes(), 0, MessageToSend.getMessageBytes().Length)));
+                            this.PrintDebug(string.Format("Sent => {0}", Encoding.UTF8.GetString(MessageToSend.GetMessageBytes(), 0, MessageToSend.GetMessageBytes().Length)));
                         }
                         else
                         {
@@ -169,7 +171,7 @@ namespace WelriVik
 
                         try
                         {
-                            charWritten = await character.WriteAsync(MessageToSend.getMessageBytes());
+                            charWritten = await character.WriteAsync(MessageToSend.GetMessageBytes());
                         }
                         catch
                         {
@@ -179,7 +181,7 @@ namespace WelriVik
 
                         if (charWritten)
                         {
-                            this.PrintDebug(string.Format("Sent => {0}", Encoding.UTF8.GetString(MessageToSend.getMessageBytes(), 0, MessageToSend.getMessageBytes().Length)));
+                            this.PrintDebug(string.Format("Sent => {0}", Encoding.UTF8.GetString(MessageToSend.GetMessageBytes(), 0, MessageToSend.GetMessageBytes().Length)));
                         }
                         else
                         {
@@ -209,12 +211,12 @@ namespace WelriVik
                         try
                         {
 
-                            var ReceivedMessage = msgBuilder.buildMessage(ReadBuffList);
+                            var ReceivedMessage = msgBuilder.BuildMessage(ReadBuffList);
 
                             // A reply counts only when its message type matches the request; any
                             // other type that is not an error reply is dropped and the call
                             // returns null.
-                            if (MessageToSend.getMessageType() == ReceivedMessage.getMessageType())
+                            if (MessageToSend.GetMessageType() == ReceivedMessage.GetMessageType())
                             {
                                 stopwatch_Reply.Stop();
 
@@ -236,9 +238,9 @@ namespace WelriVik
 
                                 // NotInMode means the link to the drive is lost, except in reply
                                 // to a system reset, where it is expected.
-                                if (ReceivedErrorMessage.GetErrorCode() == (int)OptiBusMessageErrors.NotInMode && MessageToSend.getMessageType() != RW08MessageTypes.RW08SystemReset)
+                                if (ReceivedErrorMessage.ErrorCode == (int)OptiBusMessageErrors.NotInMode && MessageToSend.GetMessageType() != RW08MessageTypes.RW08SystemReset)
                                 {
-                                    LostConnectionToDrive?.Invoke(ReceivedErrorMessage, new EventArgs());
+                                    OnDriveConnectionLost(ReceivedErrorMessage);
                                 }
 
                                 return ReceivedMessage;
@@ -261,81 +263,6 @@ namespace WelriVik
             return null;
 
         }
-
-        public event EventHandler LostConnectionToDrive;
-
-        /// <summary>
-        /// Function to Send and Receive a List of OpbiBus Messages
-        /// </summary>
-        /// <param name="MessageQueue"></param>
-        /// <param name="stopOnErrorMsg"></param>
-        /// <param name="StopOnNull"></param>
-        /// <param name="Screen"></param>
-        /// <returns></returns>
-        /// 
-
-        public async Task<List<OptiBusMessage>> SendAndReceiveMessageList(List<OptiBusMessage> MessageQueue, bool stopOnErrorMsg = true, bool StopOnNull = true, object Screen = null)
-        {
-            Transfer_Data dataFromDrive = null;
-
-
-            if (Screen is Transfer_Data)
-            {
-                dataFromDrive = Screen as Transfer_Data;
-
-                dataFromDrive.PLC_progressBarEnd = MessageQueue.Count;
-                dataFromDrive.PLC_progressBarValue = 0;
-            }
-
-            List<OptiBusMessage> ReturnList = new List<OptiBusMessage>();
-
-            // Replaced at once by each SendAndReceiveMessage call, so this assignment has no
-            // effect on waits.
-            tsc = new TaskCompletionSource<bool>();
-
-            if (character != null)
-            {
-                int counter = 0;
-
-                foreach (OptiBusMessage optiBusMessage in MessageQueue)
-                {
-                    // Messages are sent one by one, each waiting for its reply, so the list order
-                    // matches the request order.
-                    OptiBusMessage ReceivedMessage = await SendAndReceiveMessage(optiBusMessage);
-                    ReturnList.Add(ReceivedMessage);
-                    counter = counter + 1;
-
-                    if (dataFromDrive != null)
-                    {
-                        dataFromDrive.PLC_progressBarValue++;
-
-                        try
-                        {
-                            // Checks cancellation only after a message finishes, so a message
-                            // already being sent is never cut off; the partial list is returned.
-                            dataFromDrive.CancelTokenSource.Token.ThrowIfCancellationRequested();
-                        }
-                        catch
-                        {
-                            return ReturnList;
-                        }
-
-                    }
-
-                    // When StopOnNull is set, a null reply (timeout or failed write) stops the
-                    // queue; the null is still added to the list, so the caller sees where it
-                    // stopped.
-                    if (StopOnNull && (ReceivedMessage == null)
-                        || (stopOnErrorMsg && ReceivedMessage is OptiBusErrorMessageReply))
-                    {
-                        return ReturnList;
-                    }
-                }
-            }
-
-            return ReturnList;
-        }
-
 
         public async Task SetupDevice()
         {
@@ -458,7 +385,7 @@ namespace WelriVik
                             HEXString = HEXString + subStatus[i].ToString();
                         }
 
-                        BleComms.SetOptiStickStatusData(Convert.ToInt32(HEXString, 16));
+                        StatusByteReceived(Convert.ToInt32(HEXString, 16));
                     }
                     catch (Exception exception_expe)
                     {
@@ -523,18 +450,11 @@ namespace WelriVik
 
 
         /// <summary>
-        /// Bit 0 is locked, bit 1 network mode, bit 6 embedded mode, bit 7 bootloader mode; the
-        /// other bits are not used. For example 0x81 means locked and in bootloader mode.
+        /// The stick's status byte that follows every reply; for example 0x81 means locked and in
+        /// bootloader mode. Only a stick reads it.
         /// </summary>
-        public static void SetOptiStickStatusData(int StatusByte)
+        protected virtual void StatusByteReceived(int StatusByte)
         {
-            App.OptiStickStatusData.Locked = ((StatusByte & 0b00000001) != 0) ? true : false;
-
-            App.OptiStickStatusData.NetworkMode = ((StatusByte & 0b00000010) != 0) ? true : false;
-
-            App.OptiStickStatusData.EmbeddedMode = ((StatusByte & 0b01000000) != 0) ? true : false;
-
-            App.OptiStickStatusData.BootloaderMode = ((StatusByte & 0b10000000) != 0) ? true : false;
         }
 
         #endregion

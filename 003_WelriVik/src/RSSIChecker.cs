@@ -7,7 +7,7 @@ using Plugin.BLE.Abstractions.Contracts;
 namespace WelriVik
 {
     /// <summary>
-    /// Background Thread to update drive RSSI value every second
+    /// Background Thread to update a BLE device's RSSI value every second
     /// </summary>
     public class RssiChecker : INotifyPropertyChanged  // this has to be static we only want 1 rssi returned
     {
@@ -27,12 +27,12 @@ namespace WelriVik
 
 
         /// <summary>
-        /// Polls a single device once a second until the app ends; exceptions only delay the next
-        /// poll.
+        /// Polls a single device once a second until its polling is switched off; exceptions only
+        /// delay the next poll.
         /// </summary>
-        public static async Task Run(BTDevice device)
+        public static async Task Run(BLEDevice device)
         {
-            while (true)
+            while (device.RssiTaskRun)
             {
                 try
                 {
@@ -40,11 +40,11 @@ namespace WelriVik
                     {
                         Busy = true;
 
-                        await device.Device.UpdateRssiAsync();
+                        await device.BLECommunicationDevice.UpdateRssiAsync();
 
-                        App.PrintDebug("RSSI: " + device.Device.Rssi);
+                        DeviceUsed = device.BLECommunicationDevice;
 
-                        DeviceUsed = device.Device;
+                        device.RssiUpdated(device.BLECommunicationDevice.Rssi);
                     }
 
                     Busy = false;
@@ -56,75 +56,6 @@ namespace WelriVik
                 }
             }
         }
-
-        /// <summary>
-        /// One shared background loop; it polls connected devices when any are connected, otherwise
-        /// the search list.
-        /// </summary>
-        public async Task Run()
-        {
-            await Task.Run(async () =>
-           {
-               while (true)
-               {
-                   try
-                   {
-                       if (Bluetooth_DriveSelect.connectedDevice != null
-                           && (Bluetooth_DriveSelect.connectedDevice.Count > 0))
-                       {
-
-                           foreach (BTDevice device in Bluetooth_DriveSelect.connectedDevice)
-                           {
-                               if (device.RssiTaskRun)
-                               {
-                                   Busy = true;
-
-                                   // Not awaited; the 20 ms delay gives the update time to finish
-                                   // before Rssi is read.
-                                   device.Device.UpdateRssiAsync();
-
-                                   await Task.Delay(20);
-
-                                   // Every polled device is written into the first slot, so with
-                                   // several devices that slot ends up with the last one.
-                                   Bluetooth_DriveSelect.connectedDevice[0].Device = device.Device;
-
-                                   DeviceUsed = device.Device;
-                               }
-                           }
-                       }
-                       else
-                       {
-                           // for updating RSSI in the search Devices Screen
-
-                           foreach (BTDevice device in App.BluetoothDeviceList)
-                           {
-                               if (device.RssiTaskRun)
-                               {
-                                   Busy = true;
-
-                                   device.Device.UpdateRssiAsync();
-
-                                   await Task.Delay(20);
-
-                                   int h = device.Device.Rssi;
-
-                                   h.ToString();
-                               }
-                           }
-                       }
-
-                       Busy = false;
-                       await Task.Delay(1000);
-                   }
-                   catch
-                   {
-                       await Task.Delay(1000);
-                   }
-               }
-           });
-        }
-
 
         private static IDevice DeviceUsed
         {
@@ -158,20 +89,6 @@ namespace WelriVik
         {
             get
             {
-                // Busy reads false whenever App.RssiTask is not running, so a stopped loop never
-                // reports itself as busy.
-                switch (App.RssiTask.Status)
-                {
-                    case TaskStatus.Running:
-                        // we are good
-                        break;
-
-                    default:
-                        _Busy = false;
-                        break;
-
-                }
-
                 return _Busy;
             }
             set

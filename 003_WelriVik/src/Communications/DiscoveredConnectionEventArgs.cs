@@ -1,0 +1,14 @@
+using System;
+
+namespace WelriVik.Communications
+{
+    public class DiscoveredConnectionEventArgs : EventArgs
+    {
+        public DiscoveredConnectionEventArgs(Connection connectionFound)
+        {
+            ConnectionFound = connectionFound;
+        }
+
+        public Connection ConnectionFound { get; }
+    }
+}
