@@ -8,6 +8,7 @@ using WelriVik.CopyStick;
 using WelriVik.Globalisation;
 using WelriVik.Helpers;
 using WelriVik.optibus;
+using WelriVik.OptibusMessageHelpers;
 using WelriVik.Parameter;
 using WelriVik.Screens;
 using Xamarin.Forms;

@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading.Tasks;
 using WelriVik.CopyStick;
 using WelriVik.optibus;
+using WelriVik.OptibusMessageHelpers;
 using WelriVik.Parameter;
 using WelriVik.Screens;
 

@@ -2,7 +2,6 @@ using WelriVik.Communications;
 using WelriVik.Helpers;
 using WelriVik.optibus;
 using WelriVik.Screens;
-using WelriVik.Storage;
 using System;
 using System.Threading.Tasks;
 
