@@ -29,7 +29,7 @@ namespace Devices
         readonly Random random = new Random(7);
         bool restartPending;
 
-        public OptiStickSmart(string name, byte[] mac, ulong serial, byte brandCode = 1) : base(name, mac)
+        public OptiStickSmart(string name, byte[] mac, ulong serial, byte brandCode = 0) : base(name, mac)
         {
             Serial = serial;
             BrandCode = brandCode;

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Devices;
+using Plugin.BLE.Abstractions.Exceptions;
+using WelriVik.Communications;
+using WelriVik.optibus;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace WelriVik.Tests
+{
+    /// <summary>
+    /// The Bluetooth link as the pages use it: the search page's discovery, the connect page's
+    /// Connect, and App.CommsConnection's exchanges, against the simulated stick and drive.
+    /// </summary>
+    [Collection("Radio")]
+    public class ConnectionTests : IDisposable
+    {
+        // One E-less P drive: group 1 parameter 2 defaults to 50 in 0 .. 500.
+        const string Ddf = @"<DriveDefinition xmlns='http://www.elrivia.co.uk/DriveDefinition.xsd' driveID='TestDrive'
+            driveTypeCode='0x2105' firmwareVersion='1.20' driveCommsProtocol='P2'>
+          <paramSet supportsBulkTransfer='true'><driveCode code='0x3422' />
+            <groups groupNumber='1'><rangeParameter paramNumber='2' bulkTransferIndex='3' validRanges='0 .. 500' defaultValue='50' /></groups>
+          </paramSet></DriveDefinition>";
+
+        readonly OptiStickSmart stick;
+        readonly SimDrive drive;
+        readonly OptiBusMessageBuilder builder = new OptiBusMessageBuilder();
+
+        public ConnectionTests()
+        {
+            Device.PlatformServices = new AndroidLikePlatform();
+            Radio.Clear();
+            stick = new OptiStickSmart("Pump room", new byte[] { 0x00, 0x1E, 0xC0, 0x11, 0x22, 0x33 }, 0x1234);
+            drive = new SimDrive(DriveDefinitionFile.Parse(Encoding.UTF8.GetBytes(Ddf)), 3, 0x3422);
+            stick.Drives.Add(drive);
+            Radio.Add(stick);
+        }
+
+        public void Dispose()
+        {
+            (App.CommsConnection as BLEDevice)?.Disconnect().Wait();
+            App.CommsConnection = null;
+            Radio.Clear();
+        }
+
+        static async Task<Connection> Discover(int seconds = 5)
+        {
+            var discovery = new BLEDeviceDiscovery();
+            var found = new TaskCompletionSource<Connection>();
+            discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
+            discovery.DiscoverDevices();
+            try
+            {
+                return await found.Task.WaitAsync(TimeSpan.FromSeconds(seconds));
+            }
+            finally
+            {
+                await discovery.StopDiscovery();
+            }
+        }
+
+        async Task<OptistickSmart> Connected()
+        {
+            var stickConnection = (OptistickSmart)await Discover();
+            await stickConnection.Connect();
+            App.CommsConnection = stickConnection;
+            return stickConnection;
+        }
+
+        [Fact]
+        public async Task ScanFindsTheStickByItsAdvert()
+        {
+            var found = await Discover();
+
+            var smart = Assert.IsType<OptistickSmart>(found);
+            Assert.Equal("Pump room", smart.Name);
+        }
+
+        [Fact]
+        public async Task AnAdvertWithABadChecksumIsNotListed()
+        {
+            Radio.Clear();
+            Radio.Add(new ForeignDevice());
+            await Assert.ThrowsAsync<TimeoutException>(() => Discover(1));
+        }
+
+        [Fact]
+        public async Task ConnectHandshakeAndReadAParameterFromTheDrive()
+        {
+            var link = await Connected();
+            Assert.True(link.IsConnected);
+
+            // The handshake reply class is internal to the app; its type is what the search looks for.
+            var handshake = await link.SendAndReceiveMessage(builder.IdHandshakeMessage(3, 0x40, 0x60, 0x60));
+            Assert.Equal("OptiBusIdHandshakeMessageReply", handshake?.GetType().Name);
+
+            var read = await link.SendAndReceiveMessage(builder.ReadParameterValue(3, 1, 2, 0)) as OptiBus_Get_ParameterMessageReply;
+            Assert.NotNull(read);
+            Assert.Equal(50, read.ParameterValue);
+            Assert.Equal(500, read.UpperLimit);
+        }
+
+        [Fact]
+        public async Task TheStatusByteSetsTheSticksLockState()
+        {
+            var link = await Connected();
+            var changes = new List<bool>();
+            link.UpdateLocked += (s, e) => changes.Add((bool)s);
+
+            await link.SendAndReceiveMessage(builder.ReadParameterValue(3, 1, 2, 0));
+            Assert.True(link.IsLocked);
+
+            stick.Locked = false;
+            await link.SendAndReceiveMessage(builder.ReadParameterValue(3, 1, 2, 0));
+            Assert.False(link.IsLocked);
+            Assert.Equal(new[] { false }, changes);
+        }
+
+        [Fact]
+        public async Task ALockedStickRefusesWritesToTheDrive()
+        {
+            var link = await Connected();
+            var write = await link.SendAndReceiveMessage(builder.WriteSingleParameterValue(3, 1, 2, 0, Encoding.ASCII.GetBytes("0064")));
+            Assert.IsType<OptiBusErrorMessageReply>(write);
+
+            stick.Locked = false;
+            write = await link.SendAndReceiveMessage(builder.WriteSingleParameterValue(3, 1, 2, 0, Encoding.ASCII.GetBytes("0064")));
+            Assert.IsType<OptiBus_Set_ParameterMessageReply>(write);
+            var read = (OptiBus_Get_ParameterMessageReply)await link.SendAndReceiveMessage(builder.ReadParameterValue(3, 1, 2, 0));
+            Assert.Equal(100, read.ParameterValue);
+        }
+
+        [Fact]
+        public async Task ALostLinkRaisesConnectionLost()
+        {
+            var link = await Connected();
+            var lost = new TaskCompletionSource<bool>();
+            link.ConnectionLost += (s, e) => lost.TrySetResult(true);
+
+            stick.Drop();
+
+            Assert.True(await lost.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            Assert.False(link.IsConnected);
+            Assert.Null(await link.SendAndReceiveMessage(builder.ReadParameterValue(3, 1, 2, 0)));
+        }
+
+        [Fact]
+        public async Task AChangedPinMakesTheStoredPairingStale()
+        {
+            var link = await Connected();
+            await link.Disconnect();
+            stick.SetPin("654321");
+
+            await Assert.ThrowsAsync<DeviceConnectionException>(() => link.Connect());
+            Assert.True(Radio.RemoveBond(stick.Address));
+            await link.Connect();
+            Assert.True(link.IsConnected);
+        }
+
+        /// <summary>Another maker's device: its advert's checksum does not add up.</summary>
+        sealed class ForeignDevice : BlePeripheral
+        {
+            public ForeignDevice() : base("Kettle", new byte[] { 1, 2, 3, 4, 5, 6 }) { }
+
+            public override IReadOnlyList<KeyValuePair<byte, byte[]>> Advert =>
+                new[] { new KeyValuePair<byte, byte[]>(AdvertCompleteLocalName, Encoding.ASCII.GetBytes("Kettle-0000")) };
+
+            public override IReadOnlyList<GattService> Services => new GattService[0];
+        }
+
+        /// <summary>Forms needs platform services before Device.RuntimePlatform can be read; this
+        /// one says Android, runs main-thread work at once and has no timers.</summary>
+        sealed class AndroidLikePlatform : IPlatformServices
+        {
+            public bool IsInvokeRequired => false;
+            public string RuntimePlatform => Device.Android;
+            public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
+            public void BeginInvokeOnMainThread(Action action) => action();
+            public Ticker CreateTicker() => throw new NotSupportedException();
+            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+            public string GetHash(string input) => input.GetHashCode().ToString();
+            public string GetMD5Hash(string input) => GetHash(input);
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
+            public Color GetNamedColor(string name) => Color.Default;
+            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public void OpenUriAction(Uri uri) { }
+            public void StartTimer(TimeSpan interval, Func<bool> callback) { }
+            public void QuitApplication() { }
+            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
+        }
+    }
+}
