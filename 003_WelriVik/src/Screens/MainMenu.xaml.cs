@@ -14,7 +14,6 @@ using Xamarin.Forms.Xaml;
 using System.IO;
 using System.IO.Compression;
 using System.Reflection;
-using Plugin.BLE.Abstractions.Extensions;
 using WelriVik;
 
 namespace WelriVik.Screens

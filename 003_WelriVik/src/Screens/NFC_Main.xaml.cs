@@ -5,7 +5,6 @@ using WelriVik.Globalisation;
 using WelriVik.Helpers;
 using WelriVik.Ndef;
 using WelriVik.OptibusMessageHelpers;
-using Plugin.BLE;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

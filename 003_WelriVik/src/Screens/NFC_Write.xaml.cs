@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.ComponentModel;
-using Plugin.BLE.Abstractions.Exceptions;
-using Plugin.BLE.Abstractions.Contracts;
 using WelriVik.Helpers.Bluetooth;
 using Xamarin.Essentials;
 using WelriVik.Globalisation;
