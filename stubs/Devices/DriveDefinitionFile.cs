@@ -8,6 +8,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 
 namespace Devices
@@ -16,14 +17,48 @@ namespace Devices
     {
         public int Group;
         public int Number;
+        public string Name = "";
         /// <summary>Slot in the bulk (set) transfer, or -1.</summary>
         public int BulkIndex = -1;
+        /// <summary>The default as the file gives it: a number, or a choice on IS_KW and DRIVE_CODE.</summary>
+        public string DefaultText = "";
         public int Default;
         public int Min;
         public int Max = 0xFFFF;
         public bool ReadOnly;
         public bool IsAddress;
         public int[] Values = new int[1];
+
+        /// <summary>A drive's own copy, its default worked out for the drive's rating and units.</summary>
+        public DriveParameter For(int ratingCode, bool isKw)
+        {
+            var copy = (DriveParameter)MemberwiseClone();
+            copy.Default = Math.Max(Min, Math.Min(Max, Evaluate(DefaultText, ratingCode, isKw) ?? Default));
+            copy.Values = Enumerable.Repeat(copy.Default, Values.Length).ToArray();
+            return copy;
+        }
+
+        static readonly Regex IfElse = new Regex(@"^\s*if\s*\(([^)]*)\)\s*\{\s*(-?\d+)\s*;\s*\}\s*else\s*(.*)$", RegexOptions.Singleline);
+        static readonly Regex Block = new Regex(@"^\s*\{\s*(-?\d+)\s*;\s*\}\s*$");
+
+        /// <summary>Works out "N", or "if (COND) { N; } else ..." where COND is IS_KW, !IS_KW,
+        /// DRIVE_CODE == N or DRIVE_CODE != N; null for anything else.</summary>
+        static int? Evaluate(string text, int ratingCode, bool isKw)
+        {
+            if (int.TryParse(text.Trim(), out var plain)) return plain;
+            var block = Block.Match(text);
+            if (block.Success) return int.Parse(block.Groups[1].Value);
+            var m = IfElse.Match(text);
+            if (!m.Success) return null;
+            string cond = m.Groups[1].Value.Replace(" ", "");
+            bool holds;
+            if (cond == "IS_KW") holds = isKw;
+            else if (cond == "!IS_KW") holds = !isKw;
+            else if (cond.StartsWith("DRIVE_CODE==")) holds = ratingCode == int.Parse(cond.Substring(12));
+            else if (cond.StartsWith("DRIVE_CODE!=")) holds = ratingCode != int.Parse(cond.Substring(12));
+            else return null;
+            return holds ? int.Parse(m.Groups[2].Value) : Evaluate(m.Groups[3].Value, ratingCode, isKw);
+        }
     }
 
     public sealed class DriveDefinitionFile
@@ -55,7 +90,7 @@ namespace Devices
                 FirmwareVersion = decimal.Parse(Attr(root, "firmwareVersion") ?? "0", CultureInfo.InvariantCulture),
                 BleBuiltIn = Attr(root, "isBluetoothBuiltIn") == "true",
                 DefaultParameterIndex = ParseInt(Attr(root, "defaultParameterIndex")) ?? -1,
-                SupportsPlc = root.Elements().Any(e => e.Name.LocalName == "plcDescriptions")
+                SupportsPlc = Attr(root, "supportPLCParam") == "true"
             };
             var set = root.Elements().FirstOrDefault(e => e.Name.LocalName == "paramSet");
             if (set == null) return ddf;
@@ -71,25 +106,35 @@ namespace Devices
                 bool groupReadOnly = Attr(group, "writeToDrive") == "false";
                 foreach (var p in group.Elements())
                 {
-                    // A composite holds its components; each takes the composite's number and its own sub-index.
-                    var items = p.Name.LocalName == "compositeParameter"
-                        ? p.Elements().Where(e => e.Name.LocalName == "components").SelectMany(c => c.Elements()).ToList()
-                        : new List<XElement> { p };
-                    if (items.Count == 0) continue;
+                    if (!p.Name.LocalName.EndsWith("Parameter")) continue;
                     var param = new DriveParameter
                     {
                         Group = groupNumber,
                         Number = ParseInt(Attr(p, "paramNumber")) ?? 0,
                         BulkIndex = ParseInt(Attr(p, "bulkTransferIndex")) ?? -1,
                         ReadOnly = groupReadOnly || Attr(p, "readonly") == "true",
-                        Values = new int[Math.Max(items.Count, ParseInt(Attr(p, "numberOfSubParams")) ?? 1)]
+                        IsAddress = Attr(p, "isAddressParam") == "true",
+                        Name = Value(p, "name") ?? "",
+                        Values = new int[Math.Max(1, ParseInt(Value(p, "numberOfSubParams")) ?? 1)]
                     };
-                    foreach (var item in items)
+                    if (p.Name.LocalName == "compositeParameter")
                     {
-                        ReadLimits(item, param);
-                        param.IsAddress |= Attr(item, "isAddressParam") == "true";
+                        // The components share one word, each at its bit position.
+                        int packed = 0;
+                        foreach (var component in p.Elements().Where(e => e.Name.LocalName == "components"))
+                        {
+                            var part = new DriveParameter();
+                            ReadLimits(component.Elements().First(e => e.Name.LocalName == "list" || e.Name.LocalName == "range"), part);
+                            packed |= (ParseInt(part.DefaultText) ?? part.Min) << (ParseInt(Value(component, "bitShift")) ?? 0);
+                        }
+                        param.Min = 0;
+                        param.Max = 0xFFFF;
+                        param.DefaultText = packed.ToString();
                     }
-                    for (int i = 0; i < param.Values.Length; i++) param.Values[i] = param.Default;
+                    else
+                    {
+                        ReadLimits(p, param);
+                    }
                     ddf.Parameters.Add(param);
                 }
             }
@@ -100,28 +145,26 @@ namespace Devices
         static void ReadLimits(XElement item, DriveParameter param)
         {
             var options = item.Elements().Where(e => e.Name.LocalName == "option").ToList();
-            if (options.Count > 0)
+            var values = options.Count > 0
+                ? options.Select(o => ParseInt(Value(o, "optionValue"))).Where(v => v != null).Select(v => v.Value).ToList()
+                // "0, 20 .. 500": special values and ranges; the limits are the outermost numbers.
+                : (Value(item, "validRanges") ?? "").Split(new[] { ",", ".." }, StringSplitOptions.RemoveEmptyEntries)
+                    .Select(ParseInt).Where(v => v != null).Select(v => v.Value).ToList();
+            if (values.Count > 0)
             {
-                var values = options.Select(o => ParseInt(Attr(o, "value"))).Where(v => v != null).Select(v => v.Value).ToList();
-                param.Min = values.Count > 0 ? values.Min() : 0;
-                param.Max = values.Count > 0 ? values.Max() : options.Count - 1;
+                param.Min = values.Min();
+                param.Max = values.Max();
             }
-            else
-            {
-                var range = Attr(item, "validRanges") ?? "";
-                var parts = range.Split(new[] { " .. " }, StringSplitOptions.None);
-                if (parts.Length == 2)
-                {
-                    param.Min = ParseInt(parts[0].Split(',').Last().Trim()) ?? param.Min;
-                    param.Max = ParseInt(parts[1].Split(',').First().Trim()) ?? param.Max;
-                }
-            }
-            var def = ParseInt(Attr(item, "defaultValue")) ?? ParseInt(Attr(item, "default"));
-            param.Default = Math.Max(param.Min, Math.Min(param.Max, def ?? param.Min));
+            param.DefaultText = Value(item, "defaultValue") ?? "";
+            param.Default = param.Min;
         }
 
         static string Attr(XElement e, string name) =>
             e.Attributes().FirstOrDefault(a => a.Name.LocalName == name)?.Value;
+
+        /// <summary>An attribute, or else a child element of that name.</summary>
+        static string Value(XElement e, string name) =>
+            Attr(e, name) ?? e.Elements().FirstOrDefault(c => c.Name.LocalName == name)?.Value;
 
         /// <summary>Decimal or 0x-hex; null when the text is no plain number (an expression).</summary>
         static int? ParseInt(string text)

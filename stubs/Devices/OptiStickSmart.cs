@@ -305,7 +305,7 @@ namespace Devices
             words[3] = words[5] = fw;
             words[7] = e ? (Math.Max(def.DefaultParameterIndex, 0) & 0xFF) << 8 : Math.Max(def.DefaultParameterIndex, 0);
             var defaults = (int[])words.Clone();
-            foreach (var p in def.Parameters.Where(p => p.BulkIndex >= 0 && 10 + p.BulkIndex < words.Length))
+            foreach (var p in drive.Parameters.Where(p => p.BulkIndex >= 0 && 10 + p.BulkIndex < words.Length))
             {
                 words[10 + p.BulkIndex] = p.Values[0] & 0xFFFF;
                 defaults[10 + p.BulkIndex] = p.Default & 0xFFFF;
@@ -326,7 +326,7 @@ namespace Devices
             sets.Remove(set);
             StoreWords(set, 0, words);
             StoreWords(set, 100, defaults);
-            var group0 = def.Parameters.Where(p => p.Group == 0).OrderBy(p => p.Number).Select(p => p.Values[0] & 0xFFFF).ToList();
+            var group0 = drive.Parameters.Where(p => p.Group == 0).OrderBy(p => p.Number).Select(p => p.Values[0] & 0xFFFF).ToList();
             StoreWords(e ? 0xE0 : 0xE1, -2, group0.Concat(new int[Math.Max(0, 34 * 8 - group0.Count)]).ToList());
             if (!e && drive.PlcProgram != null)
             {

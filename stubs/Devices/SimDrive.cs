@@ -12,15 +12,20 @@ namespace Devices
     {
         public const int ErrNoSuchCommand = 0x05, ErrOutOfRange = 0x08, ErrNoPlc = 0x14, ErrPlcLocked = 0x15, ErrBadIndex = 0x20;
 
-        public SimDrive(DriveDefinitionFile definition, int address, int ratingCode, string serial = "12034506708")
+        public SimDrive(DriveDefinitionFile definition, int address, int ratingCode, bool isKw = true, string serial = "12034506708")
         {
             Definition = definition;
             Address = address;
             RatingCode = ratingCode;
+            IsKw = isKw;
             Serial = serial;
+            Parameters = definition.Parameters.Select(p => p.For(ratingCode, isKw)).ToList();
         }
 
         public DriveDefinitionFile Definition { get; }
+        /// <summary>This drive's parameter table, defaults set for its rating.</summary>
+        public List<DriveParameter> Parameters { get; }
+        public bool IsKw { get; }
         public int Address { get; set; }
         public int RatingCode { get; }
         public string Serial { get; }
@@ -46,9 +51,21 @@ namespace Devices
         /// <summary>Bit 0 running, bit 1 tripped.</summary>
         public int State => (Running ? 1 : 0) | (TripCode != 0 ? 2 : 0);
 
-        DriveParameter Find(int i1, int i2) => IsEDrive
-            ? Definition.Parameters.FirstOrDefault(p => p.Number == i1)
-            : Definition.Parameters.FirstOrDefault(p => p.Group == i1 && p.Number == i2);
+        /// <summary>E drives name parameters outside group 0 by number alone (index1); group 0, and
+        /// every parameter of other drives, by group (index1) and number (index2).</summary>
+        DriveParameter Find(int i1, int i2) => IsEDrive && i1 != 0
+            ? Parameters.FirstOrDefault(p => p.Group != 0 && p.Number == i1)
+            : Parameters.FirstOrDefault(p => p.Group == i1 && p.Number == i2);
+
+        /// <summary>Read-only monitoring values follow the motor: frequency or speed, and current.</summary>
+        int Monitor(DriveParameter p)
+        {
+            if (!p.ReadOnly) return p.Values[0];
+            var name = p.Name.ToLowerInvariant();
+            if (name.Contains("frequency") || name.Contains("speed")) return Math.Abs(Speed);
+            if (name.Contains("current")) return Current;
+            return p.Values[0];
+        }
 
         /// <summary>Answers one request addressed to this drive: a reply payload, or an error code.</summary>
         public string Handle(Frame f, out int error)
@@ -63,7 +80,7 @@ namespace Devices
                 case 0x04:
                 case 0x19:
                 case 0x2B:
-                    foreach (var p in Definition.Parameters) Array.Fill(p.Values, p.Default);
+                    foreach (var p in Parameters) Array.Fill(p.Values, p.Default);
                     return "";
                 case 0x05: return Frame.Hex2(State) + Frame.Hex2(TripCode);
                 case 0x06:
@@ -148,7 +165,7 @@ namespace Devices
                 return null;
             }
             if (p.IsAddress) p.Values[i3] = Address;
-            return idx + Frame.Hex4(p.Values[i3]) + Frame.Hex4(p.Max) + Frame.Hex4(p.Min) + "0000";
+            return idx + Frame.Hex4(i3 == 0 ? Monitor(p) : p.Values[i3]) + Frame.Hex4(p.Max) + Frame.Hex4(p.Min) + "0000";
         }
 
         string WriteParameter(Frame f, out int error)
@@ -182,7 +199,7 @@ namespace Devices
         {
             error = 0;
             int index = f.Hex(2, 2);
-            var group0 = Definition.Parameters.Where(p => p.Group == 0).OrderBy(p => p.Number).ToList();
+            var group0 = Parameters.Where(p => p.Group == 0).OrderBy(p => p.Number).ToList();
             if (index * 8 >= Math.Max(group0.Count, 1))
             {
                 error = ErrBadIndex;
@@ -219,13 +236,13 @@ namespace Devices
             }
             else
             {
-                int max = Definition.Parameters.Select(p => p.BulkIndex).DefaultIfEmpty(-1).Max();
+                int max = Parameters.Select(p => p.BulkIndex).DefaultIfEmpty(-1).Max();
                 if (index * 8 > max)
                 {
                     error = ErrBadIndex;
                     return null;
                 }
-                foreach (var p in Definition.Parameters.Where(p => p.BulkIndex >= index * 8 && p.BulkIndex < index * 8 + 8))
+                foreach (var p in Parameters.Where(p => p.BulkIndex >= index * 8 && p.BulkIndex < index * 8 + 8))
                     words[p.BulkIndex - index * 8] = p.IsAddress ? Address : p.Values[0];
             }
             return Frame.Hex2(index) + string.Concat(words.Select(Frame.Hex4));
@@ -250,7 +267,7 @@ namespace Devices
             }
             for (int i = 0; i < 8; i++)
             {
-                var p = Definition.Parameters.FirstOrDefault(x => x.BulkIndex == index * 8 + i);
+                var p = Parameters.FirstOrDefault(x => x.BulkIndex == index * 8 + i);
                 if (p == null || p.ReadOnly) continue;
                 int value = f.Hex(2 + i * 4, 4);
                 int signed = p.Min < 0 ? (short)value : value;
