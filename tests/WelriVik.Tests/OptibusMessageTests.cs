@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using WelriVik.optibus;
 using Xunit;
@@ -10,15 +9,9 @@ namespace WelriVik.Tests
     // Built directly from the message classes while OptiBusMessageBuilder is not in the build yet.
     public class OptibusMessageTests
     {
-        // The project's internals are not visible to the tests yet (the InternalsVisibleTo item
-        // generates no attribute while GenerateAssemblyInfo is off), so the frame and its type are
-        // read by reflection.
-        private static T Internal<T>(OptiBusMessage message, string member) =>
-            (T)typeof(OptiBusMessage).GetMethod(member, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(message, null);
+        private static byte[] Bytes(OptiBusMessage message) => message.GetMessageBytes();
 
-        private static byte[] Bytes(OptiBusMessage message) => Internal<byte[]>(message, "GetMessageBytes");
-
-        private static int Type(OptiBusMessage message) => Internal<int>(message, "GetMessageType");
+        private static int Type(OptiBusMessage message) => message.GetMessageType();
 
         [Fact]
         public void ParameterReadAsksByIndexesAndReadsValueAndLimits()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using WelriVik.optibus;
-using Xamarin.Forms;
 
 namespace WelriVik.Communications
 {
@@ -31,8 +30,6 @@ namespace WelriVik.Communications
         public string Name { get; protected set; } = "";
 
         public abstract bool IsConnected { get; }
-
-        public Color SeperatorColour => App.CompanyColour.LightOnDark.TextSubtle;
 
         /// <summary>
         /// Sends one message and returns its reply, an error reply, or null when none came in time.
