@@ -97,9 +97,9 @@ namespace WelriVik.Tests
             var link = await Connected();
             Assert.True(link.IsConnected);
 
-            // The handshake reply class is internal to the app; its type is what the search looks for.
-            var handshake = await link.SendAndReceiveMessage(builder.IdHandshakeMessage(3, 0x40, 0x60, 0x60));
-            Assert.Equal("OptiBusIdHandshakeMessageReply", handshake?.GetType().Name);
+            var handshake = await link.SendAndReceiveMessage(builder.IdHandshakeMessage(3, 0x40, 0x60, 0x60)) as OptiBusIdHandshakeMessageReply;
+            Assert.NotNull(handshake);
+            Assert.Equal(0x2105, handshake.GetDriveType);
 
             var read = await link.SendAndReceiveMessage(builder.ReadParameterValue(3, 1, 2, 0)) as OptiBus_Get_ParameterMessageReply;
             Assert.NotNull(read);

@@ -95,7 +95,7 @@ namespace WelriVik.Communications
             int defaultIndex = e ? values[7] >> 8 : values[7] & 0xFF;
             bool isKw = e ? (values[7] & 0xFF) == 0 : (values[7] & 0x100) == 0;
             string typeName = DriveTypeCode.GetDriveType(typeCode, firmware, rating, null, defaultIndex);
-            var definition = new Parameter_Helper().GetDriveDefinition(typeName, firmware, rating, false, defaultIndex);
+            var definition = new Parameter_Helper().GetDriveDefinition(typeName, firmware, rating, null, defaultIndex);
             if (definition == null)
             {
                 return new ParameterSetReadResult { Status = TransferStatus.DriveNotSupported };
