@@ -49,10 +49,11 @@ namespace WelriVik.Communications
                 return false;
             }
 
-            // The worker sets the active flag only once it runs, so two quick Enqueue calls can
-            // both start a worker.
+            // The flag is set before the worker starts, so two quick Enqueue calls cannot both
+            // start one; two workers would run two exchanges on the link at once.
             if (!_queueThreadActive)
             {
+                _queueThreadActive = true;
                 StartWorker();
             }
 
