@@ -99,6 +99,12 @@ namespace WelriVik
             }
         }
 
+        /// <summary>The link is about to end on purpose (a restart): its end is not reported as lost.</summary>
+        protected void ExpectLinkToEnd()
+        {
+            closing = true;
+        }
+
         private void Adapter_DeviceConnectionLost(object sender, DeviceErrorEventArgs e)
         {
             if (e.Device != device || closing)

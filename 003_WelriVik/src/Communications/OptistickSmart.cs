@@ -127,6 +127,7 @@ namespace WelriVik.Communications
         /// </summary>
         public async Task Restart()
         {
+            ExpectLinkToEnd();
             await SendAndReceiveMessage(_builder.BootloaderControl_Optistick(0x00), 1000);
             await Disconnect();
         }
