@@ -90,6 +90,9 @@ namespace WelriVik
         public int OutputPhases { get; private set; }
         public string DriveId { get; private set; }
         public int DriveTypeCode { get; private set; }
+
+        /// <summary>True when the file's signature held, so its definition was read.</summary>
+        public bool IsValid => xmlDoc != null;
         public bool IsBleBuiltIn { get; private set; }
         /// <summary>
         /// The definition's defaultParameterIndex; -1 when it names none.

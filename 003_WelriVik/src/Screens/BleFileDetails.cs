@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 
-using Resources;
 using NLog;
 
 namespace WelriVik.Screens

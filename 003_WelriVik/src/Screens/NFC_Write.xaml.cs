@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.ComponentModel;
-using WelriVik.Helpers.Bluetooth;
 using Xamarin.Essentials;
 using WelriVik.Globalisation;
 using Acr.UserDialogs;

@@ -1,5 +1,3 @@
-using WelriVik.Controls;
-using WelriVik.Screens.PopUps;
 using System;
 
 namespace WelriVik.Screens
