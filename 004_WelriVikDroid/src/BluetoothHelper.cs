@@ -18,6 +18,8 @@ using Java.Util;
 using WelriVik.Helpers;
 using WelriVik.Screens;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelriVik.Droid.BluetoothHelper))]
+
 namespace WelriVik.Droid
 {
     class BluetoothHelper : IBluetoothHelper
@@ -424,18 +426,18 @@ namespace WelriVik.Droid
         public BtStatusEnum GetBTStatus(object NativeDevice)
         {
             var devIDD = NativeDevice as BluetoothDevice;
-            if (devIDD == null) { return BtStatusEnum.Unknown; }
+            if (devIDD == null) { return BtStatusEnum.Invalid; }
 
             switch (devIDD.BondState)
             {
                 case Bond.Bonded:
-                    return BtStatusEnum.BondStateBonded;
+                    return BtStatusEnum.Bonded;
                 case Bond.Bonding:
-                    return BtStatusEnum.BondStateBonding;
+                    return BtStatusEnum.Bonding;
                 case Bond.None:
-                    return BtStatusEnum.BondStateNone;
+                    return BtStatusEnum.None;
                 default:
-                    return BtStatusEnum.Unknown;
+                    return BtStatusEnum.Invalid;
             }
         }
     }

@@ -4,6 +4,8 @@ using Android.Content.PM;
 using Android.OS;
 using WelriVik.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelriVik.Droid.CloseApp))]
+
 namespace WelriVik.Droid
 {
     public class CloseApp : ICloseApp

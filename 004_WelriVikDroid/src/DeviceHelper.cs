@@ -4,6 +4,8 @@ using Plugin.DeviceInfo;
 using Plugin.DeviceInfo.Abstractions;
 using System.Collections.Generic;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelriVik.Droid.deviceHelper))]
+
 namespace WelriVik.Droid
 {
     public class deviceHelper : IDeviceHelper
@@ -23,7 +25,7 @@ namespace WelriVik.Droid
         public HardwareVersion GetModelEnum()
         {
             // Always returns the same model, whatever the phone.
-            return HardwareVersion.D310_SMS;
+            return HardwareVersion.Android_Generic;
         }
 
 

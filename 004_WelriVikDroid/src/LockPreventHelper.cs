@@ -1,6 +1,8 @@
 using Android.Views;
 using WelriVik.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelriVik.Droid.LockPreventHelper))]
+
 namespace WelriVik.Droid
 {
     public class LockPreventHelper : ILockPreventHelper

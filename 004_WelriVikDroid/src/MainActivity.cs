@@ -36,10 +36,11 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.CommunityToolkit;
 using Xamarin.Essentials;
 
-using AndroidX.Core.Content;
-using WelriVik.Droid.Utility;
+using static WelriVik.Droid.Utility.IntentData;
 using Android.Net;
 using WelriVik.Model;
+
+[assembly: Dependency(typeof(WelriVik.Droid.nfcHelper))]
 
 namespace WelriVik.Droid
 {
@@ -63,7 +64,7 @@ namespace WelriVik.Droid
         private NfcManager NfcManager;
         private const int MESSAGE_SENT = 1;
         /// <summary>
-        /// Kept between writes: when the state is not TagWriteOnGoing, or building a new message
+        /// Kept between writes: when the state is not mode_writing, or building a new message
         /// throws, WriteNdefs writes whatever message was last built.
         /// </summary>
         private NdefMessage ndefMessage;
@@ -240,7 +241,7 @@ namespace WelriVik.Droid
                     }
                     else
                     {
-                        bool saved = fh.writeBytes(filename, bytes);
+                        fh.writeBytes(filename, bytes);
                     }
 
                     App.OpenedByFile = new OpenedByFile() { FileName = filename, SaveSucess = true, FileBytes = bytes };
@@ -270,7 +271,7 @@ namespace WelriVik.Droid
                     fileHelper fh = new fileHelper();
                     // Update and feature files all go to the firmware download location rather
                     // than the default one.
-                    bool saved = fh.writeBytes(filename, bytes, App.FileTypes.firmwareDownloadLocation);
+                    fh.writeBytes(filename, bytes, App.FileTypes.firmwareDownloadLocation);
 
                     App.OpenedByFile = new OpenedByFile() { FileName = filename, SaveSucess = true, FileBytes = bytes };
                 }
@@ -393,7 +394,7 @@ namespace WelriVik.Droid
             catch { return false; }  // possibaly electro magnectic interference resulted in incomplete data transfer
 
             //retrieve data
-            if (App.NfcHelper.GetNFC_OperatingState() == nfcOperatingState.TagWriteOnGoing)
+            if (App.NfcHelper.GetNFC_OperatingState() == nfcOperatingState.mode_writing)
             {
                 List<NdefRecord> theNfcList = new List<NdefRecord>();
                 var processor = new NdefProcessing();
@@ -410,19 +411,19 @@ namespace WelriVik.Droid
 
                         switch (writeInfo.NDefEnumerateType)
                         {
-                            case nDefTypeEnum.Config:
+                            case nDefTypeEnum.Configuration:
                                 nfcHelper.record_Config = theRecord;
                                 break;
-                            case nDefTypeEnum.E:
+                            case nDefTypeEnum.Param_Edrive:
                                 nfcHelper.record_E = theRecord;
                                 break;
-                            case nDefTypeEnum.P:
+                            case nDefTypeEnum.Param_Pdrive:
                                 nfcHelper.record_P = theRecord;
                                 break;
-                            case nDefTypeEnum.V:
+                            case nDefTypeEnum.Param_Vdrive:
                                 nfcHelper.record_V = theRecord;
                                 break;
-                            case nDefTypeEnum.PLC:
+                            case nDefTypeEnum.PLC_drive:
                                 nfcHelper.record_PLC = theRecord;
                                 break;
                             default:
@@ -520,7 +521,7 @@ namespace WelriVik.Droid
                     {
                         switch (App.NfcHelper.GetNFC_OperatingState())
                         {
-                            case nfcOperatingState.TagReadStarted:
+                            case nfcOperatingState.mode_Read:
                                 {
                                     //read the ndef's from the tag
                                     Vibrate(1000); // let the app know the tag has been read
@@ -532,17 +533,17 @@ namespace WelriVik.Droid
                                     Vibrate(250); // signal read is done
                                     // Set after every read attempt, including one that found
                                     // nothing.
-                                    App.NfcHelper.SetNFC_OperatingState(nfcOperatingState.TagReadComplete);
+                                    App.NfcHelper.SetNFC_OperatingState(nfcOperatingState.mode_Idle);
                                 }
                                 break;
                             // Both write states write on an NDEF intent. The state becomes
-                            // TagWriteOnGoing first because WriteNdefs only builds a fresh message
+                            // mode_writing first because WriteNdefs only builds a fresh message
                             // in that state.
-                            case nfcOperatingState.TagWritePending:
-                            case nfcOperatingState.TagWriteStarted:
+                            case nfcOperatingState.mode_write_Retry:
+                            case nfcOperatingState.mode_write:
                                 {
                                     //create the data for the tag
-                                    App.NfcHelper.SetNFC_OperatingState(nfcOperatingState.TagWriteOnGoing);
+                                    App.NfcHelper.SetNFC_OperatingState(nfcOperatingState.mode_writing);
 
                                     Vibrate(250);
 
@@ -560,10 +561,10 @@ namespace WelriVik.Droid
 
                                         Vibrate(250);// signal write is done
 
-                                        // TagFailed covers an unreadable tag extra, no message, a
+                                        // mode_TagLost covers an unreadable tag extra, no message, a
                                         // tag that cannot be written and a message that does not
                                         // fit.
-                                        App.NfcHelper.SetNFC_OperatingState((WriteSuccess) ? nfcOperatingState.TagWriteComplete : nfcOperatingState.TagFailed);
+                                        App.NfcHelper.SetNFC_OperatingState((WriteSuccess) ? nfcOperatingState.mode_Idle : nfcOperatingState.mode_TagLost);
                                     });
                                 }
                                 break;
@@ -574,27 +575,27 @@ namespace WelriVik.Droid
                     {
                         switch (App.NfcHelper.GetNFC_OperatingState())
                         {
-                            // On a plain tag intent only TagWriteStarted writes, here on the UI
-                            // thread; TagWritePending is ignored.
-                            case nfcOperatingState.TagWriteStarted:
+                            // On a plain tag intent only mode_write writes, here on the UI
+                            // thread; mode_write_Retry is ignored.
+                            case nfcOperatingState.mode_write:
                                 {
-                                    App.NfcHelper.SetNFC_OperatingState(nfcOperatingState.TagWriteOnGoing);
+                                    App.NfcHelper.SetNFC_OperatingState(nfcOperatingState.mode_writing);
                                     Vibrate(250);
 
                                     //create the data for the tag
                                     bool WriteSuccess = WriteNdefs(intent, App.NdefDetailsList);
 
                                     Vibrate(250);
-                                    App.NfcHelper.SetNFC_OperatingState((WriteSuccess) ? nfcOperatingState.TagWriteComplete : nfcOperatingState.TagFailed);
+                                    App.NfcHelper.SetNFC_OperatingState((WriteSuccess) ? nfcOperatingState.mode_Idle : nfcOperatingState.mode_TagLost);
                                 }
                                 break;
-                            case nfcOperatingState.TagReadStarted:
+                            case nfcOperatingState.mode_Read:
                                 {
                                     Vibrate(1000); // let the app know the tag has been read
                                     ReadNdefs(intent, App.NdefDetailsList);
 
                                     Vibrate(250); // signal read is done
-                                    App.NfcHelper.SetNFC_OperatingState(nfcOperatingState.TagReadComplete);
+                                    App.NfcHelper.SetNFC_OperatingState(nfcOperatingState.mode_Idle);
                                 }
                                 break;
                         }
@@ -732,7 +733,7 @@ namespace WelriVik.Droid
         }
 
         private static nfcOperatingState NFC_OperatingState;
-        private static NfcSupportState NFC_SupportState;
+        private static nfcSupportState NFC_SupportState;
 
         public static NdefRecord record_Config;
         public static NdefRecord record_E;
@@ -744,7 +745,7 @@ namespace WelriVik.Droid
 
         /// <summary>
         /// Queries the adapter again on each call; with no adapter it also resets the operating
-        /// state to Unknown, which raises NFC_StateChanged.
+        /// state to mode_Inhibited, which raises NFC_StateChanged.
         /// </summary>
         public bool NFCSupported()
         {
@@ -753,13 +754,13 @@ namespace WelriVik.Droid
 
             if (mNfcAdapter != null)
             {
-                SetNFC_SupportState(NfcSupportState.NfcSupported);
+                SetNFC_SupportState(nfcSupportState.Supported);
                 GotAdapter = true;
             }
             else
             {
-                SetNFC_SupportState(NfcSupportState.NfcUnSupported);
-                SetNFC_OperatingState(nfcOperatingState.Unknown);
+                SetNFC_SupportState(nfcSupportState.NotSupported);
+                SetNFC_OperatingState(nfcOperatingState.mode_Inhibited);
             }
             return GotAdapter;
         }
@@ -767,7 +768,7 @@ namespace WelriVik.Droid
 
         /// <summary>
         /// With no adapter it returns false and leaves the support state unchanged; only an adapter
-        /// that is switched off sets NfcUnAvailable.
+        /// that is switched off sets NotEnabledDevice.
         /// </summary>
         public bool NFCEnabled()
         {
@@ -782,7 +783,7 @@ namespace WelriVik.Droid
                 }
                 else
                 {
-                    SetNFC_SupportState(NfcSupportState.NfcUnAvailable);
+                    SetNFC_SupportState(nfcSupportState.NotEnabledDevice);
                 }
             }
             return NFCOn;
@@ -810,13 +811,13 @@ namespace WelriVik.Droid
         }
 
 
-        public NfcSupportState GetNFC_SupportState()
+        public nfcSupportState GetNFC_SupportState()
         {
             return NFC_SupportState;
         }
 
 
-        public bool SetNFC_SupportState(NfcSupportState Mode)
+        public bool SetNFC_SupportState(nfcSupportState Mode)
         {
             NFC_SupportState = Mode;
             return true;

@@ -2,6 +2,8 @@ using Android.Content;
 using WelriVik.Helpers;
 using Plugin.CurrentActivity;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelriVik.Droid.SettingsService))]
+
 namespace WelriVik.Droid
 {
     public class SettingsService : ISettingsService

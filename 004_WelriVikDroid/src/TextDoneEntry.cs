@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Views.InputMethods;
 using Xamarin.Forms.Platform.Android;
 
 

@@ -8,7 +8,7 @@ using WelriVik.Droid;
 using WelriVik.Helpers;
 using Xamarin.Essentials;
 
-[assembly: Xamarin.Forms.Dependency(typeof(fileHelper))]
+[assembly: Xamarin.Forms.Dependency(typeof(WelriVik.Droid.fileHelper))]
 
 namespace WelriVik.Droid
 {

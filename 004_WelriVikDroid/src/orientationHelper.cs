@@ -2,6 +2,8 @@ using Android.Content.PM;
 using WelriVik.Droid;
 using WelriVik.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelriVik.Droid.orientationHelper))]
+
 namespace WelriVik.Droid
 {
     /// <summary>

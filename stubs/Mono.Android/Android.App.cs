@@ -285,8 +285,15 @@ namespace Android.App
         /// <summary>The phone's storage: a folder on this machine.</summary>
         public string DataDirectory { get; set; } = "droid-data";
 
+        public static readonly System.Xml.Linq.XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        /// <summary>The installed app's manifest (AndroidManifest.xml beside the app), or null.</summary>
+        public System.Xml.Linq.XElement Manifest { get; set; } = LoadManifest(System.IO.Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"));
+
         /// <summary>The app's package name, from its manifest.</summary>
-        public string PackageName { get; set; } = "app";
+        public string PackageName => (string)Manifest?.Attribute("package") ?? "app";
+
+        static System.Xml.Linq.XElement LoadManifest(string file) => System.IO.File.Exists(file) ? System.Xml.Linq.XElement.Load(file) : null;
 
         public Application Application => _application ?? (_application = new Application());
 

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Android.App;
+using Android.Content.PM;
 using Android.Database;
 using Android.OS;
 
@@ -19,6 +20,8 @@ namespace Android.Content
         public string PackageName => Instrumentation.Current.PackageName;
 
         public ContentResolver ContentResolver => new ContentResolver();
+
+        public PackageManager PackageManager => new PackageManager();
 
         public virtual Java.Lang.Object GetSystemService(string name) => Instrumentation.Current.GetSystemService(name);
 
@@ -178,6 +181,39 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
+    [Flags]
+    public enum PackageInfoFlags
+    {
+    }
+
+    /// <summary>What the phone knows of installed apps: here the one app, from its manifest.</summary>
+    public class PackageManager : Java.Lang.Object
+    {
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        {
+            if (packageName != Instrumentation.Current.PackageName) throw new NameNotFoundException(packageName);
+            return new PackageInfo(packageName, Instrumentation.Current.Manifest?.Attribute(Instrumentation.AndroidNs + "versionName")?.Value);
+        }
+
+        public class NameNotFoundException : Exception
+        {
+            public NameNotFoundException(string name) : base(name) { }
+        }
+    }
+
+    public class PackageInfo : Java.Lang.Object
+    {
+        internal PackageInfo(string packageName, string versionName)
+        {
+            PackageName = packageName;
+            VersionName = versionName;
+        }
+
+        public string PackageName { get; }
+
+        public string VersionName { get; }
+    }
+
     public enum LaunchMode
     {
         Multiple = 0,

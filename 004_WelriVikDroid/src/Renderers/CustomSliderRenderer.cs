@@ -9,7 +9,6 @@ using System;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using static Java.Util.Jar.Attributes;
 using Color = Android.Graphics.Color;
 
 [assembly: ExportRenderer(typeof(CustomSlider), typeof(CustomSliderRenderer))]
