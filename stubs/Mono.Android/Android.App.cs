@@ -320,6 +320,29 @@ namespace Android.App
             }
         }
 
+        readonly HashSet<string> _bonds = new HashSet<string>();
+
+        /// <summary>The addresses of the Bluetooth devices the phone is bonded with.</summary>
+        public virtual IEnumerable<string> BondedAddresses()
+        {
+            lock (_bonds) return _bonds.ToList();
+        }
+
+        public virtual bool CreateBond(string address)
+        {
+            lock (_bonds) return _bonds.Add(address);
+        }
+
+        public virtual bool RemoveBond(string address)
+        {
+            lock (_bonds) return _bonds.Remove(address);
+        }
+
+        /// <summary>The name a remote Bluetooth device reports, or null when none is known.</summary>
+        public virtual string RemoteDeviceName(string address) => null;
+
+        public virtual BluetoothDeviceType RemoteDeviceType(string address) => BluetoothDeviceType.Unknown;
+
         /// <summary>Starts the activity an intent names, or hands an implicit intent to whatever handles it.</summary>
         public virtual void ExecStartActivity(Context who, Intent intent) { }
 

@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android's Android.Bluetooth (see Java.cs): the phone's Bluetooth adapter, its bonds and classic
 // (RFCOMM) sockets. The simulated world has no classic Bluetooth device, so discovery finds none and a socket never
-// connects; BLE devices (stubs/Plugin.BLE) may be bonded here by address.
+// connects. The bonds and the names of devices are the phone's: Instrumentation keeps them (the host links them
+// to the simulated radio).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,10 +56,8 @@ namespace Android.Bluetooth
 
         public bool IsDiscovering { get; private set; }
 
-        public ICollection<BluetoothDevice> BondedDevices
-        {
-            get { lock (_devices) return _devices.Values.Where(d => d.BondState == Bond.Bonded).ToList(); }
-        }
+        public ICollection<BluetoothDevice> BondedDevices =>
+            Android.App.Instrumentation.Current.BondedAddresses().Select(GetRemoteDevice).ToList();
 
         public bool Enable()
         {
@@ -103,25 +102,17 @@ namespace Android.Bluetooth
 
         public string Address { get; }
 
-        /// <summary>The name the device reports; set by what connects to it.</summary>
-        public string Name { get; set; }
+        /// <summary>The name the device reports, or null for a device never seen.</summary>
+        public string Name => Android.App.Instrumentation.Current.RemoteDeviceName(Address);
 
-        public BluetoothDeviceType Type { get; set; }
+        public BluetoothDeviceType Type => Android.App.Instrumentation.Current.RemoteDeviceType(Address);
 
-        public Bond BondState { get; private set; } = Bond.None;
+        public Bond BondState => Android.App.Instrumentation.Current.BondedAddresses().Contains(Address) ? Bond.Bonded : Bond.None;
 
-        public bool CreateBond()
-        {
-            BondState = Bond.Bonded;
-            return true;
-        }
+        public bool CreateBond() => Android.App.Instrumentation.Current.CreateBond(Address);
 
         /// <summary>Hidden on Android; apps reach it through Java reflection ("removeBond").</summary>
-        internal bool RemoveBond()
-        {
-            BondState = Bond.None;
-            return true;
-        }
+        internal bool RemoveBond() => Android.App.Instrumentation.Current.RemoveBond(Address);
 
         public BluetoothSocket CreateRfcommSocketToServiceRecord(Java.Util.UUID uuid) => new BluetoothSocket();
     }

@@ -98,7 +98,7 @@ namespace Xamarin.Forms.Platform.Android
             };
             MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => OnMain(() => ShowAlert(args)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (page, args) => OnMain(() => ShowActionSheet(args)));
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPromptMessage", (page, args) => OnMain(() => ShowPrompt(args)));
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, args) => OnMain(() => ShowPrompt(args)));
         }
 
         /// <summary>The page on the screen: the newest modal page, or else the main page.</summary>
@@ -171,6 +171,8 @@ namespace Xamarin.Forms.Platform.Android
                     navigation.PoppedToRoot += (s, e) => Refresh();
                     AddToolbar();
                 }
+                // A page on the screen has its platform view: Forms sends it alerts from now on.
+                page.IsPlatformEnabled = true;
                 if (!before.Contains(page)) page.SendAppearing();
             }
         }

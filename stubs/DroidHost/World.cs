@@ -1,0 +1,58 @@
+// The simulated devices around the phone (DroidHost, see Program.cs), from stubs/Devices: an OptiStick Smart in
+// Bluetooth range, whose NFC tag the phone can be held to. The tag reaches the phone's NFC adapter as an Android tag.
+using System.IO;
+using System.Linq;
+using Android.Nfc;
+using Devices;
+
+namespace DroidHost
+{
+    public static class World
+    {
+        public static OptiStickSmart Stick { get; private set; }
+
+        public static void Create()
+        {
+            Radio.Clear();
+            Stick = new OptiStickSmart("OptiStick Smart", new byte[] { 0x00, 0x1E, 0xC0, 0x4A, 0x21, 0x07 }, 1000217);
+            Radio.Add(Stick);
+        }
+
+        /// <summary>The stick's tag as the phone's NFC service sees it while it is held to the phone.</summary>
+        public static Tag HoldTagToPhone()
+        {
+            Radio.TagInField = Stick.Tag;
+            return new Tag(Stick.Tag.Id, new TagChip(Stick.Tag));
+        }
+
+        public static void TakeTagAway() => Radio.TagInField = null;
+
+        /// <summary>Android's NDEF wire format over the simulated tag's records.</summary>
+        sealed class TagChip : INfcTag
+        {
+            readonly NfcTag _tag;
+
+            public TagChip(NfcTag tag) { _tag = tag; }
+
+            public bool IsPresent => Radio.TagInField == _tag;
+
+            public bool IsWritable => _tag.IsWritable;
+
+            public int MaxSize => _tag.MaxSize;
+
+            public byte[] ReadNdef()
+            {
+                var records = _tag.Read();
+                if (records.Count == 0) return null;
+                return new NdefMessage(records.Select(r => new NdefRecord(r.Tnf, r.Type, r.Id, r.Payload)).ToArray()).ToByteArray();
+            }
+
+            public void WriteNdef(byte[] message)
+            {
+                var records = new NdefMessage(message).GetRecords()
+                    .Select(r => new NdefRecordData(r.Tnf, r.GetTypeInfo(), r.GetId(), r.GetPayload())).ToList();
+                if (!_tag.Write(records)) throw new IOException("Tag refused the message");
+            }
+        }
+    }
+}
