@@ -1,4 +1,5 @@
 using WelriVik.Helpers;
+using WelriVik.Screens;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,7 @@
 using System;
 
+using WelriVik.Screens;
+
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -66,7 +68,7 @@ namespace WelriVik
                 if (!NextScreenCalled)
                 {
                     // Open the menu.
-                    this.Navigation.PushModalAsync(new NavigationPage(new MainMenu(this)) { BarBackgroundColor = App.CompanyColour.LightOnDark.Text, BarTextColor = App.CompanyColour.LightOnDark.BackGround });
+                    this.Navigation.PushModalAsync(new NavigationPage(new MainMenu()) { BarBackgroundColor = App.CompanyColour.LightOnDark.Text, BarTextColor = App.CompanyColour.LightOnDark.BackGround });
                 }
 
                 NextScreenCalled = true;
@@ -90,7 +92,7 @@ namespace WelriVik
             Device.StartTimer(TimeSpan.FromMilliseconds(100), () =>
             {
                 // Open the menu.
-                this.Navigation.PushAsync(new NavigationPage(new MainMenu(this)) { BarBackgroundColor = App.CompanyColour.LightOnDark.Text, BarTextColor = App.CompanyColour.LightOnDark.BackGround });
+                this.Navigation.PushAsync(new NavigationPage(new MainMenu()) { BarBackgroundColor = App.CompanyColour.LightOnDark.Text, BarTextColor = App.CompanyColour.LightOnDark.BackGround });
 
                 // Returning false makes the timer fire only once.
                 return false;

@@ -1583,6 +1583,15 @@ namespace WelriVik.Globalisation {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Entering the app....
+        /// </summary>
+        public static string Intro_EnteringApp {
+            get {
+                return ResourceManager.GetString("Intro_EnteringApp", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Skip.
         /// </summary>
         public static string Intro_Skip {
