@@ -20,9 +20,10 @@ namespace WelriVik.Helpers
         private const string SettingsKey = "settings_key";
         /// <summary>
         /// Read once when the class initialises, not on every get, so the default stays at the
-        /// value seen at that time.
+        /// value seen at that time. The resource names the language ("English"); the setting holds
+        /// its code ("en"), as the settings page stores it.
         /// </summary>
-        private static readonly string DisplayLanguageDefault = APP_Resource.DefaultLanguage;
+        private static readonly string DisplayLanguageDefault = App.BrandingData.SupportedLanguageDictonary[APP_Resource.DefaultLanguage];
         private static readonly bool FileManager_IsVerticalDefault = false;
         private static readonly bool EmbeddedModeDefault = false;
         private static readonly bool HideDriveHeaderDefault = false;
