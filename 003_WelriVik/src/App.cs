@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -213,6 +214,8 @@ namespace WelriVik
         public App()
         {
             SetUpLogging();
+            // The language chosen in the settings holds from the start.
+            Resource.Culture = Tips_Resource.Culture = new CultureInfo(Settings.DisplayLanguage);
             IsFirstRun = Settings.AppVersion != new VersionHelper().version;
 
             if (Features.SupportsAppAnalytics && Settings.AnalyticsEnabled)
