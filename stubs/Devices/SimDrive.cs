@@ -294,7 +294,7 @@ namespace Devices
             return Frame.Hex2(index) + Frame.HexBytes(PlcProgram.Skip(index * 16).Take(16).ToArray());
         }
 
-        /// <summary>Blocks arrive in order from 0; block 0 starts a new program.</summary>
+        /// <summary>Blocks arrive in order from 0; block 0 starts a new program. Block 255 erases the program.</summary>
         string WritePlc(Frame f, out int error)
         {
             error = 0;
@@ -303,6 +303,11 @@ namespace Devices
             {
                 error = Definition.SupportsPlc ? ErrPlcLocked : ErrNoSuchCommand;
                 return null;
+            }
+            if (index == 255)
+            {
+                PlcProgram = null;
+                return Frame.Hex2(index);
             }
             var block = Frame.FromHexBytes(f.Payload.Substring(2, 32));
             var program = index == 0 || PlcProgram == null ? new List<byte>() : PlcProgram.Take(index * 16).ToList();

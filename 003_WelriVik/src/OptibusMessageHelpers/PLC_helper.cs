@@ -89,7 +89,7 @@ namespace WelriVik.OptibusMessageHelpers
                         try
                         {
                             //incompatiable date, invalidate plc program                            
-                            WritePLCToFile(myProgramDetails.DriveType, myProgramDetails.PLCProgramBytes.ToList(), fileName, 1);
+                            WritePLCToFile(myProgramDetails.DriveType, myProgramDetails.PLCProgramBytes.ToList(), fileName, myProgramDetails.FirmWare, 1);
                         }
                         catch (Exception)
                         {                            
@@ -176,9 +176,9 @@ namespace WelriVik.OptibusMessageHelpers
             
         }
 
-        internal byte[] CompressPLCToBytes(string drivetype, List<byte> plc, int firmwareVersion)
+        internal byte[] CompressPLCToBytes(string drivetype, List<byte> plc, int firmwareVersion, int license = 0)
         {            
-            byte[] byteInf = GetdataBytesForFile(drivetype, plc, firmwareVersion);
+            byte[] byteInf = GetdataBytesForFile(drivetype, plc, firmwareVersion, license);
             byte[] data = ParameterSetFileMethods.CompressByteArr(byteInf);
 
             return data;
@@ -189,9 +189,9 @@ namespace WelriVik.OptibusMessageHelpers
             return CompressPLCToBytes(drive.DriveTypeName, plc, (int)(drive.DriveFirmwareVersion * 100));
         }
 
-        internal void WritePLCToFile(string drivetype, List<byte> plc, string fileName, int firmwareVersion)
+        internal void WritePLCToFile(string drivetype, List<byte> plc, string fileName, int firmwareVersion, int license = 0)
         {
-            byte[] data = CompressPLCToBytes(drivetype, plc, firmwareVersion);            
+            byte[] data = CompressPLCToBytes(drivetype, plc, firmwareVersion, license);            
 
             if (!fileName.EndsWith(Cmn_Resource.fileEx_PLC))
             {
