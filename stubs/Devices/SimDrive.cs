@@ -132,7 +132,7 @@ namespace Devices
             string fw = Frame.Hex4((int)(Definition.FirmwareVersion * 100));
             if (eLayout)
                 return Frame.Hex4(RatingCode) + Frame.Hex4(RatingCode & 0xF) + fw + Checksum16(fw) + fw + Checksum16(fw);
-            return Frame.Hex4(RatingCode) + "0000" + fw + Checksum16(fw) + fw + Checksum16(fw) + "00" + Frame.Hex4(RatingCode & 0xF) + "00";
+            return Frame.Hex4(RatingCode) + "0000" + fw + Checksum16(fw) + fw + Checksum16(fw) + "00" + Frame.Hex4(RatingCode & 0xF);
         }
 
         static string Checksum16(string s) => Frame.Hex4(~s.Sum(c => c));
@@ -212,7 +212,7 @@ namespace Devices
         }
 
         /// <summary>The parameter set in blocks of eight words by bulk index; 253 and 254 hold the name
-        /// (one character per two hex digits), 255 the identity block.</summary>
+        /// (one character per two hex digits, padded with spaces), 255 the identity block.</summary>
         string SetRead(int index, out int error)
         {
             error = 0;
@@ -224,7 +224,7 @@ namespace Devices
             var words = new int[8];
             if (index == 253 || index == 254)
             {
-                var name = Name.PadRight(32, '\0');
+                var name = Name.PadRight(32);
                 return Frame.Hex2(index) + Frame.HexBytes(Encoding.ASCII.GetBytes(name.Substring((index - 253) * 16, 16)));
             }
             if (index == 255)
@@ -255,9 +255,9 @@ namespace Devices
             if (index == 253 || index == 254)
             {
                 var chars = Frame.FromHexBytes(f.Payload.Substring(2, 32));
-                var name = Name.PadRight(32, '\0').ToCharArray();
+                var name = Name.PadRight(32).ToCharArray();
                 for (int i = 0; i < 16; i++) name[(index - 253) * 16 + i] = (char)chars[i];
-                Name = new string(name).TrimEnd('\0');
+                Name = new string(name).TrimEnd(' ', '\0');
                 return Frame.Hex2(index);
             }
             if (!Definition.SupportsBulkTransfer)
