@@ -65,7 +65,7 @@ namespace WelriVik.Tests
             (App.CommsConnection as BLEDevice)?.Disconnect().Wait();
             App.CommsConnection = null;
             Radio.Clear();
-            Directory.Delete(_phone, true);
+            if (Directory.Exists(_phone)) Directory.Delete(_phone, true);
         }
 
         /// <summary>Definitions downloaded, the stick found and connected, and the drive at that address read as
@@ -120,6 +120,18 @@ namespace WelriVik.Tests
 
             Assert.False(await new TransferData_setToDrive(pDrive).UploadParameter(file, _page, false));
             Assert.Equal(before, _simDrive.Parameters.Select(p => p.Values[0]));
+        }
+
+        [Fact]
+        public async Task FactoryDefaultsChosenOnTheTransferPageResetTheConnectedDrive()
+        {
+            var drive = await ConnectTo(2);
+            var decel = _simDrive.Parameters.Single(p => p.Group == 1 && p.Number == 4);
+            decel.Values[0] = decel.Default + 17;
+            _stick.Locked = false;
+
+            await new Parameter_Helper().SetDriveToDefault(drive, _page, false);
+            Assert.Equal(decel.Default, decel.Values[0]);
         }
 
         [Fact]

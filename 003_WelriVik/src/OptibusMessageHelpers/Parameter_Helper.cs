@@ -152,7 +152,8 @@ namespace WelriVik.OptibusMessageHelpers
         #region Defaults
         /// <summary>
         /// After the user agrees, sets every writable parameter of the drive to its DDF default.
-        /// The values are then only in the app: on a connected drive they still have to be sent.
+        /// A connected drive (not offline) is reset too: it takes its factory defaults itself, and
+        /// the user defaults are written to it.
         /// </summary>
         public Task<DriveDetails> SetDriveToDefault(DriveDetails drive, Page page, bool isOffline)
         {
@@ -188,6 +189,19 @@ namespace WelriVik.OptibusMessageHelpers
                 else
                 {
                     p.SetToDefault();
+                }
+            }
+            if (!isOffline)
+            {
+                bool written = userDefaults
+                    ? (await UploadParametersToDrive(drive, drive, null)).Item1
+                    : await App.CommsConnection.SendAndReceiveMessage(drive.DriveType == DriveTypeEnum.Edrive
+                        ? _builder.FactoryParameterDefault_E_drive(drive.Address)
+                        : _builder.FactoryParameterDefault_P_drive(drive.Address), 1000) is OptiBusGenericMessageReply;
+                if (!written)
+                {
+                    await page.DisplayAlert(Resource.Transfer_Failure.ToUpper(), Resource.OptiStick_FileTransfer_DataError, Resource.Generic_OkString);
+                    return drive;
                 }
             }
             string done = isOffline ? Resource.Default_applied_sucess
