@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using WelriVik.Screens;
 
 namespace WelriVik
 {
@@ -14,7 +15,7 @@ namespace WelriVik
             this.HasNavigation = false;
             if(iconSource != "")
             {
-                this.IconSource = GetCorrectFileName(iconSource);
+                this.IconSource_1 = iconSource;
             }
         }
 

@@ -1,6 +1,10 @@
 using Acr.UserDialogs;
 using WelriVik.Downloads;
 using WelriVik.Globalisation;
+using WelriVik.Helpers;
+using WelriVik.OptibusMessageHelpers;
+using WelriVik.Parameter;
+using WelriVik.Screens;
 using PCLExt.FileStorage;
 using Plugin.Messaging;
 using System;
@@ -54,7 +58,7 @@ namespace WelriVik
             switch (option)
             {
                 case FilterByEnum.parameter:
-                    ft = FileTypeEnum.parameter;
+                    ft = FileTypeEnum.Parameter;
                     break;
 
                 case FilterByEnum.plc:
@@ -152,12 +156,12 @@ namespace WelriVik
             if (FILE_OPENED_FILENAME != "")
             {
                 // save over the original file
-                await FileHelper.SaveFile(FILE_OPENED_FILENAME, DataBytes, this, FileTypeEnum.parameter);
+                await FileHelper.SaveFile(FILE_OPENED_FILENAME, DataBytes, this, FileTypeEnum.Parameter);
             }
             else
             {
                 // prompt the saving of the file as new
-                await FileHelper.SaveFile(SaveEditedFile.FileName, DataBytes, this, FileTypeEnum.parameter);
+                await FileHelper.SaveFile(SaveEditedFile.FileName, DataBytes, this, FileTypeEnum.Parameter);
             }
         }
 
@@ -183,7 +187,7 @@ namespace WelriVik
             }
             catch (UnauthorizedAccessException u)
             {
-                await DisplayAlert(Resource.Generic_ErrorString.ToUpper(), Resource.ManageParameter_fileViewError, Resource.Generic_OkString);
+                await DisplayAlert(Resource.Generic_ErrorString.ToUpper(), Resource.Error_openingFileError, Resource.Generic_OkString);
                 await Navigation.PopToRootAsync();
             }
             catch (Exception e)
@@ -230,8 +234,8 @@ namespace WelriVik
                         HasNavigation = false,
                         HasProgressBar = false,
                         TextColor = App.CompanyColour.DarkOnLight.Text,
-                        GridBackGroundColor = isBlue ? App.ListviewColour.Dark.BackgroundColor : App.ListviewColour.Light.BackgroundColor,
-                        FileType = FileTypeEnum.parameter,
+                        GridBackGroundColor = isBlue ? App.ListViewColour.Dark.BackgroundColor : App.ListViewColour.Light.BackgroundColor,
+                        FileType = FileTypeEnum.Parameter,
                         IsVisable = true
                     });
                     Added = true;
@@ -244,7 +248,7 @@ namespace WelriVik
                         HasNavigation = false,
                         HasProgressBar = false,
                         TextColor = App.CompanyColour.DarkOnLight.Text,
-                        GridBackGroundColor = isBlue ? App.ListviewColour.Dark.BackgroundColor : App.ListviewColour.Light.BackgroundColor,
+                        GridBackGroundColor = isBlue ? App.ListViewColour.Dark.BackgroundColor : App.ListViewColour.Light.BackgroundColor,
                         FileType = FileTypeEnum.Scope,
                         IsVisable = true
                     });
@@ -258,7 +262,7 @@ namespace WelriVik
                         HasNavigation = false,
                         HasProgressBar = false,
                         TextColor = App.CompanyColour.DarkOnLight.Text,
-                        GridBackGroundColor = isBlue ? App.ListviewColour.Dark.BackgroundColor : App.ListviewColour.Light.BackgroundColor,
+                        GridBackGroundColor = isBlue ? App.ListViewColour.Dark.BackgroundColor : App.ListViewColour.Light.BackgroundColor,
                         FileType = FileTypeEnum.FirmwareUpgradeFile,
                         IsVisable = true
                     });
@@ -272,7 +276,7 @@ namespace WelriVik
                         HasNavigation = false,
                         HasProgressBar = false,
                         TextColor = App.CompanyColour.DarkOnLight.Text,
-                        GridBackGroundColor = isBlue ? App.ListviewColour.Dark.BackgroundColor : App.ListviewColour.Light.BackgroundColor,
+                        GridBackGroundColor = isBlue ? App.ListViewColour.Dark.BackgroundColor : App.ListViewColour.Light.BackgroundColor,
                         FileType = FileTypeEnum.PLC,
                         IsVisable = true
                     });
@@ -287,7 +291,7 @@ namespace WelriVik
                         HasNavigation = false,
                         HasProgressBar = false,
                         TextColor = App.CompanyColour.DarkOnLight.Text,
-                        GridBackGroundColor = isBlue ? App.ListviewColour.Dark.BackgroundColor : App.ListviewColour.Light.BackgroundColor,
+                        GridBackGroundColor = isBlue ? App.ListViewColour.Dark.BackgroundColor : App.ListViewColour.Light.BackgroundColor,
                         FileType = FileTypeEnum.DeviceID,
                         IsVisable = true
                     });
@@ -301,7 +305,7 @@ namespace WelriVik
                         HasNavigation = false,
                         HasProgressBar = false,
                         TextColor = App.CompanyColour.DarkOnLight.Text,
-                        GridBackGroundColor = isBlue ? App.ListviewColour.Dark.BackgroundColor : App.ListviewColour.Light.BackgroundColor,
+                        GridBackGroundColor = isBlue ? App.ListViewColour.Dark.BackgroundColor : App.ListViewColour.Light.BackgroundColor,
                         FileType = FileTypeEnum.DeviceID,
                         IsVisable = true
                     });
@@ -469,7 +473,7 @@ namespace WelriVik
 
                 ItemLastUsed = item;
 
-                if (item.FileType == FileTypeEnum.parameter)
+                if (item.FileType == FileTypeEnum.Parameter)
                 {
                     // open parameter file
                     var config = new ProgressDialogConfig()
@@ -481,7 +485,7 @@ namespace WelriVik
                     var progress = UserDialogs.Instance.Progress(config);
 
                     // check that the ddfs are loaded
-                    while (App.OpeningDDFs)
+                    while (App.OpeningDdFs)
                     {
                         await Task.Delay(1000);
                     }
@@ -495,7 +499,7 @@ namespace WelriVik
                     await Task.Run(() =>
                     {
                         Parameter_Helper Ph = new Parameter_Helper();
-                        dd = Ph.ReadParameterFile(item.Filename);
+                        dd = Ph.GetDriveFromBytes(FileHelper.readBytes(item.Filename));
                     });
 
                     if (dd != null)
@@ -505,7 +509,7 @@ namespace WelriVik
                         // return.
                         FILE_OPENED_FILENAME = item.Filename;
                         SaveEditedFile = null;
-                        await Navigation.PushAsync(new DriveParameterListMenu(dd, null, item.Filename));
+                        await Navigation.PushAsync(new DriveParameterListMenu(dd, item.Filename));
                     }
                     else
                     {
@@ -521,7 +525,7 @@ namespace WelriVik
                 }
                 else if (item.FileType == FileTypeEnum.Scope)
                 {
-                    if (App.enableScope)
+                    if (App.EnableScope)
                     {
                     }
 
@@ -541,7 +545,7 @@ namespace WelriVik
                         {
 
                             // load the signed data into a stream for the xml reader
-                            Byte[] unencodedData = System.Text.Encoding.UTF8.GetBytes(signedData.Data);
+                            Byte[] unencodedData = signedData.Data;
                             MemoryStream unCode = new MemoryStream();
 
                             XmlReader xmlReader = null;
@@ -636,7 +640,7 @@ namespace WelriVik
 
             // This waits in the same way as opening a file does, so the setup page starts with the
             // definitions loaded.
-            while (App.OpeningDDFs)
+            while (App.OpeningDdFs)
             {
                 await Task.Delay(1000);
             }
@@ -696,7 +700,7 @@ namespace WelriVik
             {
                 bool isBlue = count % 2 == 0;
                 count += 1;
-                n.GridBackGroundColor = isBlue ? App.ListviewColour.Dark.BackgroundColor : App.ListviewColour.Light.BackgroundColor;
+                n.GridBackGroundColor = isBlue ? App.ListViewColour.Dark.BackgroundColor : App.ListViewColour.Light.BackgroundColor;
 
                 // The current filter is reapplied after sorting, but only over the items FileList
                 // held before, not over the snapshot.
@@ -815,7 +819,7 @@ namespace WelriVik
                     // no filter
                     bool isBlue = count % 2 == 0;
                     count += 1;
-                    n.GridBackGroundColor = isBlue ? App.ListviewColour.Dark.BackgroundColor : App.ListviewColour.Light.BackgroundColor;
+                    n.GridBackGroundColor = isBlue ? App.ListViewColour.Dark.BackgroundColor : App.ListViewColour.Light.BackgroundColor;
                     FileList.Add(n);
 
                     n.IsVisable = true;
@@ -824,7 +828,7 @@ namespace WelriVik
                 {
                     bool isBlue = count % 2 == 0;
                     count += 1;
-                    n.GridBackGroundColor = isBlue ? App.ListviewColour.Dark.BackgroundColor : App.ListviewColour.Light.BackgroundColor;
+                    n.GridBackGroundColor = isBlue ? App.ListViewColour.Dark.BackgroundColor : App.ListViewColour.Light.BackgroundColor;
                     FileList.Add(n);
 
                     n.IsVisable = true;

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WelriVik.Globalisation;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
+using WelriVik.Helpers;
+using WelriVik.OptibusMessageHelpers;
+using WelriVik.Parameter;
+using WelriVik.Screens;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -411,10 +413,10 @@ namespace WelriVik
                 // Compares against the localised kW text, so the unit is found from the display
                 // string, not from the index.
                 Selected_isKw = (Selected_powerUnit == Resource.Generic_kW) ? true : false;
-                drive_def = VirtualDriveHelp.GetDriveDefinition(Selected_driveType,Selected_softwareVersion);
+                drive_def = VirtualDriveHelp.GetDriveDefinition(Selected_driveType, decimal.Parse(Selected_softwareVersion.Remove(0, 1)));
                 drive_codes = VirtualDriveHelp.GetDriveCodes(drive_def);
 
-                List<string> powerRatings = VirtualDriveHelp.GetPowerRating(drive_codes, Selected_isKw);
+                List<string> powerRatings = VirtualDriveHelp.GetPowerRating(drive_codes, Selected_isKw).Select(p => p.PowerRating).ToList();
                 GUI_Enable_Disable(DriveSetupStage.powerUnit);
                 
                 driveCodes.Clear();
@@ -478,7 +480,7 @@ namespace WelriVik
                 Selected_size = si;
                 List<string> voltages = new List<string>();
                 // The size text must parse as an integer; it is parsed again in each later lookup.
-                voltages = VirtualDriveHelp.GetDriveVoltages(drive_codes, int.Parse(Selected_size), Selected_powerRating, Selected_isKw);
+                voltages = VirtualDriveHelp.GetDriveVoltageInfo(drive_codes, Selected_isKw, Selected_powerRating, int.Parse(Selected_size)).Select(v => v.Voltage).Distinct().ToList();
 
                 voltages.Sort();
                 foreach (string vo in voltages)
@@ -506,7 +508,7 @@ namespace WelriVik
             {
                 string vo = voltagePicker.Items[voltagePicker.SelectedIndex];
                 Selected_voltage = vo;
-                phases = VirtualDriveHelp.GetNumberOfPhases(drive_codes, int.Parse(Selected_size), Selected_powerRating, Selected_isKw, int.Parse(Selected_voltage));                
+                phases = VirtualDriveHelp.GetDriveVoltageInfo(drive_codes, Selected_isKw, Selected_powerRating, int.Parse(Selected_size)).Where(v => v.Voltage == Selected_voltage).Select(v => v.IsSinglePhase ? Resource.VirtualDrive_SinglePhase : Resource.VirtualDrive_ThreePhase).ToList();                
                 inputPhasePicker.Items.Clear();
                 foreach (string ph in phases)
                 {
@@ -563,8 +565,8 @@ namespace WelriVik
                 DriveDetails newDrivesPara = new DriveDetails
                 {
                     Address = 1,
-                    DriveFirmwareVersion = firmwareVersion,
-                    DriveType = new Parameter_Helper().GetDriveTypeEnum(new DDF_functions().ParseHexValue(drive_def.driveTypeCode)),
+                    DriveFirmwareVersion = decimal.Parse(firmwareVersion),
+                    DriveType = new Parameter_Helper().GetDriveTypeEnum(DDF_functions.ParseHexValue(drive_def.driveTypeCode)),
                     DriveTypeName=drive_def.driveID,
                     DriveRatingCode = drivecodeSelected,
                     IsKw = Selected_isKw,
@@ -572,14 +574,14 @@ namespace WelriVik
                     DriveSize = int.Parse(Selected_size),
                     PowerRating = double.Parse(Selected_powerRating),
                     DriveDefinition = drive_def,
-                    OutPhase = drive_def.outputPhases.ToString(),
+                    OutPhase = drive_def.outputPhases,
                     InPhase = (Is_one_phaseInput?1:0).ToString(),
                 };
                 // Groups are built from the details already set above, so they must be filled in
                 // before this call.
                 newDrivesPara.GroupParameters = new DDF_functions().GetGroupsFromDDF(newDrivesPara);
                 Byte[] b = ParameterSetFileMethods.CompressParameterListToByteArray(newDrivesPara, true);
-                (bool isSaved, string filePath) = await new fileHelper().SaveFile(newDrivesPara.FileName+ Cmn_Resource.fileEx_Parameter, b, this, FileTypeEnum.parameter);
+                bool isSaved = await new fileHelper().SaveFile(newDrivesPara.FileName+ Cmn_Resource.fileEx_Parameter, b, this, FileTypeEnum.Parameter) != "";
                 // Choices are remembered only after a successful save; a cancelled or failed save
                 // leaves the stored indexes as they were.
                 if (isSaved)

@@ -132,7 +132,7 @@ namespace WelriVik.Screens
 				NFCConnectStack.IsVisible = false;
 			}
 
-            var myType = typeof(FileManager);
+            var myType = typeof(ManageParameterFiles);
             FileManager.BindingContext = new Master_ListView_Item(isStartMenu: true)
             {
                 Primary_Text = Resource.PrimaryScreen_ManageFiles,
@@ -541,10 +541,10 @@ namespace WelriVik.Screens
 					{
 						page = new About_Main();
 					}
-					else if (item.TargetType == typeof(FileManager))
+					else if (item.TargetType == typeof(ManageParameterFiles))
 					{
 						doesHaveCorrectPermissions = storageAllowed;
-						page = new FileManager();
+						page = new ManageParameterFiles();
 					}
 
 					// When permissions are missing, the user is asked again and stays on this
