@@ -1,24 +1,32 @@
 using WelriVik.Globalisation;
-using Plugin.BLE.Abstractions.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using WelriVik.Communications;
+using WelriVik.CopyStick;
+using WelriVik.Helpers;
+using WelriVik.optibus;
+using WelriVik.OptibusMessageHelpers;
+using WelriVik.Screens;
 
 namespace WelriVik
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
 
-    public partial class OptiStick_Main : ContentPage
+    public partial class CopyStickMain : ContentPage
     {
         bool lockInputs = false;
         public static string ClearText = Resource.Transfer_Clear;
         public static string SelectText = Resource.Transfer_Select;
         LockPreventHelper PreventLock = new LockPreventHelper();
-        public static BLE_FileDetails_Collection OptiStickFileList;
-        private IDevice blueToothDevice;
+        public static BleFileDetailsCollection OptiStickFileList;
+        private Connection blueToothDevice;
+
+        // The stick's stored data sets, read and written through its IConnectionStorage.
+        private readonly CopyStick_MainCS StickContents = new CopyStick_MainCS();
 
         // Helpers
         public OptiBusMessageBuilder builder = new OptiBusMessageBuilder();
@@ -31,7 +39,7 @@ namespace WelriVik
         //Prompt Dialogs
         Acr.UserDialogs.PromptConfig UserPromptConfig;
 
-        public OptiStick_Main(BTDevice btDevice)
+        public CopyStickMain()
         {
             // Used to save the edited file
             SaveEditedFile = new Tuple<string, byte[]>("", null);
@@ -39,8 +47,7 @@ namespace WelriVik
             //push some text to port on back button
             Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, WelriVik.Globalisation.Resource.generic_back);
             
-            this.btDevice = btDevice;
-            blueToothDevice = btDevice.Device;
+            btDevice = blueToothDevice = App.CommsConnection;
 
             // Set to null straight after the empty tuple above; null is what stops the OnAppearing
             // timer from saving.
@@ -48,37 +55,37 @@ namespace WelriVik
 
             // Static so the XAML can bind to it via x:Static; each new page replaces the list for
             // all bindings.
-            OptiStickFileList = new BLE_FileDetails_Collection
+            OptiStickFileList = new BleFileDetailsCollection
             {
-                new BLE_FileDetails()
+                new BleFileDetails()
                 {
                     Title = Resource.OptiStick_FileType_E_Param,
                     Detail = Resource.OptiStick_FileTransfer_NoFileSelected,
-                    TargetType = typeof(CopyStick_E_DriveDataSet),
+                    TargetType = typeof(CopyStickEDriveDataSet),
                     IconSource_1 = "Composite_Setting.png",
                     IconSource_3 = "Composite_GenDrive.png",
                     HasNavigation = false
                 },
-                new BLE_FileDetails()
+                new BleFileDetails()
                 {
                     Title = Resource.OptiStick_FileType_P_Param,
                     Detail = Resource.OptiStick_FileTransfer_NoFileSelected,
-                    TargetType = typeof(CopyStick_P_DriveDataSet),
+                    TargetType = typeof(CopyStickPDriveDataSet),
                     IconSource_1 = "Composite_Setting.png",
                     IconSource_3 = "Composite_GenDrive.png",
                     HasNavigation = false
                 }
             };
 
-            // The V-drive set and PLC entries appear only when the app resource flags say they are
-            // supported; Parse throws if a flag is not "true" or "false".
-            if(bool.Parse(APP_Resource.Supports_Eco) == true)
+            // The V-drive set and PLC entries appear only when the app's features say they are
+            // supported.
+            if(App.Features.Supports_Eco == true)
             {
-                OptiStickFileList.Add(new BLE_FileDetails()
+                OptiStickFileList.Add(new BleFileDetails()
                 {
                     Title = Resource.OptiStick_FileType_V_Param,
                     Detail = Resource.OptiStick_FileTransfer_NoFileSelected,
-                    TargetType = typeof(CopyStick_V_DriveDataSet),
+                    TargetType = typeof(CopyStickVDriveDataSet),
                     IconSource_1 = "Composite_Setting.png",
                     IconSource_3 = "Composite_GenDrive.png",
                     HasNavigation = false
@@ -87,13 +94,13 @@ namespace WelriVik
 
 
 
-            if (bool.Parse(APP_Resource.Supports_PLC) == true)
+            if (App.Features.Supports_PLC == true)
             {
-                OptiStickFileList.Add(new BLE_FileDetails()
+                OptiStickFileList.Add(new BleFileDetails()
                 {
                     Title = Resource.OptiStick_FileType_PLC_PV,
                     Detail = Resource.OptiStick_FileTransfer_NoFileSelected,
-                    TargetType = typeof(CopyStick_PV_DrivePLC),
+                    TargetType = typeof(CopyStickPvDrivePLC),
                     IconSource_1 = "Composite_PLC.png",
                     IconSource_3 = "Composite_GenDrive.png",
                     HasNavigation = false
@@ -114,6 +121,11 @@ namespace WelriVik
             {
                 item.MyListView = FileListView;
             }
+
+            StickContents.EDriveProgress += (done, total) => ShowProgress(typeof(CopyStickEDriveDataSet), done, total);
+            StickContents.PDriveProgress += (done, total) => ShowProgress(typeof(CopyStickPDriveDataSet), done, total);
+            StickContents.VDriveProgress += (done, total) => ShowProgress(typeof(CopyStickVDriveDataSet), done, total);
+            StickContents.PLCProgress += (done, total) => ShowProgress(typeof(CopyStickPvDrivePLC), done, total);
 
             BackgroundColor = App.CompanyColour.LightOnDark.BackGround;
             Title = Resource.ScreenTitle_OptiStick_Main.ToUpper();
@@ -172,7 +184,7 @@ namespace WelriVik
             // Mode 0 with an empty name reads the stick's current name; mode 1 below writes a new
             // one.
             OptiBusMessage FirmwareVersionMessage = builder.BluetoothName_Optistick(0, "");
-            FirmwareVersionMessage = await App.BTComms.SendAndReceiveMessage(FirmwareVersionMessage);
+            FirmwareVersionMessage = await App.CommsConnection.SendAndReceiveMessage(FirmwareVersionMessage);
             int MessageLength = 20;
             string FirmwareVersionString = string.Empty;
 
@@ -205,7 +217,7 @@ namespace WelriVik
                     FirmwareVersionString = result.Text;
 
                     FirmwareVersionMessage = builder.BluetoothName_Optistick(1, FirmwareVersionString);
-                    FirmwareVersionMessage = await App.BTComms.SendAndReceiveMessage(FirmwareVersionMessage);
+                    FirmwareVersionMessage = await App.CommsConnection.SendAndReceiveMessage(FirmwareVersionMessage);
 
                     if (FirmwareVersionMessage is OptiStick_BluetoothNameMessageReply ResultResults)
                     {
@@ -222,7 +234,7 @@ namespace WelriVik
                         // so the restart is not handled as a dropped link.
                         App.OnConnectionToStickLost -= App_ConnectionToStickLost;
 
-                        await App.BTAdapter.DisconnectDeviceAsync(btDevice.Device);
+                        if (btDevice is BLEDevice stick) await stick.Disconnect();
 
                         // Fixed 5 s wait while the stick restarts, before returning to the session
                         // root.
@@ -240,7 +252,7 @@ namespace WelriVik
         }
         private async void ToolBarButton_Update_Clicked(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(new OptiStick_Update(btDevice));
+            await Navigation.PushAsync(new OptiStick_Update());
         }
         protected override void OnAppearing()
         {
@@ -280,9 +292,9 @@ namespace WelriVik
         private async Task SaveEditedParameterFile(string FileName, byte[] FileContents)
         {
 
-            var saveSucceded = await FileHelper.SaveFile(FileName, FileContents, this, FileTypeEnum.parameter);
+            var saveSucceded = await FileHelper.SaveFile(FileName, FileContents, this, FileTypeEnum.Parameter);
 
-            if (saveSucceded.Item1)
+            if (!string.IsNullOrEmpty(saveSucceded))
             {
                 foreach (var file in OptiStickFileList)
                 {
@@ -290,8 +302,8 @@ namespace WelriVik
                     // the saved bytes and name go back to that list entry only.
                     if (ItemSelected.TargetType == file.TargetType)
                     {
-                        file.CompressedFileBytes = FileContents;
-                        file.Detail = saveSucceded.Item2;
+                        file.Drive = ParameterHelper.GetDriveFromBytes(FileContents);
+                        file.Detail = saveSucceded;
                         return;
                     }
                 }
@@ -308,7 +320,7 @@ namespace WelriVik
             });
         }
 
-        BLE_FileDetails ItemSelected;
+        BleFileDetails ItemSelected;
 
         private async void OnOptionSelected(object sender, EventArgs e)
         {
@@ -331,7 +343,7 @@ namespace WelriVik
                     foreach (var file in OptiStickFileList)
                     {
                         file.Progress = 0;
-                        file.Status = ProgessBar_inline_TransferStatus.InActive;
+                        file.Status = ProgessBarInlineTransferStatus.InActive;
                     }
 
                     if (item.TargetType == typeof(OptiBusMessageReply))
@@ -356,7 +368,7 @@ namespace WelriVik
             PreventLock.PreventLock(true);
             lockInputs = false;
         }
-        private BTDevice btDevice;
+        private Connection btDevice;
 
         private async Task UploadDataToStick()
         {
@@ -377,9 +389,9 @@ namespace WelriVik
 
                 try
                 {
-                    if (await App.BTComms.SendAndReceiveMessage(FirmwareVersionMessage) is OptiStick_Version_reply ResultResults)
+                    if (await App.CommsConnection.SendAndReceiveMessage(FirmwareVersionMessage) is OptiStick_Version_reply ResultResults)
                     {
-                        StickLocked = ResultResults.getLockedStatus();
+                        StickLocked = ResultResults.IsLocked;
                     }
                 }
                 catch { }
@@ -398,7 +410,7 @@ namespace WelriVik
                 {
                     // Parameter sets (E, P, V) and PLC programs take separate paths; each item
                     // matches at most one of the two type checks.
-                    if (item.TargetType == typeof(CopyStick_E_DriveDataSet) || item.TargetType == typeof(CopyStick_P_DriveDataSet) || item.TargetType == typeof(CopyStick_V_DriveDataSet))
+                    if (item.TargetType == typeof(CopyStickEDriveDataSet) || item.TargetType == typeof(CopyStickPDriveDataSet) || item.TargetType == typeof(CopyStickVDriveDataSet))
                     {
 
                         var currentTransfer = item;
@@ -410,7 +422,7 @@ namespace WelriVik
                         {
                             TransferResult = TransferStatus.NoData;
                             selectedFileName = null;
-                            currentTransfer.Status = ProgessBar_inline_TransferStatus.InActive;
+                            currentTransfer.Status = ProgessBarInlineTransferStatus.InActive;
                             currentTransfer.Progress = 0;
                             continue;
                         }
@@ -422,7 +434,7 @@ namespace WelriVik
                             if (currentTransfer.Progress == 0 || currentTransfer.Detail == Resource.Transfer_Failure)
                                 currentTransfer.EndRange = currentTransfer.Progress = 1;
 
-                            currentTransfer.Status = ProgessBar_inline_TransferStatus.Failure;
+                            currentTransfer.Status = ProgessBarInlineTransferStatus.Failure;
 
                             continue;
                         }
@@ -430,257 +442,30 @@ namespace WelriVik
 
                         TransferResult = TransferStatus.Success;
 
-                        // For a loaded file, Detail holds the file name that Create reads from.
+                        // For a loaded file, Detail holds the file name that the set is read from.
                         selectedFileName = currentTransfer.Detail;
 
-                        CopystickTransferArrayFromParamFile InlineMsg = new CopystickTransferArrayFromParamFile();
+                        // The set read from the stick, or else the chosen file's, goes to this
+                        // row's data set through the stick's storage.
+                        var DriveD = currentTransfer.Drive ?? ParameterHelper.GetDriveFromBytes(FileHelper.readBytes(selectedFileName));
+                        var dataToWrite = new OptistickFileBytes();
+                        if (item.TargetType == typeof(CopyStickEDriveDataSet))
+                            dataToWrite.EDrive = DriveD;
+                        if (item.TargetType == typeof(CopyStickPDriveDataSet))
+                            dataToWrite.PDrive = DriveD;
+                        if (item.TargetType == typeof(CopyStickVDriveDataSet))
+                            dataToWrite.VDrive = DriveD;
 
-                        Tuple<DriveDetails, ushort[], ushort[], int, int> FileDataContents = null;
-
-                        // E Param
-                        if (item.TargetType == typeof(CopyStick_E_DriveDataSet))
-                        {
-                            //Decompress the file data here
-                            FileDataContents = InlineMsg.Create(selectedFileName, DriveTypeEnum.Edrive, item.CompressedFileBytes);
-                        }
-                        // P Param
-                        if (item.TargetType == typeof(CopyStick_P_DriveDataSet))
-                        {
-                            //Decompress the file data here
-                            FileDataContents = InlineMsg.Create(selectedFileName, DriveTypeEnum.Pdrive, item.CompressedFileBytes);
-                        }
-                        // V Param
-                        if (item.TargetType == typeof(CopyStick_V_DriveDataSet))
-                        {
-                            //Decompress the file data here
-                            FileDataContents = InlineMsg.Create(selectedFileName, DriveTypeEnum.Vdrive, item.CompressedFileBytes);
-                        }
-
-                        // Item1 is the drive, Item2 the parameter values, Item3 the definitions
-                        // (null when absent), Item4 the array length and Item5 the parameter
-                        // count.
-                        var DriveD = FileDataContents.Item1;
-                        var ParamData_ushort = FileDataContents.Item2;
-                        var ParamDef_ushort = FileDataContents.Item3;
-                        var arrayLength = FileDataContents.Item4;
-                        var TotalParams = FileDataContents.Item5;
-
-                        int byteCount = 0;
-                        int MsgIndex = 0;
-                        // Reset Errors
-                        int ErrorCount;
-
-                        // Define
-                        if (ParamDef_ushort != null)
-                        {
-                            // Two passes are expected, definitions then values, so the bar's range
-                            // is twice the parameter count: 50 parameters give EndRange 100.
-                            // Progress advances once per message, not once per parameter.
-                            currentTransfer.EndRange = TotalParams * 2;
-                            currentTransfer.Status = ProgessBar_inline_TransferStatus.Active;
-                            currentTransfer.Progress = 0;
-                            currentTransfer.IsProgressEnabled = true;
-
-                            // Each ushort becomes one byte array; the arrays are joined, then cut
-                            // into message-sized payloads, one per write.
-                            byte[][] Bytes_Defin = new byte[arrayLength][];
-
-                            byteCount = 0;
-                            foreach (var i in ParamDef_ushort)
-                            {
-                                Bytes_Defin[byteCount] = ParameterHelper.IntToDataArray(i);
-                                byteCount += 1;
-                            }
-
-                            List<byte[]> DefaultDataBytesToSend = ParameterHelper.SplitByteArrayIntoMessageData(ParameterHelper.CombineByteArray(Bytes_Defin));
-
-                            ErrorCount = 0;
-                            MsgIndex = 0;
-
-                            // Download all messages
-                            while (MsgIndex < DefaultDataBytesToSend.Count && ErrorCount < 5)
-                            {
-                                OptiBusMessage ResultMessage = null;
-
-                                if (DriveD.DriveType == DriveTypeEnum.Edrive)
-                                {
-                                    // Definition blocks go out at indices from 100 upward and
-                                    // value blocks from 0, so the stick can tell the two streams
-                                    // apart: the third definition message is index 102.
-                                    ResultMessage = builder.ParameterSetWrite_E_Optistick(MsgIndex + 100, DefaultDataBytesToSend[MsgIndex]);
-                                }
-
-                                if (DriveD.DriveType == DriveTypeEnum.Pdrive)
-                                {
-                                    ResultMessage = builder.ParameterSetWrite_P_Optistick(MsgIndex + 100, DefaultDataBytesToSend[MsgIndex]);
-                                }
-
-                                if (DriveD.DriveType == DriveTypeEnum.Vdrive)
-                                {
-                                    ResultMessage = builder.ParameterSetWrite_V_Optistick(MsgIndex + 100, DefaultDataBytesToSend[MsgIndex]);
-                                }
-
-
-                                ResultMessage = await App.BTComms.SendAndReceiveMessage(ResultMessage);
-
-                                if (ResultMessage is OptiBusErrorMessageReply failed)
-                                {
-                                    int ErrorCode = failed.GetErrorCode();
-
-                                    // Indicate error and prepare to retransmit
-                                    if (ErrorCode == 11)
-                                    {
-                                        currentTransfer.Progress += 1;
-                                        MsgIndex += 1;
-                                        ErrorCount = 0;
-                                    }
-                                    else if (ErrorCode == 5)
-                                    {
-                                        TransferResult = TransferStatus.TargetLocked;
-                                        TargetLocked = true;
-                                        break;
-                                    }
-                                    else if (ErrorCode == 249)
-                                    {
-                                        await Task.Delay(50);
-                                    }
-                                }
-                                else if (ResultMessage is OptiBusParameterBulkWriteMessageReply CheckResult)
-                                {
-                                    // The reply only counts if its index echoes the one sent
-                                    // (MsgIndex + 100 for definitions); a reply for a different
-                                    // index is treated as a failed attempt and the same message is
-                                    // resent.
-                                    if (CheckResult.getIndex() == (MsgIndex + 100))
-                                    {
-                                        currentTransfer.Progress += 1;
-                                        MsgIndex += 1;
-                                        ErrorCount = 0;
-                                    }
-                                }
-
-                                // Runs after every reply, including the ones that advanced; those
-                                // had just reset the count to zero, so it ends at 1 and the next
-                                // message starts with one attempt used.
-                                ErrorCount += 1;
-
-                            }
-
-                            if (ErrorCount >= 5)
-                            {
-                                TransferResult = TransferStatus.FailureComms;
-                            }
-                        }
-                        else
-                        {
-                            // With no definition block only the value pass runs, so the range is
-                            // the parameter count alone.
-                            currentTransfer.EndRange = TotalParams;
-                            currentTransfer.Status = ProgessBar_inline_TransferStatus.Active;
-                            currentTransfer.Progress = 0;
-                            currentTransfer.IsProgressEnabled = true;
-                        }
-
-                        // Values are only sent if the definition pass neither hit a lock nor ran
-                        // out of retries.
-                        if (TransferResult != TransferStatus.TargetLocked && TransferResult != TransferStatus.FailureComms)
-                        {
-
-                            //Convert the current parameter value data into bytes
-                            byte[][] Bytes = new byte[arrayLength][];
-
-
-                            byteCount = 0;
-                            foreach (var i in ParamData_ushort)
-                            {
-                                Bytes[byteCount] = ParameterHelper.IntToDataArray(i);
-                                byteCount += 1;
-                            }
-
-
-                            List<byte[]> DefaultDataBytesToSend = ParameterHelper.SplitByteArrayIntoMessageData(ParameterHelper.CombineByteArray(Bytes));
-
-                            ErrorCount = 0;
-                            MsgIndex = 0;
-
-                            // Download all messages
-                            while (MsgIndex < DefaultDataBytesToSend.Count && ErrorCount < 5)
-                            {
-                                OptiBusMessage ResultMessage = null;
-
-                                if (DriveD.DriveType == DriveTypeEnum.Edrive)
-                                {
-                                    ResultMessage = builder.ParameterSetWrite_E_Optistick(MsgIndex, DefaultDataBytesToSend[MsgIndex]);
-                                }
-
-                                if (DriveD.DriveType == DriveTypeEnum.Pdrive)
-                                {
-                                    ResultMessage = builder.ParameterSetWrite_P_Optistick(MsgIndex, DefaultDataBytesToSend[MsgIndex]);
-                                }
-
-                                if (DriveD.DriveType == DriveTypeEnum.Vdrive)
-                                {
-                                    ResultMessage = builder.ParameterSetWrite_V_Optistick(MsgIndex, DefaultDataBytesToSend[MsgIndex]);
-                                }
-
-
-                                ResultMessage = await App.BTComms.SendAndReceiveMessage(ResultMessage);
-
-
-                                // Check if valid
-                                if (ResultMessage is OptiBusErrorMessageReply failed)
-                                {
-
-                                    int ErrorCode = failed.GetErrorCode();
-
-                                    // Indicate error and prepare to retransmit
-                                    if (ErrorCode == 11)
-                                    {
-                                        currentTransfer.Progress += 1;
-                                        MsgIndex += 1;
-                                        ErrorCount = 0;
-                                    }
-                                    else if (ErrorCode == 5)
-                                    {
-                                        TransferResult = TransferStatus.TargetLocked;
-                                        TargetLocked = true;
-                                        break;
-                                    }
-                                    else if (ErrorCode == 249)
-                                    {
-                                        await Task.Delay(50);
-                                    }
-                                }
-                                else if (ResultMessage is OptiBusParameterBulkWriteMessageReply CheckResult)
-                                {
-                                    if (CheckResult.getIndex() == MsgIndex)
-                                    {
-                                        currentTransfer.Progress += 1;
-                                        MsgIndex += 1;
-                                        ErrorCount = 0;
-                                    }
-                                }
-
-                                ErrorCount += 1;
-
-                            }
-
-                            if (ErrorCount >= 5)
-                            {
-                                TransferResult = TransferStatus.FailureComms;
-                            }
-
-                        }
+                        TransferResult = await WriteToStick(currentTransfer, dataToWrite);
+                        TargetLocked |= TransferResult == TransferStatus.TargetLocked;
 
                         // The bar is reset after the transfer; setting Progress and EndRange to 1
                         // fills it completely, so the colour set by the status below shows as a
                         // full line whatever the outcome.
                         currentTransfer.EndRange = 100;
-                        currentTransfer.Status = ProgessBar_inline_TransferStatus.Active;
+                        currentTransfer.Status = ProgessBarInlineTransferStatus.Active;
                         currentTransfer.Progress = 0;
                         currentTransfer.IsProgressEnabled = true;
-
-                        MsgIndex = 0;
 
                         // Always true here because Progress was set to 0 just above.
                         if (currentTransfer.Progress == 0)
@@ -688,28 +473,25 @@ namespace WelriVik
 
                         switch (TransferResult)
                         {
-                            case TransferStatus.FailureComms:
-                                currentTransfer.Status = ProgessBar_inline_TransferStatus.Failure;
+                            case TransferStatus.FailureCommunications:
+                                currentTransfer.Status = ProgessBarInlineTransferStatus.Failure;
                                 break;
                             case TransferStatus.Success:
-                                currentTransfer.Status = ProgessBar_inline_TransferStatus.Success;
+                                currentTransfer.Status = ProgessBarInlineTransferStatus.Success;
                                 break;
                             case TransferStatus.NoData:
-                                currentTransfer.Status = ProgessBar_inline_TransferStatus.InActive;
+                                currentTransfer.Status = ProgessBarInlineTransferStatus.InActive;
                                 break;
                             case TransferStatus.TargetLocked:
-                                currentTransfer.Status = ProgessBar_inline_TransferStatus.Failure;
+                                currentTransfer.Status = ProgessBarInlineTransferStatus.Failure;
                                 break;
                         }
 
                     }
                     // =========================================================================================================================================================================================================================================================================
 
-                    if (item.TargetType == typeof(CopyStick_PV_DrivePLC))
+                    if (item.TargetType == typeof(CopyStickPvDrivePLC))
                     {
-                        int MsgIndex = 0;
-
-
                         var currentTransfer = item;
 
                         TransferResult = TransferStatus.Success;
@@ -719,7 +501,7 @@ namespace WelriVik
                         {
                             TransferResult = TransferStatus.NoData;
                             selectedFileName = null;
-                            currentTransfer.Status = ProgessBar_inline_TransferStatus.InActive;
+                            currentTransfer.Status = ProgessBarInlineTransferStatus.InActive;
                             currentTransfer.Progress = 0;
                         }
                         else if (TargetLocked)
@@ -729,89 +511,22 @@ namespace WelriVik
                             if (currentTransfer.Progress == 0 || currentTransfer.Detail == Resource.Transfer_Failure)
                                 currentTransfer.EndRange = currentTransfer.Progress = 1;
 
-                            currentTransfer.Status = ProgessBar_inline_TransferStatus.Failure;
+                            currentTransfer.Status = ProgessBarInlineTransferStatus.Failure;
                         }
                         else
                         {
                             selectedFileName = currentTransfer.Detail;
 
-                            // Read a .oplc file into a byte array
-                            byte[] DataBytes = PLC_help.ReadPlcFromFile(selectedFileName, currentTransfer.CompressedFileBytes);
+                            // The program read from the stick, or else the chosen file's program
+                            byte[] DataBytes = currentTransfer.PLCBytes ?? PLC_help.OpenPLCFile(selectedFileName).PLCProgramBytes;
 
-                            // The PLC file is already split into per-message payloads, so the
-                            // bar's range is the message count.
-                            PLCDetails MsgCombination = PLC_help.getDataBytesForMessages(DataBytes);
-
-                            List<byte[]> DataBytesToSend = MsgCombination.OptibusMessageBytes;
-
-                            // Outputs results to screen
-                            currentTransfer.EndRange = DataBytesToSend.Count;
-                            currentTransfer.Status = ProgessBar_inline_TransferStatus.Active;
-                            currentTransfer.Progress = 0;
-                            currentTransfer.IsProgressEnabled = true;
-
-                            MsgIndex = 0;
-
-                            int ErrorCount = 0;
-                            MsgIndex = 0;
-
-                            // Download all messages
-                            while (MsgIndex < DataBytesToSend.Count && ErrorCount < 5)
-                            {
-                                OptiBusMessage ResultMessage = null;
-
-                                ResultMessage = builder.PLCWrite_P_Optistick(MsgIndex, DataBytesToSend[MsgIndex]);
-
-                                ResultMessage = await App.BTComms.SendAndReceiveMessage(ResultMessage);
-
-
-                                if (ResultMessage is OptiBusErrorMessageReply failed)
-                                {
-                                    int ErrorCode = failed.GetErrorCode();
-
-                                    // Indicate error and prepare to retransmit
-                                    if (ErrorCode == 11)
-                                    {
-                                        currentTransfer.Progress += 1;
-                                        MsgIndex += 1;
-                                        ErrorCount = 0;
-                                    }
-                                    else if (ErrorCode == 5)
-                                    {
-                                        TransferResult = TransferStatus.TargetLocked;
-                                        TargetLocked = true;
-                                        break;
-                                    }
-                                    else if (ErrorCode == 249)
-                                    {
-                                        await Task.Delay(50);
-                                    }
-                                }
-                                else if (ResultMessage is OptiBusParameterBulkWriteMessageReply CheckResult)
-                                {
-                                    if (CheckResult.getIndex() == MsgIndex)
-                                    {
-                                        currentTransfer.Progress += 1;
-                                        MsgIndex += 1;
-                                        ErrorCount = 0;
-                                    }
-                                }
-
-                                ErrorCount += 1;
-                            }
-
-
-                            if (ErrorCount >= 5)
-                            {
-                                TransferResult = TransferStatus.FailureComms;
-
-                            }
-
+                            TransferResult = await WriteToStick(currentTransfer, new OptistickFileBytes { PLCBytes = DataBytes });
+                            TargetLocked |= TransferResult == TransferStatus.TargetLocked;
                         }
 
 
                         currentTransfer.EndRange = 100;
-                        currentTransfer.Status = ProgessBar_inline_TransferStatus.Active;
+                        currentTransfer.Status = ProgessBarInlineTransferStatus.Active;
                         currentTransfer.Progress = 0;
                         currentTransfer.IsProgressEnabled = true;
 
@@ -820,17 +535,17 @@ namespace WelriVik
 
                         switch (TransferResult)
                         {
-                            case TransferStatus.FailureComms:
-                                currentTransfer.Status = ProgessBar_inline_TransferStatus.Failure;
+                            case TransferStatus.FailureCommunications:
+                                currentTransfer.Status = ProgessBarInlineTransferStatus.Failure;
                                 break;
                             case TransferStatus.NoData:
-                                currentTransfer.Status = ProgessBar_inline_TransferStatus.InActive;
+                                currentTransfer.Status = ProgessBarInlineTransferStatus.InActive;
                                 break;
                             case TransferStatus.Success:
-                                currentTransfer.Status = ProgessBar_inline_TransferStatus.Success;
+                                currentTransfer.Status = ProgessBarInlineTransferStatus.Success;
                                 break;
                             case TransferStatus.TargetLocked:
-                                currentTransfer.Status = ProgessBar_inline_TransferStatus.Failure;
+                                currentTransfer.Status = ProgessBarInlineTransferStatus.Failure;
                                 break;
                         }
 
@@ -856,42 +571,95 @@ namespace WelriVik
 
             ScreenSelectionsIsEnabled(true);
         }
-        private async Task CollectDataSetFromStick(string fileName, BLE_FileDetails currentTransfer, string extension)
+        /// <summary>
+        /// Writes one row's set through the stick's storage, showing its progress on the row. A
+        /// write that fails while the stick's status byte says locked was refused for the lock.
+        /// </summary>
+        private async Task<TransferStatus> WriteToStick(BleFileDetails currentTransfer, OptistickFileBytes dataToWrite)
         {
-            CopyStick_AccessDriveDataSet Collector = null;
+            currentTransfer.Status = ProgessBarInlineTransferStatus.Active;
+            currentTransfer.Progress = 0;
+            currentTransfer.IsProgressEnabled = true;
 
-            currentTransfer.DefaultFileName = fileName;
+            if (await StickContents.SetOptistickContents(dataToWrite))
+                return TransferStatus.Success;
 
-            if (currentTransfer.TargetType == typeof(CopyStick_E_DriveDataSet))
-            {
-                Collector = new CopyStick_E_DriveDataSet();
-            }
-
-            if (currentTransfer.TargetType == typeof(CopyStick_P_DriveDataSet))
-            {
-                Collector = new CopyStick_P_DriveDataSet();
-            }
-
-            if (currentTransfer.TargetType == typeof(CopyStick_V_DriveDataSet))
-            {
-                Collector = new CopyStick_V_DriveDataSet();
-            }
-
-            currentTransfer.CompressedFileBytes = await Collector.GetCompressedBytesFromStick(fileName, currentTransfer, extension);
+            return (btDevice as OptistickSmart)?.IsLocked == true ? TransferStatus.TargetLocked : TransferStatus.FailureCommunications;
         }
-        private async Task CollectPLCFromStick(string fileName, BLE_FileDetails currentTransfer, string extension)
+
+        /// <summary>Shows a read's progress on the row of its data set.</summary>
+        private void ShowProgress(Type dataSet, int currentValue, int total)
         {
-
-            currentTransfer.DefaultFileName = fileName;
-
-            if (currentTransfer.TargetType == typeof(CopyStick_PV_DrivePLC))
+            Device.BeginInvokeOnMainThread(() =>
             {
+                foreach (var file in OptiStickFileList.Where(f => f.TargetType == dataSet))
+                {
+                    file.Status = ProgessBarInlineTransferStatus.Active;
+                    file.IsProgressEnabled = true;
+                    file.EndRange = total;
+                    file.Progress = currentValue;
+                }
+            });
+        }
 
-                var Collector = new CopyStick_PV_DrivePLC();
+        private void CollectDataSetFromStick(string fileName, BleFileDetails currentTransfer, string extension, DriveDetails drive, TransferStatus status)
+        {
+            currentTransfer.DefaultFileName = fileName;
+            currentTransfer.Drive = drive;
+            ShowReadResult(currentTransfer, status);
 
-                currentTransfer.CompressedFileBytes = await Collector.SavePLCFromStick(fileName, currentTransfer, extension);
+            if (status == TransferStatus.Success)
+                currentTransfer.DefaultFileName = drive.FileName + extension;
+        }
+
+        private void CollectPLCFromStick(string fileName, BleFileDetails currentTransfer, string extension, byte[] program, TransferStatus status)
+        {
+            currentTransfer.DefaultFileName = fileName;
+            currentTransfer.PLCBytes = program;
+            currentTransfer.Title = Resource.OptiStick_FileType_PLC_PV;
+            ShowReadResult(currentTransfer, status);
+        }
+
+        /// <summary>
+        /// Shows how a data set's read went; data read but not yet saved says so. A bar that never
+        /// advanced is shown full (1 of 1) in the colour of the result.
+        /// </summary>
+        private void ShowReadResult(BleFileDetails currentTransfer, TransferStatus status)
+        {
+            if (currentTransfer.Progress == 0)
+                currentTransfer.Progress = currentTransfer.EndRange = 1;
+
+            switch (status)
+            {
+                case TransferStatus.FailureCommunications:
+                    currentTransfer.Detail = Resource.Transfer_Failure;
+                    currentTransfer.Status = ProgessBarInlineTransferStatus.Failure;
+                    break;
+                case TransferStatus.FailureDecode:
+                    currentTransfer.Detail = Resource.Transfer_Failure_Decode;
+                    currentTransfer.Status = ProgessBarInlineTransferStatus.Failure;
+                    break;
+                case TransferStatus.NoData:
+                    currentTransfer.Detail = Resource.OptiStick_FileTransfer_NoData;
+                    currentTransfer.Status = ProgessBarInlineTransferStatus.InActive;
+                    break;
+                case TransferStatus.Success:
+                    currentTransfer.Status = ProgessBarInlineTransferStatus.Success;
+                    currentTransfer.Detail = Resource.Transfer_DataNotSaved;
+                    break;
+                case TransferStatus.DriveNotSupported:
+                    currentTransfer.Detail = Resource.Generic_DriveNotSupported;
+                    currentTransfer.Status = ProgessBarInlineTransferStatus.Failure;
+                    break;
             }
         }
+
+        /// <summary>Holds a data set read from the stick, or loaded for editing.</summary>
+        private static bool HasData(BleFileDetails item)
+        {
+            return item.Drive != null || item.PLCBytes != null;
+        }
+
         private async Task CollectDataFromStick(string fileName)
         {
             // Save icons are cleared first so none shows for data from an earlier read while the
@@ -902,6 +670,9 @@ namespace WelriVik
             }
 
             RedrawList();
+
+            // Every data set is read in one pass through the stick's storage; each row then shows its own.
+            var contents = await StickContents.GetOptistickContents();
 
             // Iterate through the file list grabing the data required and saving it in the return container
             foreach (var file in OptiStickFileList)
@@ -914,33 +685,33 @@ namespace WelriVik
                     FileListView.ScrollTo(file, ScrollToPosition.MakeVisible, true);
 
                     file.SaveButtonImage = "";
-                    if (file.TargetType == typeof(CopyStick_E_DriveDataSet))
+                    if (file.TargetType == typeof(CopyStickEDriveDataSet))
                     {
 
-                        await CollectDataSetFromStick(fileName + "_" + Resource.Generic_E_Drive, file, Cmn_Resource.fileEx_Parameter);
+                        CollectDataSetFromStick(fileName + "_" + BrandingStrings.E_DriveName, file, Cmn_Resource.fileEx_Parameter, contents.EDrive, contents.EDriveStatus);
                     }
 
-                    if (file.TargetType == typeof(CopyStick_P_DriveDataSet))
+                    if (file.TargetType == typeof(CopyStickPDriveDataSet))
                     {
 
-                        await CollectDataSetFromStick(fileName + "_" + Resource.Generic_P_Drive, file, Cmn_Resource.fileEx_Parameter);
+                        CollectDataSetFromStick(fileName + "_" + BrandingStrings.P_DriveName, file, Cmn_Resource.fileEx_Parameter, contents.PDrive, contents.PDriveStatus);
                     }
 
-                    if (file.TargetType == typeof(CopyStick_V_DriveDataSet))
+                    if (file.TargetType == typeof(CopyStickVDriveDataSet))
                     {
 
-                        await CollectDataSetFromStick(fileName + "_" + Resource.Generic_V_Drive, file, Cmn_Resource.fileEx_Parameter);
+                        CollectDataSetFromStick(fileName + "_" + BrandingStrings.Eco_DriveName, file, Cmn_Resource.fileEx_Parameter, contents.VDrive, contents.VDriveStatus);
                     }
 
-                    if (file.TargetType == typeof(CopyStick_PV_DrivePLC))
+                    if (file.TargetType == typeof(CopyStickPvDrivePLC))
                     {
-                        await CollectPLCFromStick(fileName, file, Cmn_Resource.fileEx_PLC);
+                        CollectPLCFromStick(fileName, file, Cmn_Resource.fileEx_PLC, contents.PLCBytes, contents.PlcStatus);
                     }
 
 
 
-                    // Only a successful read leaves bytes, and the save icon appears only then.
-                    if (file.CompressedFileBytes != null)
+                    // Only a successful read leaves data, and the save icon appears only then.
+                    if (HasData(file))
                     {
                         file.SaveButtonImage = "floppy.png";
                     }
@@ -967,30 +738,30 @@ namespace WelriVik
 
             ((ListView)sender).SelectedItem = null;
 
-            if (e.SelectedItem is BLE_FileDetails item)
+            if (e.SelectedItem is BleFileDetails item)
             {
                 FileSelected = item;
 
                 // Only saved parameter sets open in the editor, because the editor's result is
                 // saved back under that file name. PLC items are not opened.
-                if (item.CompressedFileBytes != null && item.IsSaved == true)
+                if (HasData(item) && item.IsSaved == true)
                 {
 
-                    if (item.TargetType != typeof(CopyStick_PV_DrivePLC))
+                    if (item.TargetType != typeof(CopyStickPvDrivePLC))
                     {
                         Parameter_Helper DriveDetailsObtained = new Parameter_Helper();
 
-                        var DriveSelected = DriveDetailsObtained.GetDriveFromBytes(item.CompressedFileBytes);
+                        var DriveSelected = DriveDetailsObtained.GetDriveFromBytes(FileHelper.readBytes(item.DefaultFileName));
 
                             // Remembered so SaveEditedParameterFile knows which entry the edited
                             // file belongs to.
                             ItemSelected = item;
                             
                        
-                         await Navigation.PushAsync(new DriveParameterListMenu(DriveSelected, btDevice, item.DefaultFileName));
+                         await Navigation.PushAsync(new DriveParameterListMenu(DriveSelected, item.DefaultFileName));
                     }
                 }
-                else if (item.CompressedFileBytes != null && item.IsSaved == false)
+                else if (HasData(item) && item.IsSaved == false)
                 {
                     await DisplayAlert(Resource.Generic_ErrorString.ToUpper(), Resource.Transfer_SaveBeforeEditWarning, Resource.Generic_OkString);
                 }
@@ -1005,19 +776,19 @@ namespace WelriVik
         }
 
         public static Tuple<string, byte[]> SaveEditedFile;
-        BLE_FileDetails FileSelected;
+        BleFileDetails FileSelected;
 
-        private async Task ShowSelectionList(BLE_FileDetails item)
+        private async Task ShowSelectionList(BleFileDetails item)
         {
             foreach (var file in OptiStickFileList)
             {
                 file.Progress = 0;
-                file.Status = ProgessBar_inline_TransferStatus.InActive;
+                file.Status = ProgessBarInlineTransferStatus.InActive;
             }
 
-            item.Status = ProgessBar_inline_TransferStatus.InActive;
+            item.Status = ProgessBarInlineTransferStatus.InActive;
 
-            if (item.TargetType == typeof(CopyStick_E_DriveDataSet) || item.TargetType == typeof(CopyStick_P_DriveDataSet) || item.TargetType == typeof(CopyStick_V_DriveDataSet))
+            if (item.TargetType == typeof(CopyStickEDriveDataSet) || item.TargetType == typeof(CopyStickPDriveDataSet) || item.TargetType == typeof(CopyStickVDriveDataSet))
             {
                 // Read location for saved files
                 var result = FileHelper.GetFiles();
@@ -1037,15 +808,15 @@ namespace WelriVik
                         //check if e drive or p drive
                         Optitools_fileType type = CheckFileType(file);
 
-                        if (type == Optitools_fileType.Edrive_Parameters && item.TargetType == typeof(CopyStick_E_DriveDataSet))
+                        if (type == Optitools_fileType.E_Parameters && item.TargetType == typeof(CopyStickEDriveDataSet))
                         {
                             FileNames.Add(file);
                         }
-                        else if (type == Optitools_fileType.P_Parameters && item.TargetType == typeof(CopyStick_P_DriveDataSet))
+                        else if (type == Optitools_fileType.P_Parameters && item.TargetType == typeof(CopyStickPDriveDataSet))
                         {
                             FileNames.Add(file);
                         }
-                        else if (type == Optitools_fileType.V_Parameters && item.TargetType == typeof(CopyStick_V_DriveDataSet))
+                        else if (type == Optitools_fileType.V_Parameters && item.TargetType == typeof(CopyStickVDriveDataSet))
                         {
                             FileNames.Add(file);
                         }
@@ -1074,7 +845,8 @@ namespace WelriVik
                     item.Detail = action;
                     // Clearing the bytes means the upload reads the chosen file by name rather
                     // than any data read earlier from the stick.
-                    item.CompressedFileBytes = null;
+                    item.Drive = null;
+                    item.PLCBytes = null;
                     item.SaveButtonImage = "";
                     RedrawList();
                 }
@@ -1082,7 +854,7 @@ namespace WelriVik
 
             }
 
-            if (item.TargetType == typeof(CopyStick_PV_DrivePLC))
+            if (item.TargetType == typeof(CopyStickPvDrivePLC))
             {
                 // Read location for saved files
                 var result = FileHelper.GetFiles();
@@ -1117,7 +889,8 @@ namespace WelriVik
                 {
                     // User picked a file
                     item.Detail = action;
-                    item.CompressedFileBytes = null;
+                    item.Drive = null;
+                    item.PLCBytes = null;
                     item.SaveButtonImage = "";
                     RedrawList();
                 }
@@ -1187,29 +960,36 @@ namespace WelriVik
                 {
                     // Matches the row by its TargetType, which the button passes as its
                     // CommandParameter; each type appears once in the list.
-                    if (item.CompressedFileBytes != null && item.TargetType == senderButton.CommandParameter as Type)
+                    if (HasData(item) && item.TargetType == senderButton.CommandParameter as Type)
                     {
                         fileHelper FileHelper = new fileHelper();
 
-                        FileTypeEnum fileType = (FileTypeEnum.parameter);
+                        FileTypeEnum fileType = (FileTypeEnum.Parameter);
                         string fileEx = Cmn_Resource.fileEx_Parameter;
                         string defaultName = item.DefaultFileName;
+                        byte[] fileBytes = null;
 
                         // PLC programs save with the PLC file type; everything else saves as a
                         // parameter file.
-                        if (item.TargetType == typeof(CopyStick_PV_DrivePLC))
+                        if (item.TargetType == typeof(CopyStickPvDrivePLC))
                         {
                             fileType = (FileTypeEnum.PLC);
                             fileEx = Cmn_Resource.fileEx_PLC;
+                            // The stick keeps no drive type or firmware with its program.
+                            fileBytes = new PLC_helper().CompressPLCToBytes(null, item.PLCBytes.ToList(), 0);
+                        }
+                        else
+                        {
+                            fileBytes = ParameterSetFileMethods.CompressParameterListToByteArray(item.Drive);
                         }
 
-                        var success = await FileHelper.SaveFile(defaultName, item.CompressedFileBytes, this, fileType);
+                        var success = await FileHelper.SaveFile(defaultName, fileBytes, this, fileType);
 
-                        if (success.Item1 == true)
+                        if (!string.IsNullOrEmpty(success))
                         {
-                            item.DefaultFileName = success.Item2;
+                            item.DefaultFileName = success;
                             item.SaveButtonImage = "confirm.png";
-                            item.Detail = success.Item2;
+                            item.Detail = success;
                             // IsSaved lets the row be opened for editing.
                             item.IsSaved = true;
 
@@ -1222,19 +1002,28 @@ namespace WelriVik
             }
         }
         //=====================================================================//
-        private void MenuItem_Clicked_Clear(object sender, EventArgs e)
+        private async void MenuItem_Clicked_Clear(object sender, EventArgs e)
         {
             if ((sender as MenuItem).CommandParameter != null)
             {
                 MenuItem senderButton = (sender as MenuItem);
                 foreach (var item in OptiStickFileList)
                 {
-                    // Clear only acts on rows that hold data read from the stick; a row whose file
-                    // was only chosen by name keeps it.
-                    if (item.CompressedFileBytes != null && item.TargetType == senderButton.CommandParameter as Type)
+                    // Clear erases the row's data set from the stick (a locked stick refuses),
+                    // then empties the row.
+                    if (item.TargetType == senderButton.CommandParameter as Type)
                     {
+                        if (!await StickContents.EraseOptistickData(item.TargetType))
+                        {
+                            await DisplayAlert(Resource.Generic_ErrorString.ToUpper(),
+                                (btDevice as OptistickSmart)?.IsLocked == true ? Resource.Generic_OptiStickMustBeUnlocked : Resource.Generic_operationFailed,
+                                Resource.Generic_OkString);
+                            break;
+                        }
+
                         item.Detail = Resource.OptiStick_FileTransfer_NoFileSelected;
-                        item.CompressedFileBytes = null;
+                        item.Drive = null;
+                        item.PLCBytes = null;
                         item.SaveButtonImage = "";
 
                         RedrawList();

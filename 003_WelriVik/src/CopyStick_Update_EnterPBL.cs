@@ -1,6 +1,5 @@
-using ES_CommonLibrary.ES_CommonLibrary;
-using ES_Bluetooth_Comms.ES_Bluetooth_Comms;
-using ES_Bluetooth_Comms;
+using WelriVik.Communications;
+using WelriVik.Screens;
 using Xamarin.Forms;
 
 using WelriVik.Globalisation;
@@ -14,7 +13,7 @@ namespace WelriVik
     class CopyStick_Update_EnterSecurePBL : CopyStick_Update_Over_Bluetooth
     {
 
-        public CopyStick_Update_EnterSecurePBL(BTDevice btDevice, OptiStick_Update Screen)
+        public CopyStick_Update_EnterSecurePBL(BLEDevice btDevice, OptiStick_Update Screen)
              : base(btDevice, Screen)
         {
 
@@ -27,7 +26,7 @@ namespace WelriVik
     class CopyStick_Update_EnterPBL : CopyStick_Update_Over_Bluetooth
     {
        
-        public CopyStick_Update_EnterPBL(BTDevice btDevice, OptiStick_Update Screen)
+        public CopyStick_Update_EnterPBL(BLEDevice btDevice, OptiStick_Update Screen)
              : base(btDevice, Screen)
         {
             

@@ -1,6 +1,5 @@
-using ES_CommonLibrary.ES_CommonLibrary;
-using ES_Bluetooth_Comms.ES_Bluetooth_Comms;
-using ES_Bluetooth_Comms;
+using WelriVik.Communications;
+using WelriVik.Screens;
 using Xamarin.Forms;
 
 using WelriVik.Globalisation;
@@ -13,7 +12,7 @@ namespace WelriVik
     class CopyStick_Update_ExitPBL : CopyStick_Update_Over_Bluetooth
     {
        
-        public CopyStick_Update_ExitPBL(BTDevice btDevice, OptiStick_Update Screen)
+        public CopyStick_Update_ExitPBL(BLEDevice btDevice, OptiStick_Update Screen)
              : base(btDevice, Screen)
         {
             

@@ -4,6 +4,11 @@ using System.Text;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
+using WelriVik.Communications;
+using WelriVik.Screens;
+using WelriVik.Helpers;
+using WelriVik.optibus;
+using WelriVik.Parameter;
 
 namespace WelriVik
 {
@@ -23,7 +28,7 @@ namespace WelriVik
             Complete
         };
 
-        private BTDevice btDevice;
+        private BLEDevice btDevice;
         private OptiStick_Update OptiStick_Update_screen;
 
         public OptiBusMessageBuilder builder;
@@ -41,7 +46,7 @@ namespace WelriVik
 
         public E_WriteStatus writeStatus = E_WriteStatus.Inactive;
 
-        public CopyStick_Update_Over_Bluetooth(BTDevice btDevice, OptiStick_Update OptiStick_Update_screen)
+        public CopyStick_Update_Over_Bluetooth(BLEDevice btDevice, OptiStick_Update OptiStick_Update_screen)
         {
             this.builder = new OptiBusMessageBuilder();
             this.OptiStick_SpecialCommand_GetFullDetails = null;
@@ -77,31 +82,31 @@ namespace WelriVik
             OptiStick_SpecialCommand_GetFullDetails = builder.OptiStick_SpecialCommand_GetFullDetails();
             try
             {
-                msg = await App.BTComms.SendAndReceiveMessage(OptiStick_SpecialCommand_GetFullDetails, 1000);
+                msg = await App.CommsConnection.SendAndReceiveMessage(OptiStick_SpecialCommand_GetFullDetails, 1000);
                 OptiStick_SpecialCommand_GetFullDetails_MessageReply stickFullDetails;
                 if ((stickFullDetails = msg as OptiStick_SpecialCommand_GetFullDetails_MessageReply) != null)
                 {
-                    StickLocked = stickFullDetails.getLockedStatus();
-                    StickPBLActive = stickFullDetails.getPBLStatus();
-                    StickVersion = stickFullDetails.getOptistickSoftwareVersion();
-                    StickRevision = stickFullDetails.getOptistickSoftwareRevision();
-                    StickSvn = stickFullDetails.getOptistickSoftwareSVN();
-                    SerialNumber = stickFullDetails.getSerialNumber();
+                    StickLocked = stickFullDetails.GetLockedStatus;
+                    StickPBLActive = stickFullDetails.GetPblStatus;
+                    StickVersion = stickFullDetails.GetOptistickSoftwareVersion;
+                    StickRevision = stickFullDetails.GetOptistickSoftwareRevision;
+                    StickSvn = stickFullDetails.GetOptistickSoftwareSvn;
+                    SerialNumber = stickFullDetails.GetSerialNumber;
                 }
                 else
                 {
                     // full status not supported - use old status message command
                     OptiBusMessage VersionInformationMessage_Optistick = builder.VersionInformationMessage_Optistick();
 
-                    msg = await App.BTComms.SendAndReceiveMessage(VersionInformationMessage_Optistick, 1000);
+                    msg = await App.CommsConnection.SendAndReceiveMessage(VersionInformationMessage_Optistick, 1000);
                     OptiStick_Version_reply versionReply;
                     if ((versionReply = msg as OptiStick_Version_reply) != null)
                     {
-                        StickLocked = versionReply.getLockedStatus();
-                        StickPBLActive = versionReply.getPBLStatus();
-                        StickVersion = versionReply.getOptistickSoftwareVersion();
-                        StickRevision = versionReply.getOptistickSoftwareRevision();
-                        SerialNumber = versionReply.getSerialNumber();
+                        StickLocked = versionReply.IsLocked;
+                        StickPBLActive = versionReply.IsInBootLoader;
+                        StickVersion = versionReply.OptistickSoftwareVersion;
+                        StickRevision = versionReply.OptistickSoftwareRevision;
+                        SerialNumber = versionReply.SerialNumber;
                         StickSvn = 0;
                     }
                     else
@@ -121,7 +126,7 @@ namespace WelriVik
 
             try
             {
-                msg = await App.BTComms.SendAndReceiveMessage(BootloaderControl_Optistick, 1000);
+                msg = await App.CommsConnection.SendAndReceiveMessage(BootloaderControl_Optistick, 1000);
                 OptiStick_BootloaderControlReply BootloaderControlReply;
                 if ((BootloaderControlReply = msg as OptiStick_BootloaderControlReply) != null)
                 {
@@ -138,7 +143,7 @@ namespace WelriVik
         {
             writeStatus = E_WriteStatus.InProgress;
 
-            btDevice.RssiTaskRun = false;
+            btDevice.RSSITimerControl(false);
 
             await GetStickStatus();
 
@@ -167,7 +172,7 @@ namespace WelriVik
             // now logoff from optistick so it can perform its function
             if (writeStatus == E_WriteStatus.InProgress)
             {
-                await App.BTAdapter.DisconnectDeviceAsync(btDevice.Device);
+                await btDevice.Disconnect();
                 writeStatus = E_WriteStatus.Complete;
             }
             return writeStatus;
@@ -176,7 +181,7 @@ namespace WelriVik
         {
             writeStatus = E_WriteStatus.InProgress;
 
-            btDevice.RssiTaskRun = false;
+            btDevice.RSSITimerControl(false);
 
             await GetStickStatus();
 
@@ -184,7 +189,7 @@ namespace WelriVik
 
 
             // now logoff from optistick so it can perform its function
-            await App.BTAdapter.DisconnectDeviceAsync(btDevice.Device);
+            await btDevice.Disconnect();
 
             return writeStatus;
         }
@@ -192,7 +197,7 @@ namespace WelriVik
         {
             writeStatus = E_WriteStatus.InProgress;
 
-            btDevice.RssiTaskRun = false;
+            btDevice.RSSITimerControl(false);
 
             await GetStickStatus();
 
@@ -212,7 +217,7 @@ namespace WelriVik
             // now logoff from optistick so it can perform its function
             if (writeStatus == E_WriteStatus.InProgress)
             {
-                await App.BTAdapter.DisconnectDeviceAsync(btDevice.Device);
+                await btDevice.Disconnect();
                 writeStatus = E_WriteStatus.Complete;
             }
 
@@ -278,7 +283,7 @@ namespace WelriVik
             
             writeStatus = E_WriteStatus.InProgress;
 
-            btDevice.RssiTaskRun = false;
+            btDevice.RSSITimerControl(false);
 
             await GetStickStatus();
 
@@ -288,8 +293,7 @@ namespace WelriVik
             }
 
 
-            DDF_functions DDF_Function = new DDF_functions();
-            FileFlashSize = (UInt32)(DDF_Function.ParseHexValue(SoftwareUpgradeFile.Size));
+            FileFlashSize = (UInt32)(DDF_functions.ParseHexValue(SoftwareUpgradeFile.Size));
 
             // configure stick ready for the specific file
             OptiBusMessage CheckStick_PBL_Configure_MessageReq;
@@ -297,7 +301,7 @@ namespace WelriVik
             {
                 CheckStick_PBL_Configure_MessageReq = builder.CheckStick_PBL_Configure(FileFlashSize, expectedSignature_Bin, expectedSignature_AES);
 
-                CheckStick_PBL_Configure_MessageReq = await App.BTComms.SendAndReceiveMessage(CheckStick_PBL_Configure_MessageReq, 1000);
+                CheckStick_PBL_Configure_MessageReq = await App.CommsConnection.SendAndReceiveMessage(CheckStick_PBL_Configure_MessageReq, 1000);
                 OptiStick_BootloaderConfigureMessageReply StickBootloaderConfigureReply;
                 if ((StickBootloaderConfigureReply = CheckStick_PBL_Configure_MessageReq as OptiStick_BootloaderConfigureMessageReply) != null)
                 {
@@ -333,7 +337,7 @@ namespace WelriVik
                     OptiBusMessage OptiStick_BootloadeFlashDataMessage = builder.OptiStick_BootloadeFlashData(index, packetSize, data);
 
 
-                    OptiStick_BootloadeFlashDataMessage = await App.BTComms.SendAndReceiveMessage(OptiStick_BootloadeFlashDataMessage, 1000);
+                    OptiStick_BootloadeFlashDataMessage = await App.CommsConnection.SendAndReceiveMessage(OptiStick_BootloadeFlashDataMessage, 1000);
                     OptiStick_BootloadeFlashDataMessageReply OptiStick_BootloadeFlashDataReply;
                     if ((OptiStick_BootloadeFlashDataReply = OptiStick_BootloadeFlashDataMessage as OptiStick_BootloadeFlashDataMessageReply) != null)
                     {
@@ -365,7 +369,7 @@ namespace WelriVik
                 // commit the flash data
                 OptiBusMessage OptiStick_BootloadeFlashCommitMessage = builder.OptiStick_BootloadeFlashCommitMessage();
 
-                OptiStick_BootloadeFlashCommitMessage = await App.BTComms.SendAndReceiveMessage(OptiStick_BootloadeFlashCommitMessage, 1000);
+                OptiStick_BootloadeFlashCommitMessage = await App.CommsConnection.SendAndReceiveMessage(OptiStick_BootloadeFlashCommitMessage, 1000);
                 OptiStick_BootloadeFlashCommitMessageReply OptiStick_BootloadeFlashCommitReply;
                 if ((OptiStick_BootloadeFlashCommitReply = OptiStick_BootloadeFlashCommitMessage as OptiStick_BootloadeFlashCommitMessageReply) != null)
                 {

@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using System.Xml.Serialization;
 using System.Threading.Tasks;
+using WelriVik.Communications;
+using WelriVik.Helpers;
+using WelriVik.optibus;
+using WelriVik.Screens;
 
 namespace WelriVik
 {
@@ -27,8 +31,6 @@ namespace WelriVik
 
         Drive_ControlMonitorCS ControlMonitor;
 
-        BTDevice Optistick;
-
         int rawMotorSpeed;
         double MotorSpeedValue;
         double CurrentValue;
@@ -52,6 +54,9 @@ namespace WelriVik
         bool isUnLocked = false;
         bool isOptiStickLocked = true;
 
+        /// <summary>The stick's lock state, as its status byte last reported it; a drive reached without a stick has no stick lock.</summary>
+        static bool StickLocked => (App.CommsConnection as OptistickSmart)?.IsLocked ?? (App.CommsConnection as Optistick2)?.IsLocked ?? false;
+
         bool MotorDirection = true;
         bool ControlDirection = true;
         string MotorDirectionImage = "";
@@ -64,12 +69,11 @@ namespace WelriVik
         /// constructior
         /// </summary>
         /// <param name="Drive">the selected drive</param>
-        public Drive_ControlMonitor(DriveDetails Drive, BTDevice Optistick)
+        public Drive_ControlMonitor(DriveDetails Drive)
         {
             NavigationPage.SetBackButtonTitle(this, WelriVik.Globalisation.Resource.generic_back);
             InitializeComponent();
-            this.Optistick = Optistick;
-            driveHeaderControl.SetupDriveHeader(Drive, Optistick);
+            driveHeaderControl.SetupDriveHeader(Drive, App.CommsConnection);
             BackgroundColor = App.CompanyColour.DarkOnLight.BackGround;
             this.Drive = Drive;
 
@@ -425,7 +429,7 @@ namespace WelriVik
                         internalSpeed = -internalSpeed;
                     }
 
-                    OptiBusMessage writeSpeedRefMessage = builder.WriteSpeedReference(Drive.Address, internalSpeed);
+                    OptiBusMessage writeSpeedRefMessage = builder.WriteSpeedReference(Drive.Address, (short)internalSpeed);
 
                     // No Contains check is made here, so each committed entry queues its own
                     // write.
@@ -503,12 +507,12 @@ namespace WelriVik
                         break;
                     }
 
-                    messgaeReply = await App.BTComms.SendAndReceiveMessage(((OptiBusMessage)messageQueueCopy[i]), 1000);
+                    messgaeReply = await App.CommsConnection.SendAndReceiveMessage(((OptiBusMessage)messageQueueCopy[i]), 1000);
 
                     OptiBusGenericMessageReply reply = messgaeReply as OptiBusGenericMessageReply;
                     if (reply != null)
                     {
-                        switch (reply.getMessageType())
+                        switch (reply.GetMessageType())
                         {
                             case 0x00:
                             case 0x01:
@@ -583,7 +587,7 @@ namespace WelriVik
                             OptiBusSpeedReferenceMessageReply speedRefMessage = messgaeReply as OptiBusSpeedReferenceMessageReply;
                             if (speedRefMessage != null)
                             {
-                                speedRef = ControlMonitor.ConvertInternalSpeedToActual(speedRefMessage.getSpeedRef());
+                                speedRef = ControlMonitor.ConvertInternalSpeedToActual(speedRefMessage.getSpeedRef);
                             }
                             else
                             {
@@ -747,32 +751,32 @@ namespace WelriVik
                                             OptiBus_Get_ParameterMessageReply readMessage = messgaeReply as OptiBus_Get_ParameterMessageReply;
                                             if (readMessage != null)
                                             {
-                                                if (readMessage.getMessageType() == 0x07)
+                                                if (readMessage.GetMessageType() == 0x07)
                                                 {
                                                     // The reply is matched by its parameter indexes,
                                                     // which differ between E and P drives. Other indexes
                                                     // are ignored.
-                                                    if (((Drive.DriveType == DriveTypeEnum.Edrive) && (readMessage.getIndex1() == 1) && (readMessage.getIndex2() == 0)) ||
-                                                        ((Drive.DriveType != DriveTypeEnum.Edrive) && (readMessage.getIndex1() == 1) && (readMessage.getIndex2() == 1)))
+                                                    if (((Drive.DriveType == DriveTypeEnum.Edrive) && (readMessage.Index1 == 1) && (readMessage.Index2 == 0)) ||
+                                                        ((Drive.DriveType != DriveTypeEnum.Edrive) && (readMessage.Index1 == 1) && (readMessage.Index2 == 1)))
                                                     {
-                                                        motorRatedSpeed = ControlMonitor.ConvertInternalSpeedToActual(readMessage.getParameterValue());
+                                                        motorRatedSpeed = ControlMonitor.ConvertInternalSpeedToActual(readMessage.ParameterValue);
                                                         GUIData.SpeedmotorRated = motorRatedSpeed;
                                                     }
-                                                    else if (((Drive.DriveType == DriveTypeEnum.Edrive) && (readMessage.getIndex1() == 8) && (readMessage.getIndex2() == 0)) ||
-                                                        ((Drive.DriveType != DriveTypeEnum.Edrive) && (readMessage.getIndex1() == 1) && (readMessage.getIndex2() == 8)))
+                                                    else if (((Drive.DriveType == DriveTypeEnum.Edrive) && (readMessage.Index1 == 8) && (readMessage.Index2 == 0)) ||
+                                                        ((Drive.DriveType != DriveTypeEnum.Edrive) && (readMessage.Index1 == 1) && (readMessage.Index2 == 8)))
                                                     {
                                                         // The raw value is divided by 10 and then doubled.
                                                         // For example, 45 becomes 4.5 and then 9.0.
-                                                        double numberOfDp = readMessage.getParameterValue();
+                                                        double numberOfDp = readMessage.ParameterValue;
                                                         numberOfDp /= 10;
 
                                                         motorRatedCurrent = numberOfDp * 2;
                                                         GUIData.CurrentMotorRated = motorRatedCurrent;
                                                     }
-                                                    else if (((Drive.DriveType == DriveTypeEnum.Edrive) && (readMessage.getIndex1() == 0) && (readMessage.getIndex2() == 3)) ||
-                                                        ((Drive.DriveType != DriveTypeEnum.Edrive) && (readMessage.getIndex1() == 0) && (readMessage.getIndex2() == 4)))
+                                                    else if (((Drive.DriveType == DriveTypeEnum.Edrive) && (readMessage.Index1 == 0) && (readMessage.Index2 == 3)) ||
+                                                        ((Drive.DriveType != DriveTypeEnum.Edrive) && (readMessage.Index1 == 0) && (readMessage.Index2 == 4)))
                                                     {
-                                                        speedRef = ControlMonitor.ConvertInternalSpeedToActual(readMessage.getParameterValue());
+                                                        speedRef = ControlMonitor.ConvertInternalSpeedToActual(readMessage.ParameterValue);
                                                     }
 
                                                 }
@@ -784,7 +788,7 @@ namespace WelriVik
                                                 {
                                                     // Error code 252 ends polling entirely. The break
                                                     // leaves the loop, and no alert is shown.
-                                                    if (errorMsg.GetErrorCode() == 252)
+                                                    if (errorMsg.ErrorCode == 252)
                                                     {
                                                         continueWithMessages = false;
                                                         break;
@@ -793,10 +797,10 @@ namespace WelriVik
                                                     // error message shows nothing.
                                                     Device.BeginInvokeOnMainThread(() =>
                                                     {
-                                                        if (errorMsg.GetErrorMessage() != "")
+                                                        if (errorMsg.ErrorMessage != "")
                                                         {
                                                             DisplayAlert(Globalisation.Resource.Generic_ErrorString.ToUpper(),
-                                                                errorMsg.GetErrorMessage(),
+                                                                errorMsg.ErrorMessage,
                                                                 Globalisation.Resource.Generic_OkString);
                                                         }
                                                     });
@@ -825,9 +829,9 @@ namespace WelriVik
                 // The stick lock state is checked after every message. If the stick becomes locked
                 // while the controls are unlocked, Lock_Clicked relocks them, because both buttons
                 // are enabled at that point.
-                if (isOptiStickLocked != App.OptiStickStatusData.Locked)
+                if (isOptiStickLocked != StickLocked)
                 {
-                    isOptiStickLocked = App.OptiStickStatusData.Locked;
+                    isOptiStickLocked = StickLocked;
                     if (isUnLocked && isOptiStickLocked)
                     {
                         Lock_Clicked(this, new EventArgs());
@@ -1021,7 +1025,7 @@ namespace WelriVik
                 LockControls();
                 success = true;
             }
-            else if (!isLocking && !App.OptiStickStatusData.Locked && ControlMonitor.isInKeyPadMode)
+            else if (!isLocking && !StickLocked && ControlMonitor.isInKeyPadMode)
             {
                 // Unlocking requires an unlocked stick, keypad mode and the user's confirmation.
                 if (await DisplayAlert(
@@ -1034,7 +1038,7 @@ namespace WelriVik
                     success = true;
                 }
             }
-            else if (App.OptiStickStatusData.Locked && !isLocking && ControlMonitor.isInKeyPadMode)
+            else if (StickLocked && !isLocking && ControlMonitor.isInKeyPadMode)
             {
                 await DisplayAlert(
                     Globalisation.Resource.Generic_ErrorString.ToUpper(),
@@ -1074,7 +1078,7 @@ namespace WelriVik
             }
             ControlDirection = !ControlDirection;
 
-            OptiBusMessage message = builder.WriteSpeedReference(Drive.Address, localSpeedRef);
+            OptiBusMessage message = builder.WriteSpeedReference(Drive.Address, (short)localSpeedRef);
             if (!MessageQueue.Contains(message))
             {
                 MessageQueue.Add(message);

@@ -270,6 +270,8 @@ namespace WelriVik.Screens
                 msgbit = 8;
 
             var reply = await ost.EraseParamertSets(msgbit);
+            if (reply == null)
+                return false;
 
             // Each file type is checked against its own erasing flag in the reply, so true means
             // the stick reported erasing exactly the requested file.
