@@ -87,7 +87,15 @@ namespace WelriVik.Communications
             }
 
             var (defaults, _) = await ReadBlocks(i => ReadSetMessage(type, i), UserDefaultOffset, blocks, blocks, blocks * 2);
+            return DriveFromSet(type, values, defaults);
+        }
 
+        /// <summary>
+        /// The drive a stored set came from, out of the set's words and its user defaults (null
+        /// when it has none): the same words the stick's NFC tag holds for the set.
+        /// </summary>
+        internal static ParameterSetReadResult DriveFromSet(DriveTypeEnum type, List<int> values, List<int> defaults)
+        {
             bool e = type == DriveTypeEnum.Edrive;
             int typeCode = e ? DriveCode.GetCorrectDriveCode(values[0], values[9]) : values[2];
             decimal firmware = values[3] / 100m;
