@@ -299,7 +299,9 @@ namespace Devices
             var words = new int[blocks * 8];
             var def = drive.Definition;
             int fw = (int)(def.FirmwareVersion * 100);
-            words[0] = e ? def.DriveTypeCode & 0xFF : def.DriveTypeCode >> 8;
+            // The type code's upper byte; an E set keeps its lower byte in word 9.
+            words[0] = def.DriveTypeCode >> 8;
+            if (e) words[9] = def.DriveTypeCode & 0xFF;
             words[1] = drive.RatingCode;
             words[2] = e ? 0 : def.DriveTypeCode;
             words[3] = words[5] = fw;
