@@ -1,8 +1,9 @@
 // Stand-in for an Android phone with the app installed (the "host"): the runnable start of the program. It plays
 // Android: launches the app's launcher activity (SplashScreen), follows StartActivity to MainActivity, and shows the
 // page on the screen as text; it reads one command a line from stdin (see Shell.cs). The simulated devices around the
-// phone come from stubs/Devices (World.cs). Options: --data DIR (the phone's storage, default ./droid-data) and
-// --open FILE (start the app with a view intent for that file, as a file manager would).
+// phone come from stubs/Devices (World.cs). Options: --data DIR (the phone's storage, default ./droid-data),
+// --open FILE (start the app with a view intent for that file, as a file manager would) and --no-nfc (a phone model
+// without NFC).
 using System;
 using System.IO;
 using System.Threading;
@@ -17,13 +18,15 @@ namespace DroidHost
         {
             string data = "droid-data";
             string open = null;
+            bool nfc = true;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
                 else if (args[i] == "--open" && i + 1 < args.Length) open = args[++i];
+                else if (args[i] == "--no-nfc") nfc = false;
                 else
                 {
-                    Console.Error.WriteLine("usage: DroidHost [--data DIR] [--open FILE]");
+                    Console.Error.WriteLine("usage: DroidHost [--data DIR] [--open FILE] [--no-nfc]");
                     return 2;
                 }
             }
@@ -34,6 +37,7 @@ namespace DroidHost
             }
 
             Phone phone = Start(data, Console.Out);
+            phone.HasNfc = nfc;
             var shell = new Shell(phone, Console.In, Console.Out);
             new Handler(Looper.MainLooper).Post(() =>
             {

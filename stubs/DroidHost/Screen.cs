@@ -169,6 +169,8 @@ namespace DroidHost
             if (!cell.IsEnabled) tap = null;
             Add(string.Join(" | ", CellTexts(cell)), "> ", tap: tap);
             if (cell is ViewCell viewCell) Controls(viewCell.View);
+            // A long press on the row offers its context actions.
+            foreach (MenuItem action in cell.ContextActions) Add(action.Text, "  hold: ", tap: () => ((IMenuItemController)action).Activate());
         }
 
         /// <summary>The controls inside a list row, each with its own number.</summary>

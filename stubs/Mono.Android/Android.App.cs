@@ -300,9 +300,13 @@ namespace Android.App
         /// <summary>The dialogs on the screen, the newest last.</summary>
         public List<Dialog> Dialogs { get; } = new List<Dialog>();
 
+        /// <summary>False for a phone model without NFC: it has no NFC service.</summary>
+        public bool HasNfc { get; set; } = true;
+
         /// <summary>Bluetooth, NFC and location: one of each for the phone.</summary>
         public virtual Java.Lang.Object GetSystemService(string name)
         {
+            if (name == Context.NfcService && !HasNfc) return null;
             lock (_services)
             {
                 if (!_services.TryGetValue(name, out Java.Lang.Object service))
