@@ -86,6 +86,8 @@ namespace Xamarin.Forms.Platform.Android
         List<Page> _shown = new List<Page>();
         bool _refreshPosted;
         bool _toolbarAdded;
+        /// <summary>The platform of the app loaded last, which shows the app's dialogs.</summary>
+        static Platform _showing;
 
         internal Platform(Activity activity, Application application)
         {
@@ -96,6 +98,15 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (e.PropertyName == nameof(Application.MainPage)) Refresh();
             };
+            // The activity of an app loaded before has gone (this stand-in does not destroy activities): its
+            // platform shows no more dialogs.
+            if (_showing != null)
+            {
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(_showing, "Xamarin.SendAlert");
+                MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(_showing, "Xamarin.ShowActionSheet");
+                MessagingCenter.Unsubscribe<Page, PromptArguments>(_showing, "Xamarin.SendPrompt");
+            }
+            _showing = this;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => OnMain(() => ShowAlert(args)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (page, args) => OnMain(() => ShowActionSheet(args)));
             MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, args) => OnMain(() => ShowPrompt(args)));
