@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Devices;
+using DroidHost;
+using WelriVik.Globalisation;
+using WelriVik.Helpers;
+using WelriVik.Ndef;
+using WelriVik.OptibusMessageHelpers;
+using WelriVik.Parameter;
+using WelriVik.Screens;
+using Xunit;
+using DownloadService = WelriVik.Droid.WebReference.DownloadService;
+
+namespace WelriVik.Tests
+{
+    /// <summary>The phone is one per process (main looper, Forms): these tests run alone, on their own phone.</summary>
+    [CollectionDefinition("NFC phone", DisableParallelization = true)]
+    public class NfcPhoneCollection : ICollectionFixture<NfcTests.PhoneFixture>
+    {
+    }
+
+    /// <summary>
+    /// Reading and writing the stick's tag as a user does it on the stand-in phone: the main menu's NFC row, the
+    /// NFC pages, MainActivity's tag handling and the simulated stick's tag, which holds the stick's data sets.
+    /// </summary>
+    [Collection("NFC phone")]
+    public class NfcTests
+    {
+        private const int PSet = 0xF3, PBlocks = 40;
+        private readonly PhoneFixture _phone;
+        private readonly Shell _shell;
+
+        public NfcTests(PhoneFixture phone)
+        {
+            _phone = phone;
+            _shell = phone.Shell;
+            _phone.Phone.HasNfc = true;
+            World.Stick.Locked = true;
+            _shell.OnMain(() => _phone.Phone.Task.LastOrDefault()?.FinishAffinity());
+            _shell.OnMain(_phone.Phone.LaunchApp);
+            _shell.Settle();
+            Dismiss();
+        }
+
+        /// <summary>A command of the host's user on what the screen shows now.</summary>
+        private void Do(string command)
+        {
+            Page();
+            _shell.Execute(command);
+            _shell.Settle();
+        }
+
+        /// <summary>Allows what the main menu asks for at start, until no question has come for a second.</summary>
+        private void Dismiss()
+        {
+            for (int quiet = 0; quiet < 5; quiet++)
+            {
+                Thread.Sleep(200);
+                _shell.Settle();
+                if (_phone.Phone.Dialogs.LastOrDefault() is AlertDialog dialog)
+                {
+                    Do("answer " + (dialog.Buttons.Any(b => b.Text == "Allow") ? "Allow" : "OK"));
+                    quiet = 0;
+                }
+            }
+        }
+
+        private Xamarin.Forms.Page Page()
+        {
+            Xamarin.Forms.Page page = null;
+            _shell.OnMain(() =>
+            {
+                _shell.Screen.Render();
+                page = _shell.Screen.Page;
+            });
+            return page;
+        }
+
+        private static Ndef_Param_PdriveDetails PSetRead() => App.NdefDetailsList.OfType<Ndef_Param_PdriveDetails>().Single();
+
+        private static string PTitle() => string.Format(Resource.OptiStick_FileType_P_Param, BrandingStrings.P_DriveName);
+
+        [Fact]
+        public void ReadShowsTheStickDataSetsAndOneOpensInTheParameterMenu()
+        {
+            Do("tap " + Resource.PrimaryScreen_ConnectToOptiStick_NFC);
+            Assert.IsType<NFC_Read>(Page());
+
+            Do("nfc");
+
+            Assert.IsType<NFC_Main>(Page());
+            string screen = null;
+            _shell.OnMain(() => screen = _shell.Screen.Render());
+            Assert.Contains(PTitle() + " / Data", screen);
+            Assert.Contains(string.Format(Resource.OptiStick_FileType_E_Param, BrandingStrings.E_DriveName), screen);
+            // The set holds the stick's copy of the P drive: it is saved to the phone, then opened.
+            Do("tap " + PTitle());
+            Do("answer Read set");
+            Do("answer " + Resource.Generic_OkString);
+            Do("tap " + PTitle());
+            Assert.IsType<DriveParameterListMenu>(Page());
+            Assert.Equal(_phone.PDriveName, new Parameter_Helper().GetDriveFromBytes(PSetRead().CompressedFileBytes).DriveName);
+        }
+
+        [Fact]
+        public void WriteReplacesADataSetWithAPhoneFileAndTheNextReadShowsIt()
+        {
+            World.Stick.Locked = false;
+            Do("tap " + Resource.PrimaryScreen_ConnectToOptiStick_NFC);
+            Do("nfc");
+            // A parameter file on the phone: the stick's P drive with one value changed.
+            DriveDetails drive = new Parameter_Helper().GetDriveFromBytes(PSetRead().CompressedFileBytes);
+            RangeParameter changed = drive.GroupParameters.Where(g => !g.isReadOnlyGroup).SelectMany(g => g.driveParams)
+                .OfType<RangeParameter>().First(p => p.BulkTransferIndex > 0);
+            int value = changed.GetInternalCurrent(0) + 1;
+            changed.SetInternalCurrent(0, value);
+            new fileHelper().writeBytes("Changed" + Cmn_Resource.fileEx_Parameter, ParameterSetFileMethods.CompressParameterListToByteArray(drive));
+
+            Page();
+            // The P row's context actions follow it: Clear, then Select (list texts as the screen shows them).
+            int row = _shell.Screen.Items.FindIndex(i => i.Text.StartsWith(PTitle()));
+            Do("tap #" + (row + 3));
+            Do("answer Changed" + Cmn_Resource.fileEx_Parameter);
+            Do("tap " + Resource.Optistick_transferToStick);
+            Assert.IsType<NFC_Write>(Page());
+            Do("nfc");
+            Do("tap " + Resource.Generic_OkString);
+
+            Assert.Equal(value, World.Stick.SetWords(PSet, 0, PBlocks)[10 + changed.BulkTransferIndex]);
+            Do("tap " + Resource.Optistick_transferFromStick);
+            Do("nfc");
+            Assert.IsType<NFC_Main>(Page());
+            DriveDetails read = new Parameter_Helper().GetDriveFromBytes(PSetRead().CompressedFileBytes);
+            Assert.Equal(value, read.GroupParameters.SelectMany(g => g.driveParams).First(p => p.BulkTransferIndex == changed.BulkTransferIndex).GetInternalCurrent(0));
+        }
+
+        [Fact]
+        public void PhoneWithoutNfcGetsTheNfcErrorPage()
+        {
+            _phone.Phone.HasNfc = false;
+
+            Do("tap " + Resource.PrimaryScreen_ConnectToOptiStick_NFC);
+
+            Assert.IsType<NFC_Error>(Page());
+        }
+
+        /// <summary>
+        /// A phone with the sample drive definitions (given to the app as files from another app) and a stick whose
+        /// P data set holds a copy of a P drive.
+        /// </summary>
+        public sealed class PhoneFixture : IDisposable
+        {
+            public PhoneFixture()
+            {
+                Data = Path.Combine(Path.GetTempPath(), "droid-nfc-" + Guid.NewGuid().ToString("N"));
+                var ready = new ManualResetEventSlim();
+                new Thread(() =>
+                {
+                    Phone = Program.Start(Data, TextWriter.Null);
+                    ready.Set();
+                    Program.RunMainLoop(Phone);
+                }) { IsBackground = true }.Start();
+                ready.Wait();
+                Shell = new Shell(Phone, TextReader.Null, TextWriter.Null);
+
+                string[] definitions = Directory.GetFiles(DownloadService.StoreFolder, "*.ddfs");
+                foreach (string file in definitions)
+                {
+                    Shell.OnMain(() => Phone.OpenFile(file));
+                    Shell.Settle();
+                }
+                var p = DriveDefinitionFile.Load(definitions.Single(f => Path.GetFileName(f).StartsWith("P")));
+                var pDrive = new SimDrive(p, 2, p.RatingCodes[0]) { Name = PDriveName };
+                World.Stick.CopyFromDrive(pDrive);
+            }
+
+            public string PDriveName => "Pump 2";
+
+            public string Data { get; }
+
+            public Phone Phone { get; private set; }
+
+            public Shell Shell { get; }
+
+            public void Dispose()
+            {
+                Shell.OnMain(() => Android.OS.Looper.MainLooper.Quit());
+                Directory.Delete(Data, true);
+            }
+        }
+    }
+}
