@@ -15,11 +15,17 @@ using Xunit;
 
 namespace WelriVik.Tests
 {
+    /// <summary>These tests set the process's phone (storage, Forms, file helper, radio): they run alone.</summary>
+    [CollectionDefinition("Transfer phone", DisableParallelization = true)]
+    public class TransferPhoneCollection
+    {
+    }
+
     /// <summary>
     /// Transfer_Data's jobs through its transfer classes, between the phone's storage and the simulated P drive
     /// (address 2) behind the workshop's stick: parameter sets and PLC programs to the phone and back.
     /// </summary>
-    [Collection("Radio")]
+    [Collection("Transfer phone")]
     public class TransferTests : IDisposable
     {
         private readonly string _phone = Path.Combine(Path.GetTempPath(), "transfer-" + Guid.NewGuid().ToString("N"));
@@ -45,8 +51,11 @@ namespace WelriVik.Tests
         public TransferTests()
         {
             Android.App.Instrumentation.Current.DataDirectory = _phone;
+            Environment.SetEnvironmentVariable("DROID_DATA", _phone);
             Forms.Init(Android.App.Application.Context, null);
-            _ = typeof(WelriVik.Droid.MainActivity).Assembly;
+            // The Android head's file helper, also where another test registered its own.
+            var droidFiles = typeof(WelriVik.Droid.MainActivity).Assembly.GetType("WelriVik.Droid.fileHelper");
+            DependencyService.RegisterSingleton((IFileHelper)Activator.CreateInstance(droidFiles));
             _page = new ContentPage { IsPlatformEnabled = true };
             _plcHelper = new PLC_helper();
             // The user: names a file when asked, and agrees to each message.
