@@ -1,5 +1,5 @@
-// The simulated devices around the phone (DroidHost, see Program.cs), from stubs/Devices: an OptiStick Smart in
-// Bluetooth range, whose NFC tag the phone can be held to. The tag reaches the phone's NFC adapter as an Android tag.
+// The simulated devices around the phone (DroidHost, see Program.cs), from stubs/Devices: the workshop's OptiStick
+// Smart and its drives in Bluetooth range; the phone can be held to the stick's NFC tag. The tag reaches the phone's NFC adapter as an Android tag.
 using System.IO;
 using System.Linq;
 using Android.Nfc;
@@ -14,8 +14,8 @@ namespace DroidHost
         public static void Create()
         {
             Radio.Clear();
-            Stick = new OptiStickSmart("OptiStick Smart", new byte[] { 0x00, 0x1E, 0xC0, 0x4A, 0x21, 0x07 }, 1000217);
-            Radio.Add(Stick);
+            // The workshop's stick, cabled to one drive per sample definition the download server serves.
+            Stick = Workshop.Create(WelriVik.Droid.WebReference.DownloadService.StoreFolder);
         }
 
         /// <summary>The stick's tag as the phone's NFC service sees it while it is held to the phone.</summary>

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Android.App;
-using Devices;
 using DroidHost;
 using WelriVik.Globalisation;
 using WelriVik.Helpers;
@@ -39,9 +38,15 @@ namespace WelriVik.Tests
             _shell = phone.Shell;
             _phone.Phone.HasNfc = true;
             World.Stick.Locked = true;
-            _shell.OnMain(() => _phone.Phone.Task.LastOrDefault()?.FinishAffinity());
+            // A fresh start: the app of the last test and its dialogs are gone.
+            _shell.OnMain(() =>
+            {
+                _phone.Phone.Task.LastOrDefault()?.FinishAffinity();
+                _phone.Phone.Dialogs.Clear();
+            });
             _shell.OnMain(_phone.Phone.LaunchApp);
             _shell.Settle();
+            if (Page() is DisclaimerPage) Do("tap Accept");
             Dismiss();
         }
 
@@ -148,8 +153,8 @@ namespace WelriVik.Tests
         }
 
         /// <summary>
-        /// A phone with the sample drive definitions (given to the app as files from another app) and a stick whose
-        /// P data set holds a copy of a P drive.
+        /// A phone with the sample drive definitions (given to the app as files from another app), by the host's
+        /// stick, whose P data set holds a copy of its P drive.
         /// </summary>
         public sealed class PhoneFixture : IDisposable
         {
@@ -166,18 +171,15 @@ namespace WelriVik.Tests
                 ready.Wait();
                 Shell = new Shell(Phone, TextReader.Null, TextWriter.Null);
 
-                string[] definitions = Directory.GetFiles(DownloadService.StoreFolder, "*.ddfs");
-                foreach (string file in definitions)
+                foreach (string file in Directory.GetFiles(DownloadService.StoreFolder, "*.ddfs"))
                 {
                     Shell.OnMain(() => Phone.OpenFile(file));
                     Shell.Settle();
                 }
-                var p = DriveDefinitionFile.Load(definitions.Single(f => Path.GetFileName(f).StartsWith("P")));
-                var pDrive = new SimDrive(p, 2, p.RatingCodes[0]) { Name = PDriveName };
-                World.Stick.CopyFromDrive(pDrive);
             }
 
-            public string PDriveName => "Pump 2";
+            /// <summary>The drive whose copy the stick's P data set holds.</summary>
+            public string PDriveName => World.Stick.Drives.Single(d => !d.IsEDrive).Name;
 
             public string Data { get; }
 
