@@ -1,29 +1,17 @@
-using System;
-using System.IO;
 using WelriVik.Globalisation;
-using WelriVik.Helpers;
 using WelriVik.Screens;
 using Xamarin.Forms;
 using Xunit;
 
 namespace WelriVik.Tests
 {
-    /// <summary>About_Settings on a fresh phone (settings in a temp DROID_DATA): the choices are kept.</summary>
-    [Collection("DROID_DATA")]
-    public class AboutSettingsTests : IDisposable
+    /// <summary>About_Settings on a fresh phone: the choices are kept.</summary>
+    [Collection("Phone")]
+    public class AboutSettingsTests
     {
-        private readonly string _phone = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
-
-        public AboutSettingsTests()
+        public AboutSettingsTests(PhoneFixture phone)
         {
-            Environment.SetEnvironmentVariable("DROID_DATA", _phone);
-            Device.PlatformServices = new AboutTests.PlainPlatform();
-        }
-
-        public void Dispose()
-        {
-            Resource.Culture = Tips_Resource.Culture = null;
-            Directory.Delete(_phone, true);
+            phone.Fresh();
         }
 
         [Fact]

@@ -1,48 +1,34 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using PCLExt.FileStorage.Files;
 using WelriVik.Globalisation;
 using WelriVik.Helpers;
 using WelriVik.Parameter;
 using WelriVik.Screens;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace WelriVik.Tests
 {
     /// <summary>
-    /// The About screen's jobs: extra features, the packages list, the user manuals and the log export. The phone's
-    /// storage (DROID_DATA: settings, cache, outbox) and its app folder are a fresh temp folder per test; DROID_DATA
-    /// is one per process, so the tests that set it share one collection and run one at a time.
+    /// The About screen's jobs on a fresh phone: extra features, the packages list, the user manuals and the log
+    /// export, with the app folder of the Android head's file helper.
     /// </summary>
-    [Collection("DROID_DATA")]
-    public class AboutTests : IDisposable
+    [Collection("Phone")]
+    public class AboutTests
     {
-        private readonly string _phone = Path.Combine(Path.GetTempPath(), "about-" + Guid.NewGuid().ToString("N"));
+        private readonly PhoneFixture _phone;
+        private readonly string _appFolder;
 
-        public AboutTests()
+        public AboutTests(PhoneFixture phone)
         {
-            Environment.SetEnvironmentVariable("DROID_DATA", _phone);
-            Device.PlatformServices = new PlainPlatform();
-            // The Android head's file helper is not in this build yet: the app folder is a folder of the phone.
-            DependencyService.Register<IFileHelper, PhoneFolder>();
+            _phone = phone;
+            _phone.Fresh();
+            _appFolder = new fileHelper().folderPath(true);
         }
-
-        public void Dispose()
-        {
-            Settings.EmbeddedMode = false;
-            Directory.Delete(_phone, true);
-        }
-
-        private static string Outbox => Path.Combine(Environment.GetEnvironmentVariable("DROID_DATA"), "outbox");
 
         /// <summary>The vendor's side, from the code's own rule: phone × key, then feature × key &amp; phone.</summary>
         private static string InstallLine(string request)
@@ -53,9 +39,9 @@ namespace WelriVik.Tests
             return $"{(ulong)(phone * key):D20}, {(ulong)(feature * key & phone):D20}";
         }
 
-        private static string Install(string line)
+        private string Install(string line)
         {
-            string path = Path.Combine(PhoneFolder.Root, "unlock" + Cmn_Resource.fileEx_ExtraFeature_Install);
+            string path = Path.Combine(_appFolder, "unlock" + Cmn_Resource.fileEx_ExtraFeature_Install);
             File.WriteAllText(path, line + "\r\n");
             return new ExtraFeatureInstallerFile(new FileFromPath(path)).FileContents;
         }
@@ -64,7 +50,7 @@ namespace WelriVik.Tests
         public void RequestFileLeadsToAnInstallFileThatUnlocksEmbeddedModeAndAWrongKeyIsRefused()
         {
             new ExtraFeatures().GenerateRequestForExtraFeature(ExtraFeaturesEnum.EmbeddedMode, null);
-            string request = File.ReadAllText(Path.Combine(PhoneFolder.Root, Resource.About_DeviceIdCreated + Cmn_Resource.fileEx_ExtraFeature_Request));
+            string request = File.ReadAllText(Path.Combine(_appFolder, Resource.About_DeviceIdCreated + Cmn_Resource.fileEx_ExtraFeature_Request));
             Assert.Matches("^[0-9]{20}$", request);
             string line = InstallLine(request);
 
@@ -95,7 +81,7 @@ namespace WelriVik.Tests
             var page = new About_UserMan();
             page.FindByName<ListView>("FileListView").SelectedItem = App.UserMans[0];
 
-            string message = Directory.GetFiles(Outbox, "message.txt", SearchOption.AllDirectories).Single();
+            string message = Directory.GetFiles(Path.Combine(_phone.Data, "outbox"), "message.txt", SearchOption.AllDirectories).Single();
             Assert.Equal("Open: " + App.UserMans[0].Url, File.ReadAllText(message).Trim());
         }
 
@@ -104,55 +90,15 @@ namespace WelriVik.Tests
         {
             Assert.False(App.CompressLogFolder(out _));
 
-            string logs = Directory.CreateDirectory(Path.Combine(PhoneFolder.Root, "Logs")).FullName;
+            string logs = Directory.CreateDirectory(Path.Combine(_appFolder, "Logs")).FullName;
             File.WriteAllText(Path.Combine(logs, "app.log"), "INFO|About|Export logs selected\n");
 
             Assert.True(App.CompressLogFolder(out string zip));
-            Assert.StartsWith(Path.Combine(_phone, "cache"), zip);
+            Assert.StartsWith(Path.Combine(_phone.Data, "cache"), zip);
             using (var archive = ZipFile.OpenRead(zip))
             {
                 Assert.Equal("Logs/app.log", archive.Entries.Single().FullName);
             }
-        }
-
-        /// <summary>The app folder on the phone: only what the About jobs use.</summary>
-        internal sealed class PhoneFolder : IFileHelper
-        {
-            public static string Root => Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("DROID_DATA"), "files")).FullName;
-            public string folderPath(bool main) => Root;
-            public void WriteText(string filename, string text) => File.WriteAllText(Path.Combine(Root, filename), text);
-            public string ReadText(string filename) => File.ReadAllText(Path.Combine(Root, filename));
-            public bool Exists(string filename) => File.Exists(Path.Combine(Root, filename));
-            public IEnumerable<string> GetFiles() => Directory.GetFiles(Root);
-            public void Delete(string filename) => File.Delete(Path.Combine(Root, filename));
-            public byte[] readBytes(string filename) => File.ReadAllBytes(Path.Combine(Root, filename));
-            public void writeBytes(string filename, byte[] bytes) => File.WriteAllBytes(Path.Combine(Root, filename), bytes);
-            public void writeBytes(string filename, byte[] bytes, string folder) => throw new NotSupportedException();
-            public bool ExistsFW(string filename) => throw new NotSupportedException();
-            public void ClearDdfsFolder() => throw new NotSupportedException();
-            public bool WriteDdfsFileToPhone(string fileName, byte[] contents) => throw new NotSupportedException();
-            public IEnumerable<string> GetDDFSFiles() => throw new NotSupportedException();
-        }
-
-        /// <summary>Forms needs platform services before pages are built: main-thread work runs at once.</summary>
-        internal sealed class PlainPlatform : IPlatformServices
-        {
-            public bool IsInvokeRequired => false;
-            public string RuntimePlatform => Device.Android;
-            public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
-            public void BeginInvokeOnMainThread(Action action) => action();
-            public Ticker CreateTicker() => throw new NotSupportedException();
-            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-            public string GetHash(string input) => input.GetHashCode().ToString();
-            public string GetMD5Hash(string input) => GetHash(input);
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
-            public Color GetNamedColor(string name) => Color.Default;
-            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-            public void OpenUriAction(Uri uri) { }
-            public void StartTimer(TimeSpan interval, Func<bool> callback) { }
-            public void QuitApplication() { }
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
         }
     }
 }

@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Devices;
 using Plugin.BLE.Abstractions.Exceptions;
 using WelriVik.Communications;
 using WelriVik.optibus;
-using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace WelriVik.Tests
@@ -19,8 +14,8 @@ namespace WelriVik.Tests
     /// The Bluetooth link as the pages use it: the search page's discovery, the connect page's
     /// Connect, and App.CommsConnection's exchanges, against the simulated stick and drive.
     /// </summary>
-    [Collection("Radio")]
-    public class ConnectionTests : IDisposable
+    [Collection("Phone")]
+    public class ConnectionTests
     {
         // One E-less P drive: group 1 parameter 2 defaults to 50 in 0 .. 500.
         const string Ddf = @"<DriveDefinition xmlns='http://www.elrivia.co.uk/DriveDefinition.xsd' driveID='TestDrive'
@@ -33,21 +28,14 @@ namespace WelriVik.Tests
         readonly SimDrive drive;
         readonly OptiBusMessageBuilder builder = new OptiBusMessageBuilder();
 
-        public ConnectionTests()
+        public ConnectionTests(PhoneFixture phone)
         {
-            Device.PlatformServices = new AndroidLikePlatform();
+            phone.Fresh();
             Radio.Clear();
             stick = new OptiStickSmart("Pump room", new byte[] { 0x00, 0x1E, 0xC0, 0x11, 0x22, 0x33 }, 0x1234);
             drive = new SimDrive(DriveDefinitionFile.Parse(Encoding.UTF8.GetBytes(Ddf)), 3, 0x3422);
             stick.Drives.Add(drive);
             Radio.Add(stick);
-        }
-
-        public void Dispose()
-        {
-            (App.CommsConnection as BLEDevice)?.Disconnect().Wait();
-            App.CommsConnection = null;
-            Radio.Clear();
         }
 
         static async Task<Connection> Discover(int seconds = 5)
@@ -173,28 +161,6 @@ namespace WelriVik.Tests
                 new[] { new KeyValuePair<byte, byte[]>(AdvertCompleteLocalName, Encoding.ASCII.GetBytes("Kettle-0000")) };
 
             public override IReadOnlyList<GattService> Services => new GattService[0];
-        }
-
-        /// <summary>Forms needs platform services before Device.RuntimePlatform can be read; this
-        /// one says Android, runs main-thread work at once and has no timers.</summary>
-        sealed class AndroidLikePlatform : IPlatformServices
-        {
-            public bool IsInvokeRequired => false;
-            public string RuntimePlatform => Device.Android;
-            public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
-            public void BeginInvokeOnMainThread(Action action) => action();
-            public Ticker CreateTicker() => throw new NotSupportedException();
-            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
-            public string GetHash(string input) => input.GetHashCode().ToString();
-            public string GetMD5Hash(string input) => GetHash(input);
-            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
-            public Color GetNamedColor(string name) => Color.Default;
-            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-            public void OpenUriAction(Uri uri) { }
-            public void StartTimer(TimeSpan interval, Func<bool> callback) { }
-            public void QuitApplication() { }
-            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
         }
     }
 }

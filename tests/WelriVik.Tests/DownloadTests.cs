@@ -13,25 +13,19 @@ namespace WelriVik.Tests
     /// <summary>
     /// Downloading the drive definitions (DownloadPage's job): DDFUpdateHelper and WebServicesHelper fetch them from
     /// the download server stand-in into the phone's definitions folder, then App loads the signed ones. Each test
-    /// serves its own copy of the sample store and uses a fresh phone folder.
+    /// serves its own copy of the sample store to a fresh phone.
     /// </summary>
+    [Collection("Phone")]
     public class DownloadTests : IDisposable
     {
         private const string EDrive = "E3-230V_01_V0310.ddfs";
         private static readonly string SampleStore = DownloadService.StoreFolder;
-        private readonly string _root = Path.Combine(Path.GetTempPath(), "download-" + Guid.NewGuid().ToString("N"));
         private readonly string _store;
 
-        public DownloadTests()
+        public DownloadTests(PhoneFixture phone)
         {
-            // The phone: its storage is a folder here; fileHelper finds the Android head's file helper through
-            // DependencyService, so that assembly is loaded first.
-            Android.App.Instrumentation.Current.DataDirectory = Path.Combine(_root, "phone");
-            Xamarin.Forms.Forms.Init(Android.App.Application.Context, null);
-            _ = typeof(WelriVik.Droid.MainActivity).Assembly;
-
-            _store = Path.Combine(_root, "store");
-            Directory.CreateDirectory(_store);
+            phone.Fresh();
+            _store = Directory.CreateDirectory(Path.Combine(phone.Data, "store")).FullName;
             foreach (string file in Directory.GetFiles(SampleStore, "*.ddfs"))
                 File.Copy(file, Path.Combine(_store, Path.GetFileName(file)));
             DownloadService.StoreFolder = _store;
@@ -40,7 +34,6 @@ namespace WelriVik.Tests
         public void Dispose()
         {
             DownloadService.StoreFolder = SampleStore;
-            Directory.Delete(_root, true);
         }
 
         /// <summary>One run of the page's download; returns the number of files it announced.</summary>

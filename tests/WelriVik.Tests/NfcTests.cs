@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -15,17 +14,11 @@ using DownloadService = WelriVik.Droid.WebReference.DownloadService;
 
 namespace WelriVik.Tests
 {
-    /// <summary>The phone is one per process (main looper, Forms): these tests run alone, on their own phone.</summary>
-    [CollectionDefinition("NFC phone", DisableParallelization = true)]
-    public class NfcPhoneCollection : ICollectionFixture<NfcTests.PhoneFixture>
-    {
-    }
-
     /// <summary>
     /// Reading and writing the stick's tag as a user does it on the stand-in phone: the main menu's NFC row, the
     /// NFC pages, MainActivity's tag handling and the simulated stick's tag, which holds the stick's data sets.
     /// </summary>
-    [Collection("NFC phone")]
+    [Collection("Phone")]
     public class NfcTests
     {
         private const int PSet = 0xF3, PBlocks = 40;
@@ -36,14 +29,13 @@ namespace WelriVik.Tests
         {
             _phone = phone;
             _shell = phone.Shell;
-            _phone.Phone.HasNfc = true;
-            World.Stick.Locked = true;
-            // A fresh start: the app of the last test and its dialogs are gone.
-            _shell.OnMain(() =>
+            _phone.Fresh();
+            // The sample drive definitions, given to the app as files from another app.
+            foreach (string file in Directory.GetFiles(DownloadService.StoreFolder, "*.ddfs"))
             {
-                _phone.Phone.Task.LastOrDefault()?.FinishAffinity();
-                _phone.Phone.Dialogs.Clear();
-            });
+                _shell.OnMain(() => _phone.Phone.OpenFile(file));
+                _shell.Settle();
+            }
             _shell.OnMain(_phone.Phone.LaunchApp);
             _shell.Settle();
             if (Page() is DisclaimerPage) Do("tap Accept");
@@ -107,7 +99,7 @@ namespace WelriVik.Tests
             Do("answer " + Resource.Generic_OkString);
             Do("tap " + PTitle());
             Assert.IsType<DriveParameterListMenu>(Page());
-            Assert.Equal(_phone.PDriveName, new Parameter_Helper().GetDriveFromBytes(PSetRead().CompressedFileBytes).DriveName);
+            Assert.Equal(PDriveName, new Parameter_Helper().GetDriveFromBytes(PSetRead().CompressedFileBytes).DriveName);
         }
 
         [Fact]
@@ -152,46 +144,7 @@ namespace WelriVik.Tests
             Assert.IsType<NFC_Error>(Page());
         }
 
-        /// <summary>
-        /// A phone with the sample drive definitions (given to the app as files from another app), by the host's
-        /// stick, whose P data set holds a copy of its P drive.
-        /// </summary>
-        public sealed class PhoneFixture : IDisposable
-        {
-            public PhoneFixture()
-            {
-                Data = Path.Combine(Path.GetTempPath(), "droid-nfc-" + Guid.NewGuid().ToString("N"));
-                var ready = new ManualResetEventSlim();
-                new Thread(() =>
-                {
-                    Phone = Program.Start(Data, TextWriter.Null);
-                    ready.Set();
-                    Program.RunMainLoop(Phone);
-                }) { IsBackground = true }.Start();
-                ready.Wait();
-                Shell = new Shell(Phone, TextReader.Null, TextWriter.Null);
-
-                foreach (string file in Directory.GetFiles(DownloadService.StoreFolder, "*.ddfs"))
-                {
-                    Shell.OnMain(() => Phone.OpenFile(file));
-                    Shell.Settle();
-                }
-            }
-
-            /// <summary>The drive whose copy the stick's P data set holds.</summary>
-            public string PDriveName => World.Stick.Drives.Single(d => !d.IsEDrive).Name;
-
-            public string Data { get; }
-
-            public Phone Phone { get; private set; }
-
-            public Shell Shell { get; }
-
-            public void Dispose()
-            {
-                Shell.OnMain(() => Android.OS.Looper.MainLooper.Quit());
-                Directory.Delete(Data, true);
-            }
-        }
+        /// <summary>The drive whose copy the stick's P data set holds.</summary>
+        private static string PDriveName => World.Stick.Drives.Single(d => !d.IsEDrive).Name;
     }
 }

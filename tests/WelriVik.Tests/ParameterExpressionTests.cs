@@ -1,95 +1,92 @@
-using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 using WelriVik.Parameter;
 using Xunit;
 
 namespace WelriVik.Tests
 {
     /// <summary>
-    /// DDF expressions (values, conditions, range and unit selections, display formats) as the
-    /// parameters evaluate them through DDF_functions, its ANTLR lexers and parsers.
+    /// DDF expressions (values, conditions, range and unit selections, display formats) as the parameters of a drive
+    /// built from its definition evaluate them through DDF_functions, its ANTLR lexers and parsers. The drive's
+    /// groups are built in the phone's language setting: a fresh phone.
     /// </summary>
+    [Collection("Phone")]
     public class ParameterExpressionTests
     {
-        // The parameter an expression is evaluated for: it answers PARAM_VALUE, DRIVE_CODE and IS_KW
-        // and records SET_PARAM_VALUE, the calls the parsers make on it.
-        private class DriveParameter : Parameter.Parameter
-        {
-            public readonly Dictionary<string, int> Values = new Dictionary<string, int>();
-            public readonly List<string> Written = new List<string>();
-            public bool Kw = true;
-
-            public override int ParamValue(int group, int param, string modifier) =>
-                Values.TryGetValue($"{group}.{param}.{modifier}", out int value) ? value : 0;
-            public override void SetParamValue(int group, int param, string modifier, int value) =>
-                Written.Add($"{group}.{param}.{modifier}={value}");
-            public override void SetParamValue(int group, int param, string modifier, string value) =>
-                Written.Add($"{group}.{param}.{modifier}={value}");
-            public override bool IsKw() => Kw;
-            public override int DriveCode => 3;
-            public override int DriveSubCode => 0;
-        }
-
-        private class Display : IParamFormatEvaluator
-        {
-            public int GetCurrentValue(int subIndex) => subIndex == 0 ? -1234 : 5;
-            public int GetMax(int subIndex) => 500;
-            public int GetMin(int subIndex) => -500;
-            public int GetBoundary(int subIndex) => 0;
-            public int GetSymbol(int subIndex) => 2;
-            public string Lookup(int lookupIndex) => "Symbol " + lookupIndex;
-            public int GetAbsResult(int val) => System.Math.Abs(val);
-            public int DriveCode => 3;
-            public string DriveDescription => "E3 0.75kW";
-        }
+        // Group 1 of a drive with rating code 3: parameter 5 is read by the expressions, 6 and 7 are set by them, 7
+        // shows a lookup table.
+        private const string Definition =
+            @"<DriveDefinition xmlns='http://www.elrivia.co.uk/DriveDefinition.xsd' driveCommsProtocol='P2' driveID='T1' driveTypeCode='0x2101' firmwareVersion='1.00'>
+                <paramSet language='en'><groups groupName='Basic' groupNumber='1'>
+                  <rangeParameter paramNumber='5'><validRanges>0 .. 100</validRanges><displayResolution internalValueMin='0' internalValueMax='65535' displayResolution='0' /></rangeParameter>
+                  <rangeParameter paramNumber='6'><validRanges>0 .. 100</validRanges><displayResolution internalValueMin='0' internalValueMax='65535' displayResolution='0' /></rangeParameter>
+                  <rangeParameter paramNumber='7' signed='true'><validRanges>-5000 .. 5000</validRanges><units>Hz</units>
+                    <displayFormat><formatString>{0}</formatString><lookup><lookupEntry key='2' text='Reverse' /></lookup></displayFormat>
+                    <displayResolution internalValueMin='-32768' internalValueMax='32767' displayResolution='0' />
+                  </rangeParameter>
+                </groups></paramSet>
+              </DriveDefinition>";
 
         private readonly DDF_functions ddf = new DDF_functions();
+        private readonly DriveDetails drive;
+
+        public ParameterExpressionTests(PhoneFixture phone)
+        {
+            phone.Fresh();
+            drive = new DriveDetails { DriveDefinition = ddf.GetDriveDefinition(XDocument.Parse(Definition)), DriveRatingCode = 3, IsKw = true, DriveDescription = "E3 0.75kW" };
+            ddf.GetParameterGroupsFromDDF(drive);
+        }
+
+        private RangeParameter Param(int number) => (RangeParameter)drive.GroupParameters.Single().driveParams.Single(p => p.ParameterNumber == number);
 
         [Fact]
         public void ValueFollowsParameterValueAndCondition()
         {
-            var p = new DriveParameter();
-            p.Values["1.5.Current"] = 2;
+            Param(5).SetInternalCurrent(0, 2);
             const string text = "if (PARAM_VALUE(1, 5).Current == 2 && IS_KW) { 0x10 + PARAM_VALUE(1,5).Current; } /* frame size */ else { -7; }";
 
-            Assert.Equal(18, ddf.ProcessParamAntlr(text, p));
-            p.Kw = false;
-            Assert.Equal(-7, ddf.ProcessParamAntlr(text, p));
-            Assert.True(ddf.ProcessConditionAntlr("DRIVE_CODE >= 3 || false", p));
-            Assert.False(ddf.ProcessConditionAntlr("(PARAM_VALUE(1,5).Current << 4) != 20h", p));
+            Assert.Equal(18, ddf.ProcessParamAntlr(text, Param(6)));
+            drive.IsKw = false;
+            Assert.Equal(-7, ddf.ProcessParamAntlr(text, Param(6)));
+            Assert.True(ddf.ProcessConditionAntlr("DRIVE_CODE >= 3 || false", Param(6)));
+            Assert.False(ddf.ProcessConditionAntlr("(PARAM_VALUE(1,5).Current << 4) != 20h", Param(6)));
         }
 
         [Fact]
         public void ScriptSetsOtherParameters()
         {
-            var p = new DriveParameter();
-            p.Values["1.5.Current"] = 4;
+            Param(5).SetInternalCurrent(0, 4);
 
-            ddf.ProcessParamAntlr("SET_PARAM_VALUE(1, 6).Max = PARAM_VALUE(1, 5).Current * 10 - 1; SET_PARAM_VALUE(1, 7).Units = \"m/s\";", p);
+            ddf.ProcessParamAntlr("SET_PARAM_VALUE(1, 6).Max = PARAM_VALUE(1, 5).Current * 10 - 1; SET_PARAM_VALUE(1, 7).Units = \"m/s\";", Param(5));
 
-            Assert.Equal(new[] { "1.6.Max=39", "1.7.Units=m/s" }, p.Written);
+            Assert.Equal(39, Param(6).GetInternalMax(0));
+            Assert.Equal("m/s", Param(7).Units);
         }
 
         [Fact]
         public void RangeAndUnitAreSelectedByCondition()
         {
-            var p = new DriveParameter { Kw = false };
+            drive.IsKw = false;
 
-            Assert.Equal("0 .. 50", ddf.ProcessRangeSelectionAntlr("if (DRIVE_CODE == 3) { if (IS_KW) { -100 .. 100, 255; } else { 0 .. 50; } } else { 1 .. 2; }", p));
-            Assert.Equal("HP", ddf.ProcessUnitSelectionAntlr("if (IS_KW) { kW; } else { HP; }", p));
+            Assert.Equal("0 .. 50", ddf.ProcessRangeSelectionAntlr("if (DRIVE_CODE == 3) { if (IS_KW) { -100 .. 100, 255; } else { 0 .. 50; } } else { 1 .. 2; }", Param(6)));
+            Assert.Equal("HP", ddf.ProcessUnitSelectionAntlr("if (IS_KW) { kW; } else { HP; }", Param(6)));
         }
 
         [Fact]
         public void DisplayFormatComputesNumberOrText()
         {
-            Assert.Equal(617, ddf.ProcessParamDisplayAntlr("ABS(CURRENT(0)) >> 1", new Display()));
-            Assert.Equal("Symbol 2", ddf.ProcessParamDisplayAntlr("LOOKUP(SYMBOL(0))", new Display()));
-            Assert.Equal("E3 0.75kW", ddf.ProcessParamDisplayAntlr("driveDescription", new Display()));
+            Param(7).SetInternalCurrent(0, -1234);
+            Param(7).SetInternalSymbol(0, 2);
+
+            Assert.Equal(617, ddf.ProcessParamDisplayAntlr("ABS(CURRENT(0)) >> 1", Param(7)));
+            Assert.Equal("Reverse", ddf.ProcessParamDisplayAntlr("LOOKUP(SYMBOL(0))", Param(7)));
+            Assert.Equal("E3 0.75kW", ddf.ProcessParamDisplayAntlr("driveDescription", Param(7)));
         }
 
         [Fact]
         public void UnfinishedRangeSelectionGivesNoRange()
         {
-            Assert.Null(ddf.ProcessRangeSelectionAntlr("if (DRIVE_CODE == 3) { 0 .. 100", new DriveParameter()));
+            Assert.Null(ddf.ProcessRangeSelectionAntlr("if (DRIVE_CODE == 3) { 0 .. 100", Param(6)));
         }
     }
 }

@@ -11,8 +11,10 @@ namespace WelriVik.Tests
 {
     /// <summary>
     /// The drive and parameter model: a drive's groups and parameters built from its definition,
-    /// and the parameter file that carries its values.
+    /// and the parameter file that carries its values (App's definitions list and the phone's language setting: a
+    /// fresh phone).
     /// </summary>
+    [Collection("Phone")]
     public class ParameterModelTests
     {
         private const string TinyDefinition =
@@ -42,6 +44,11 @@ namespace WelriVik.Tests
                   <description groupNumber='1' paramNumber='1'>Upper limit of the output frequency.</description>
                 </paramDescriptions>
               </DriveDefinition>";
+
+        public ParameterModelTests(PhoneFixture phone)
+        {
+            phone.Fresh();
+        }
 
         private static DriveDetails BuildDrive(DriveDefinition definition, bool isKw)
         {

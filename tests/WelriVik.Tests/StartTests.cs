@@ -1,9 +1,5 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
-using Android.App;
-using DroidHost;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 
@@ -11,17 +7,17 @@ namespace WelriVik.Tests
 {
     /// <summary>
     /// The start of the program as the stand-in phone runs it: the launcher activity (SplashScreen) and MainActivity
-    /// run their own code on the phone's main thread, one phone for these tests.
+    /// run their own code on the phone's main thread.
     /// </summary>
-    public class StartTests : IClassFixture<StartTests.PhoneFixture>
+    [Collection("Phone")]
+    public class StartTests
     {
         readonly PhoneFixture _phone;
 
         public StartTests(PhoneFixture phone)
         {
             _phone = phone;
-            _phone.Shell.OnMain(() => _phone.Phone.Task.LastOrDefault()?.FinishAffinity());
-            _phone.Shell.Settle();
+            _phone.Fresh();
         }
 
         [Fact]
@@ -60,36 +56,6 @@ namespace WelriVik.Tests
             });
             string saved = Directory.GetFiles(Path.Combine(_phone.Data, "sdcard"), Path.GetFileName(file), SearchOption.AllDirectories).Single();
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(saved));
-        }
-
-        /// <summary>A phone whose main thread runs for the tests' lifetime, with its storage in a fresh folder.</summary>
-        public sealed class PhoneFixture : IDisposable
-        {
-            public PhoneFixture()
-            {
-                Data = Path.Combine(Path.GetTempPath(), "droid-test-" + Guid.NewGuid().ToString("N"));
-                var ready = new ManualResetEventSlim();
-                new Thread(() =>
-                {
-                    Phone = Program.Start(Data, TextWriter.Null);
-                    ready.Set();
-                    Program.RunMainLoop(Phone);
-                }) { IsBackground = true }.Start();
-                ready.Wait();
-                Shell = new Shell(Phone, TextReader.Null, TextWriter.Null);
-            }
-
-            public string Data { get; }
-
-            public Phone Phone { get; private set; }
-
-            public Shell Shell { get; }
-
-            public void Dispose()
-            {
-                Shell.OnMain(() => Android.OS.Looper.MainLooper.Quit());
-                Directory.Delete(Data, true);
-            }
         }
     }
 }

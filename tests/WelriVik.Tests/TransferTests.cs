@@ -1,9 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Devices;
+using DroidHost;
 using WelriVik.Communications;
 using WelriVik.Globalisation;
 using WelriVik.Helpers;
@@ -15,55 +15,25 @@ using Xunit;
 
 namespace WelriVik.Tests
 {
-    /// <summary>These tests set the process's phone (storage, Forms, file helper, radio): they run alone.</summary>
-    [CollectionDefinition("Transfer phone", DisableParallelization = true)]
-    public class TransferPhoneCollection
-    {
-    }
-
     /// <summary>
     /// Transfer_Data's jobs through its transfer classes, between the phone's storage and the simulated P drive
     /// (address 2) behind the workshop's stick: parameter sets and PLC programs to the phone and back.
     /// </summary>
-    [Collection("Transfer phone")]
+    [Collection("Phone")]
     public class TransferTests : IDisposable
     {
-        private readonly string _phone = Path.Combine(Path.GetTempPath(), "transfer-" + Guid.NewGuid().ToString("N"));
         private readonly OptiStickSmart _stick;
         private readonly SimDrive _simDrive;
-        private readonly ContentPage _page;
-        private readonly PLC_helper _plcHelper;
+        private readonly ContentPage _page = new ContentPage { IsPlatformEnabled = true };
+        private readonly PLC_helper _plcHelper = new PLC_helper();
 
-        /// <summary>Forms runs on the phone's main thread: one is started here unless a test has started the phone.</summary>
-        static TransferTests()
+        public TransferTests(PhoneFixture phone)
         {
-            if (Android.OS.Looper.MainLooper != null) return;
-            var ready = new ManualResetEventSlim();
-            new Thread(() =>
-            {
-                Android.OS.Looper.PrepareMainLooper();
-                ready.Set();
-                Android.OS.Looper.Loop();
-            }) { IsBackground = true }.Start();
-            ready.Wait();
-        }
-
-        public TransferTests()
-        {
-            Android.App.Instrumentation.Current.DataDirectory = _phone;
-            Environment.SetEnvironmentVariable("DROID_DATA", _phone);
-            Forms.Init(Android.App.Application.Context, null);
-            // The Android head's file helper, also where another test registered its own.
-            var droidFiles = typeof(WelriVik.Droid.MainActivity).Assembly.GetType("WelriVik.Droid.fileHelper");
-            DependencyService.RegisterSingleton((IFileHelper)Activator.CreateInstance(droidFiles));
-            _page = new ContentPage { IsPlatformEnabled = true };
-            _plcHelper = new PLC_helper();
+            phone.Fresh();
             // The user: names a file when asked, and agrees to each message.
             MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, args) => args.SetResult("pump"));
             MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => args.SetResult(true));
-
-            Radio.Clear();
-            _stick = Workshop.Create(WelriVik.Droid.WebReference.DownloadService.StoreFolder);
+            _stick = World.Stick;
             _simDrive = _stick.Drives.Single(d => !d.IsEDrive);
         }
 
@@ -71,10 +41,6 @@ namespace WelriVik.Tests
         {
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt");
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, "Xamarin.SendAlert");
-            (App.CommsConnection as BLEDevice)?.Disconnect().Wait();
-            App.CommsConnection = null;
-            Radio.Clear();
-            if (Directory.Exists(_phone)) Directory.Delete(_phone, true);
         }
 
         /// <summary>Definitions downloaded, the stick found and connected, and the drive at that address read as

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DroidHost;
+using WelriVik.Globalisation;
+using Xunit;
+
+namespace WelriVik.Tests
+{
+    /// <summary>
+    /// The phone and what the app keeps for the whole process (DROID_DATA, DependencyService, the Forms platform, App's
+    /// statics, Devices.Radio) are one per process: the tests that use them run in this collection, one at a time.
+    /// </summary>
+    [CollectionDefinition("Phone", DisableParallelization = true)]
+    public class PhoneCollection : ICollectionFixture<PhoneFixture>
+    {
+    }
+
+    /// <summary>
+    /// The stand-in phone (stubs/DroidHost) with the Android head installed, its main thread running for the tests'
+    /// lifetime. Forms runs on it as the head starts it, with the head's services, also for tests that use the app's
+    /// classes without its activity. Each test begins with Fresh().
+    /// </summary>
+    public sealed class PhoneFixture : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
+        private int _starts;
+
+        public PhoneFixture()
+        {
+            var ready = new ManualResetEventSlim();
+            new Thread(() =>
+            {
+                Phone = Program.Start(NextFolder(), TextWriter.Null);
+                ready.Set();
+                Program.RunMainLoop(Phone);
+            }) { IsBackground = true }.Start();
+            ready.Wait();
+            Shell = new Shell(Phone, TextReader.Null, TextWriter.Null);
+            Shell.OnMain(() => Xamarin.Forms.Forms.Init(Android.App.Application.Context, null));
+        }
+
+        public Phone Phone { get; private set; }
+
+        public Shell Shell { get; }
+
+        /// <summary>The phone's storage for this test.</summary>
+        public string Data => Phone.DataDirectory;
+
+        private string NextFolder() => Directory.CreateDirectory(Path.Combine(_root, (++_starts).ToString())).FullName;
+
+        /// <summary>
+        /// A fresh start: the app of the last test, its dialogs and its link are gone; the phone has empty storage, its
+        /// NFC, the default language and the workshop's devices anew.
+        /// </summary>
+        public void Fresh()
+        {
+            Shell.OnMain(() =>
+            {
+                Phone.Task.LastOrDefault()?.FinishAffinity();
+                Phone.Dialogs.Clear();
+            });
+            Shell.Settle();
+            (App.CommsConnection as BLEDevice)?.Disconnect().Wait();
+            App.CommsConnection = null;
+            App.OpenedByFile = null;
+            Phone.DataDirectory = NextFolder();
+            Environment.SetEnvironmentVariable("DROID_DATA", Data);
+            Phone.HasNfc = true;
+            Resource.Culture = Tips_Resource.Culture = null;
+            World.Create();
+        }
+
+        public void Dispose()
+        {
+            Shell.OnMain(() => Android.OS.Looper.MainLooper.Quit());
+            NLog.LogManager.Configuration = null;
+            Directory.Delete(_root, true);
+        }
+    }
+}
