@@ -19,21 +19,26 @@ namespace WelriVik.Tests
             return bytes;
         }
 
+        private static readonly OptiBusMessageBuilder Builder = new OptiBusMessageBuilder();
+
         [Fact]
         public void ErrorReplyCarriesItsCodeAndText()
         {
-            var reply = new OptiBusErrorMessageReply(Frame("%01FF050000"));
+            var reply = Assert.IsType<OptiBusErrorMessageReply>(Builder.BuildMessage(Frame("%01FF050000")));
             Assert.Equal(0x05, reply.ErrorCode);
             Assert.StartsWith("\"Connection error.", reply.ErrorMessage);
         }
 
         [Fact]
-        public void ReplyWithBadChecksumOrOriginIsRefused()
+        public void FrameWithBadChecksumOriginOrNoEndIsRefused()
         {
             var frame = Frame("%01FF050000");
             frame[frame.Count - 2] ^= 1;
-            Assert.Throws<BadOptiBusMessageException>(() => new OptiBusErrorMessageReply(frame));
-            Assert.Throws<BadOptiBusMessageException>(() => new OptiBusErrorMessageReply(Frame("*01FF050000")));
+            Assert.Throws<BadOptiBusMessageException>(() => Builder.BuildMessage(frame));
+            Assert.Throws<BadOptiBusMessageException>(() => Builder.BuildMessage(Frame("*01FF050000")));
+            frame = Frame("%01FF050000");
+            frame.RemoveAt(frame.Count - 1);
+            Assert.Throws<BadOptiBusMessageException>(() => Builder.BuildMessage(frame));
         }
     }
 }
