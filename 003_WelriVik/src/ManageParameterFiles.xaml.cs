@@ -539,7 +539,7 @@ namespace WelriVik
                         // The firmware file is parsed only after its signature checks out against
                         // the public key. If the signature is invalid, nothing is shown. Any
                         // exception while reading or decoding shows the invalid-file alert.
-                        SignedDataTransfer signedData = SignedDataTransfer.Deserialize(item.Filename);
+                        SignedDataTransfer signedData = SignedDataTransfer.Deserialize(fHelper.folderPath(fHelper.Exists(item.Filename)) + "/" + item.Filename);
                         signedData.SetKey(publicKey);
                         if (signedData.ValidSignature())
                         {

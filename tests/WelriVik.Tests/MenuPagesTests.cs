@@ -1,12 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Nfc;
 using Devices;
 using DroidHost;
 using WelriVik.Communications;
+using WelriVik.Downloads;
 using WelriVik.Helpers;
 using WelriVik.OptibusMessageHelpers;
 using WelriVik.Parameter;
@@ -83,6 +86,30 @@ namespace WelriVik.Tests
 
             Assert.Equal(125, FileValue("Mixer.param", 1, 2));
             new fileHelper().Delete("Mixer.param");
+        }
+
+        [Fact]
+        public void AFirmwareFileShowsItsReleaseNotesOnlyWhenItsSignatureHolds()
+        {
+            byte[] flash = Encoding.UTF8.GetBytes("<FLASH ReleaseNotes='" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Faster transfers.\0")) + "' />");
+            var signed = new SignedDataTransfer { Data = flash };
+            using (var key = RSA.Create())
+            {
+                // The download server's key, kept beside its sample store in the source tree.
+                var dir = new DirectoryInfo(AppContext.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "stubs", "WebReference", "store", "store-key.pem"))) dir = dir.Parent;
+                key.ImportFromPem(File.ReadAllText(Path.Combine(dir.FullName, "stubs", "WebReference", "store", "store-key.pem")));
+                signed.Signature = key.SignData(flash, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            }
+            string path = Path.Combine(new fileHelper().folderPath(false), "Stick.upgas");
+            signed.Serialize(path);
+
+            Assert.Contains("Faster transfers.", _phone.Run("tap Manage Files", "tap Stick.upgas"));
+
+            signed.Data = Encoding.UTF8.GetBytes("<FLASH ReleaseNotes='" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Changed.\0")) + "' />");
+            signed.Serialize(path);
+            Assert.StartsWith("== FILE MANAGER ==", _phone.Run("back", "tap Stick.upgas"));
+            File.Delete(path);
         }
 
         [Fact]
