@@ -98,6 +98,12 @@ namespace WelriVik.Screens
                 case NFC_Main _:
                     NFC_Main.SaveEditedFile = Tuple.Create(_fileName, set);
                     break;
+                case Transfer_Data _:
+                    Transfer_Data.SaveEditedFile = Tuple.Create(_fileName, set);
+                    break;
+                case CopyStickMain _:
+                    CopyStickMain.SaveEditedFile = Tuple.Create(_fileName, set);
+                    break;
             }
         }
 
