@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -207,7 +208,16 @@ namespace WelriVik.Tests
             Shell.OnMain(() =>
             {
                 Forms.Init(Android.App.Application.Context, null);
-                _ = typeof(WelriVik.Droid.MainActivity).Assembly;
+                // Other tests may have started Forms' DependencyService before the Android head and platform were
+                // loaded, or left their own file helper in it: the phone's services are those of the Android side.
+                MethodInfo register = typeof(DependencyService).GetMethods().Single(m => m.Name == "Register" && m.GetGenericArguments().Length == 2);
+                foreach (Assembly side in new[] { typeof(WelriVik.Droid.MainActivity).Assembly, typeof(Xamarin.Forms.Platform.Android.FormsAppCompatActivity).Assembly })
+                    foreach (CustomAttributeData dependency in side.GetCustomAttributesData().Where(d => d.AttributeType == typeof(DependencyAttribute)))
+                    {
+                        var implementor = (Type)dependency.ConstructorArguments[0].Value;
+                        foreach (Type service in implementor.GetInterfaces())
+                            register.MakeGenericMethod(service, implementor).Invoke(null, null);
+                    }
                 foreach (string file in Directory.GetFiles(DownloadService.StoreFolder, "*.ddfs"))
                     new fileHelper().WriteDdfsFileToPhone(Path.GetFileName(file), File.ReadAllBytes(file));
             });
