@@ -62,13 +62,11 @@ namespace WelriVik.Tests
             SaveParameterFile("Fan.param");
 
             Assert.Contains("Fan.param", _phone.Run("tap Manage Files"));
-            _phone.ContextAction("Fan.param", ManageParameterFiles.RenameText);
-            string screen = _phone.Run("answer Blower", "answer OK");
+            string screen = _phone.Run("tap " + ManageParameterFiles.RenameText, "answer Blower", "answer OK");
             Assert.Contains("Blower.param", screen);
             Assert.DoesNotContain("Fan.param", screen);
 
-            _phone.ContextAction("Blower.param", ManageParameterFiles.deleteText);
-            Assert.DoesNotContain("Blower.param", _phone.Run("answer Yes"));
+            Assert.DoesNotContain("Blower.param", _phone.Run("tap " + ManageParameterFiles.deleteText, "answer Yes"));
             Assert.DoesNotContain("Blower.param", new fileHelper().GetFiles());
 
             // Back from the file manager is the main menu: the step page between them has gone.
@@ -256,19 +254,6 @@ namespace WelriVik.Tests
                 Shell.OnMain(() => screen = Shell.Screen.Render());
             }
             return screen;
-        }
-
-        /// <summary>A long press on the file manager's row of that file, then the menu item with that text.</summary>
-        public void ContextAction(string fileName, string action)
-        {
-            Shell.OnMain(() =>
-            {
-                var list = Shell.Screen.Page.FindByName<ListView>("ParameterFileList");
-                var cell = (ViewCell)list.ItemTemplate.CreateContent();
-                cell.BindingContext = ManageParameterFiles.FileList.Cast<FileItem>().Single(f => f.Filename == fileName);
-                ((IMenuItemController)cell.ContextActions.Single(m => m.Text == action)).Activate();
-            });
-            Shell.Settle();
         }
 
         public void Dispose()
