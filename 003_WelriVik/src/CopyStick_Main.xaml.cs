@@ -587,10 +587,13 @@ namespace WelriVik
             return (btDevice as OptistickSmart)?.IsLocked == true ? TransferStatus.TargetLocked : TransferStatus.FailureCommunications;
         }
 
-        /// <summary>Shows a read's progress on the row of its data set.</summary>
+        /// <summary>
+        /// Shows a transfer's progress on the row of its data set, at once when on the main thread
+        /// so that it never lands after the transfer's result.
+        /// </summary>
         private void ShowProgress(Type dataSet, int currentValue, int total)
         {
-            Device.BeginInvokeOnMainThread(() =>
+            void Show()
             {
                 foreach (var file in OptiStickFileList.Where(f => f.TargetType == dataSet))
                 {
@@ -599,7 +602,12 @@ namespace WelriVik
                     file.EndRange = total;
                     file.Progress = currentValue;
                 }
-            });
+            }
+
+            if (Device.IsInvokeRequired)
+                Device.BeginInvokeOnMainThread(Show);
+            else
+                Show();
         }
 
         private void CollectDataSetFromStick(string fileName, BleFileDetails currentTransfer, string extension, DriveDetails drive, TransferStatus status)

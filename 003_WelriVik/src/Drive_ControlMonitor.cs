@@ -159,7 +159,7 @@ namespace WelriVik
 
                 promptconfig.SetCancelText(WelriVik.Globalisation.Resource.Generic_CancelString);
                 promptconfig.SetOkText(WelriVik.Globalisation.Resource.Generic_Commit_string);
-                promptconfig.SetMessage(string.Format(WelriVik.Globalisation.Resource.MonitorAndControl_PleaseInputNumberBetweenXandY, GUIData.SpeedGauge.Minimum, GUIData.SpeedGauge.Maximum));
+                promptconfig.SetMessage(string.Format(WelriVik.Globalisation.Resource.MonitorAndControl_PleaseInputNumberBetweenXandY, GUIData.SpeedGauge.Minimum, GUIData.SpeedGauge.Maximum, Math.Abs(speedRef)));
                 promptconfig.SetTitle(WelriVik.Globalisation.Resource.MonitorAndControl_SetSpeedReference);
                
                 promptconfig.SetInputMode(App.SelectNumericKeyboard());

@@ -33,6 +33,11 @@ namespace Devices
         public bool IsEDrive => Definition.IsEDrive;
 
         public bool Running { get; private set; }
+        /// <summary>The enable input (digital input 1) is closed.</summary>
+        public bool Enabled { get; set; } = true;
+        /// <summary>Where the speed reference comes from: 0 the terminals, 1 the keypad (forward), 2 the
+        /// keypad (forward and reverse). In keypad mode the reference is the keypad's (digital pot) value.</summary>
+        public int ControlMode { get; set; }
         public int TripCode { get; set; }
         public int SpeedReference { get; private set; }
         /// <summary>Words of the PLC program; null when the drive holds none.</summary>
@@ -101,8 +106,8 @@ namespace Devices
                 case 0x21:
                     // State, trip, inputs (bit 0 enable), config, control mode, restart mode, input
                     // function, maximum speed, ramp, pot, motor speed.
-                    return Frame.Hex2(State) + Frame.Hex2(TripCode) + Frame.Hex2(Running ? 1 : 0) + "00" + "00" + "00" + "00"
-                           + Frame.Hex4(1500) + Frame.Hex4(50) + "0000" + Frame.Hex4(Speed);
+                    return Frame.Hex2(State) + Frame.Hex2(TripCode) + Frame.Hex2(Enabled ? 1 : 0) + "00" + Frame.Hex2(ControlMode) + "00" + "00"
+                           + Frame.Hex4(1500) + Frame.Hex4(50) + Frame.Hex4(ControlMode != 0 ? SpeedReference : 0) + Frame.Hex4(Speed);
                 case 0x23:
                     return Frame.Hex4(Current) + Frame.Hex4(Speed) + "01" + "02" + Frame.Hex4(Math.Abs(Speed) / 10)
                            + Frame.Hex4(Definition.IsEDrive ? 325 : 560) + Frame.Hex2(Temperature) + new string('0', 10);

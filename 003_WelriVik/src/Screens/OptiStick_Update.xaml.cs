@@ -12,7 +12,7 @@ namespace WelriVik.Screens
     /// Updates the connected stick's firmware with a .upgas file from the firmware folder. A stick
     /// in normal mode is first sent into its firmware loader (it restarts there, and the user
     /// connects to it again); a stick in its loader takes the file and then leaves the loader.
-    /// The update engine refuses a locked stick.
+    /// The update engine refuses a locked stick, and the brand's features may not allow updates.
     /// </summary>
     public partial class OptiStick_Update : ContentPage
     {
@@ -41,6 +41,8 @@ namespace WelriVik.Screens
             VersionLabel.Text = stick?.StickVersionString;
             SetFile(stick?.StickUpgradeInformation.UpgradeFilename);
             ExitButton.IsVisible = stick != null && stick.IsBootloaderMode;
+            // Stick updates are a feature of the brand; leaving the firmware loader is always offered.
+            UpdateButton.IsEnabled = App.Features.IsOptistickSmartUpdatesAllowed;
 
             var tap = new TapGestureRecognizer();
             tap.Tapped += OnFileEntry_Tapped;
