@@ -15,11 +15,17 @@ using Xunit;
 
 namespace WelriVik.Tests
 {
+    /// <summary>These tests set the process's phone (storage, Forms, file helper, radio): they run alone.</summary>
+    [CollectionDefinition("Transfer phone", DisableParallelization = true)]
+    public class TransferPhoneCollection
+    {
+    }
+
     /// <summary>
     /// Transfer_Data's jobs through its transfer classes, between the phone's storage and the simulated P drive
     /// (address 2) behind the workshop's stick: parameter sets and PLC programs to the phone and back.
     /// </summary>
-    [Collection("Radio")]
+    [Collection("Transfer phone")]
     public class TransferTests : IDisposable
     {
         private readonly string _phone = Path.Combine(Path.GetTempPath(), "transfer-" + Guid.NewGuid().ToString("N"));
@@ -45,8 +51,11 @@ namespace WelriVik.Tests
         public TransferTests()
         {
             Android.App.Instrumentation.Current.DataDirectory = _phone;
+            Environment.SetEnvironmentVariable("DROID_DATA", _phone);
             Forms.Init(Android.App.Application.Context, null);
-            _ = typeof(WelriVik.Droid.MainActivity).Assembly;
+            // The Android head's file helper, also where another test registered its own.
+            var droidFiles = typeof(WelriVik.Droid.MainActivity).Assembly.GetType("WelriVik.Droid.fileHelper");
+            DependencyService.RegisterSingleton((IFileHelper)Activator.CreateInstance(droidFiles));
             _page = new ContentPage { IsPlatformEnabled = true };
             _plcHelper = new PLC_helper();
             // The user: names a file when asked, and agrees to each message.
@@ -65,7 +74,7 @@ namespace WelriVik.Tests
             (App.CommsConnection as BLEDevice)?.Disconnect().Wait();
             App.CommsConnection = null;
             Radio.Clear();
-            Directory.Delete(_phone, true);
+            if (Directory.Exists(_phone)) Directory.Delete(_phone, true);
         }
 
         /// <summary>Definitions downloaded, the stick found and connected, and the drive at that address read as
@@ -120,6 +129,18 @@ namespace WelriVik.Tests
 
             Assert.False(await new TransferData_setToDrive(pDrive).UploadParameter(file, _page, false));
             Assert.Equal(before, _simDrive.Parameters.Select(p => p.Values[0]));
+        }
+
+        [Fact]
+        public async Task FactoryDefaultsChosenOnTheTransferPageResetTheConnectedDrive()
+        {
+            var drive = await ConnectTo(2);
+            var decel = _simDrive.Parameters.Single(p => p.Group == 1 && p.Number == 4);
+            decel.Values[0] = decel.Default + 17;
+            _stick.Locked = false;
+
+            await new Parameter_Helper().SetDriveToDefault(drive, _page, false);
+            Assert.Equal(decel.Default, decel.Values[0]);
         }
 
         [Fact]
