@@ -128,8 +128,7 @@ namespace WelriVik.Tests
         [Fact]
         public async Task TheDrivesParametersAreReadAndAnEditReachesTheDrive()
         {
-            Radio.Clear();
-            OptiStickSmart stick = Workshop.Create(DownloadService.StoreFolder);
+            OptiStickSmart stick = World.Stick;
             var discovery = new BLEDeviceDiscovery();
             var found = new TaskCompletionSource<Connection>();
             discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
@@ -154,7 +153,6 @@ namespace WelriVik.Tests
             {
                 App.CommsConnection = null;
                 await link.Disconnect();
-                Radio.Clear();
             }
         }
 
