@@ -195,6 +195,8 @@ namespace WelriVik
                 return;
             }
 
+            // The root's own navigation: a page that is popped loses its link to the stack.
+            navigation = SessionRoot.Navigation;
             while (navigation.NavigationStack.Count > 0 && navigation.NavigationStack.Last() != SessionRoot)
             {
                 await navigation.PopAsync();

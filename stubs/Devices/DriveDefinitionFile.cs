@@ -27,7 +27,13 @@ namespace Devices
         public int Max = 0xFFFF;
         public bool ReadOnly;
         public bool IsAddress;
+        /// <summary>The bits that hold the address: the whole word, or one part of a composite.</summary>
+        public int AddressShift, AddressMask = 0xFFFF;
         public int[] Values = new int[1];
+
+        public int WithAddress(int word, int address) => (word & ~AddressMask) | ((address << AddressShift) & AddressMask);
+
+        public int AddressIn(int word) => (word & AddressMask) >> AddressShift;
 
         /// <summary>A drive's own copy, its default worked out for the drive's rating and units.</summary>
         public DriveParameter For(int ratingCode, bool isKw)
@@ -124,8 +130,16 @@ namespace Devices
                         foreach (var component in p.Elements().Where(e => e.Name.LocalName == "components"))
                         {
                             var part = new DriveParameter();
-                            ReadLimits(component.Elements().First(e => e.Name.LocalName == "list" || e.Name.LocalName == "range"), part);
-                            packed |= (ParseInt(part.DefaultText) ?? part.Min) << (ParseInt(Value(component, "bitShift")) ?? 0);
+                            var limits = component.Elements().First(e => e.Name.LocalName == "list" || e.Name.LocalName == "range");
+                            ReadLimits(limits, part);
+                            int shift = ParseInt(Value(component, "bitShift")) ?? 0;
+                            packed |= (ParseInt(part.DefaultText) ?? part.Min) << shift;
+                            if (Attr(limits, "isAddressParam") == "true")
+                            {
+                                param.IsAddress = true;
+                                param.AddressShift = shift;
+                                param.AddressMask = ((1 << (ParseInt(Value(component, "bitWidth")) ?? 16)) - 1) << shift;
+                            }
                         }
                         param.Min = 0;
                         param.Max = 0xFFFF;

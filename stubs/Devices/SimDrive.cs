@@ -132,7 +132,7 @@ namespace Devices
             string fw = Frame.Hex4((int)(Definition.FirmwareVersion * 100));
             if (eLayout)
                 return Frame.Hex4(RatingCode) + Frame.Hex4(RatingCode & 0xF) + fw + Checksum16(fw) + fw + Checksum16(fw);
-            return Frame.Hex4(RatingCode) + "0000" + fw + Checksum16(fw) + fw + Checksum16(fw) + "00" + Frame.Hex4(RatingCode & 0xF) + "00";
+            return Frame.Hex4(RatingCode) + "0000" + fw + Checksum16(fw) + fw + Checksum16(fw) + "00" + Frame.Hex4(RatingCode & 0xF);
         }
 
         static string Checksum16(string s) => Frame.Hex4(~s.Sum(c => c));
@@ -164,7 +164,7 @@ namespace Devices
                 error = ErrBadIndex;
                 return null;
             }
-            if (p.IsAddress) p.Values[i3] = Address;
+            if (p.IsAddress) p.Values[i3] = p.WithAddress(p.Values[i3], Address);
             return idx + Frame.Hex4(i3 == 0 ? Monitor(p) : p.Values[i3]) + Frame.Hex4(p.Max) + Frame.Hex4(p.Min) + "0000";
         }
 
@@ -190,7 +190,7 @@ namespace Devices
                 return null;
             }
             p.Values[i3] = signed;
-            if (p.IsAddress) Address = signed;
+            if (p.IsAddress) Address = p.AddressIn(signed);
             return f.Payload;
         }
 
@@ -243,7 +243,7 @@ namespace Devices
                     return null;
                 }
                 foreach (var p in Parameters.Where(p => p.BulkIndex >= index * 8 && p.BulkIndex < index * 8 + 8))
-                    words[p.BulkIndex - index * 8] = p.IsAddress ? Address : p.Values[0];
+                    words[p.BulkIndex - index * 8] = p.IsAddress ? p.WithAddress(p.Values[0], Address) : p.Values[0];
             }
             return Frame.Hex2(index) + string.Concat(words.Select(Frame.Hex4));
         }

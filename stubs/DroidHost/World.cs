@@ -1,5 +1,5 @@
 // The simulated devices around the phone (DroidHost, see Program.cs), from stubs/Devices: an OptiStick Smart in
-// Bluetooth range, whose NFC tag the phone can be held to. The tag reaches the phone's NFC adapter as an Android tag.
+// Bluetooth range, cabled to its drives (Workshop), whose NFC tag the phone can be held to. The tag reaches the phone's NFC adapter as an Android tag.
 using System.IO;
 using System.Linq;
 using Android.Nfc;
@@ -14,8 +14,8 @@ namespace DroidHost
         public static void Create()
         {
             Radio.Clear();
-            Stick = new OptiStickSmart("OptiStick Smart", new byte[] { 0x00, 0x1E, 0xC0, 0x4A, 0x21, 0x07 }, 1000217);
-            Radio.Add(Stick);
+            // The stick with one drive per definition file of the download stand-in's store.
+            Stick = Workshop.Create(Path.Combine(System.AppContext.BaseDirectory, "store"));
         }
 
         /// <summary>The stick's tag as the phone's NFC service sees it while it is held to the phone.</summary>

@@ -96,9 +96,9 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (e.PropertyName == nameof(Application.MainPage)) Refresh();
             };
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => OnMain(() => ShowAlert(args)));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (page, args) => OnMain(() => ShowActionSheet(args)));
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, args) => OnMain(() => ShowPrompt(args)));
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => OnMain(page, () => ShowAlert(args)));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (page, args) => OnMain(page, () => ShowActionSheet(args)));
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, args) => OnMain(page, () => ShowPrompt(args)));
         }
 
         /// <summary>The page on the screen: the newest modal page, or else the main page.</summary>
@@ -186,8 +186,11 @@ namespace Xamarin.Forms.Platform.Android
             _activity.AddContentView(LayoutInflater.From(_activity).Inflate(layout, null));
         }
 
-        void OnMain(Action action)
+        /// <summary>Shows a page's dialog: as on Android, in the page's own activity, while that is not finished.</summary>
+        void OnMain(Element page, Action action)
         {
+            while (page.Parent != null) page = page.Parent;
+            if (page != _application || _activity.IsFinishing) return;
             if (Looper.MyLooper() == Looper.MainLooper) action();
             else _main.Post(action);
         }

@@ -13,6 +13,7 @@ namespace WelriVik.Tests
     /// The start of the program as the stand-in phone runs it: the launcher activity (SplashScreen) and MainActivity
     /// run their own code on the phone's main thread, one phone for these tests.
     /// </summary>
+    [Collection("Radio")]
     public class StartTests : IClassFixture<StartTests.PhoneFixture>
     {
         readonly PhoneFixture _phone;

@@ -112,6 +112,9 @@ namespace WelriVik
                 return;
             }
 
+            // The link is over: the next Connect listens again, so a later loss is reported once.
+            Adapter.DeviceConnectionLost -= Adapter_DeviceConnectionLost;
+            lostHandlerAttached = false;
             // Later sends find no characteristic and return null at once.
             character = null;
             RSSITimerControl(false);

@@ -13,6 +13,8 @@ using WelriVik.Communications;
 namespace WelriVik.Screens
 {
     //Step 1 of connection process
+    // Compiled, so that the list's handlers (private here) are found for the subclasses too.
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class Bluetooth_Detect : ContentPage
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
