@@ -152,6 +152,24 @@ namespace WelriVik.Tests
         }
 
         [Fact]
+        public async Task ALinkLostOnceIsNotReportedAgainWhenTheNextLinkIsLost()
+        {
+            var first = await Connected();
+            int firstLost = 0;
+            first.ConnectionLost += (s, e) => firstLost++;
+            stick.Drop();
+            stick.ComeBack();
+
+            var second = await Connected();
+            var lost = new TaskCompletionSource<bool>();
+            second.ConnectionLost += (s, e) => lost.TrySetResult(true);
+            stick.Drop();
+
+            Assert.True(await lost.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            Assert.Equal(1, firstLost);
+        }
+
+        [Fact]
         public async Task AChangedPinMakesTheStoredPairingStale()
         {
             var link = await Connected();

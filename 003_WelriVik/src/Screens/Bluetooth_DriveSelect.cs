@@ -41,6 +41,7 @@ namespace WelriVik.Screens
 
             InitializeComponent();
             SetupGui();
+            AddUpdateNotification();
             App.DriveSelectScreen = this;
         }
 
