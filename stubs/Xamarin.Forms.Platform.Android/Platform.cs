@@ -86,6 +86,8 @@ namespace Xamarin.Forms.Platform.Android
         List<Page> _shown = new List<Page>();
         bool _refreshPosted;
         bool _toolbarAdded;
+        /// <summary>The platform of the app loaded last, which shows the app's dialogs.</summary>
+        static Platform _showing;
 
         internal Platform(Activity activity, Application application)
         {
@@ -96,6 +98,15 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (e.PropertyName == nameof(Application.MainPage)) Refresh();
             };
+            // The activity of an app loaded before has gone (this stand-in does not destroy activities): its
+            // platform shows no more dialogs.
+            if (_showing != null)
+            {
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(_showing, "Xamarin.SendAlert");
+                MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(_showing, "Xamarin.ShowActionSheet");
+                MessagingCenter.Unsubscribe<Page, PromptArguments>(_showing, "Xamarin.SendPrompt");
+            }
+            _showing = this;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => OnMain(page, () => ShowAlert(args)));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (page, args) => OnMain(page, () => ShowActionSheet(args)));
             MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, args) => OnMain(page, () => ShowPrompt(args)));
@@ -186,11 +197,12 @@ namespace Xamarin.Forms.Platform.Android
             _activity.AddContentView(LayoutInflater.From(_activity).Inflate(layout, null));
         }
 
-        /// <summary>Shows a page's dialog: as on Android, in the page's own activity, while that is not finished.</summary>
+        /// <summary>Shows a page's dialog; a page of an app loaded before (still subscribed to the app's events) has
+        /// none shown here, as Android shows a dialog in its page's own activity.</summary>
         void OnMain(Element page, Action action)
         {
             while (page.Parent != null) page = page.Parent;
-            if (page != _application || _activity.IsFinishing) return;
+            if (page != _application) return;
             if (Looper.MyLooper() == Looper.MainLooper) action();
             else _main.Post(action);
         }
