@@ -12,6 +12,24 @@ using Xunit;
 
 namespace WelriVik.Tests
 {
+    /// <summary>The simulated radio and the stand-in phone are one each per process: their tests run alone.</summary>
+    [CollectionDefinition("Radio", DisableParallelization = true)]
+    public class RadioCollection
+    {
+    }
+
+    /// <summary>Forms looks for the platform's services ([assembly: Dependency]) once, in the assemblies loaded by
+    /// then: the phone's are loaded before any test, as a phone has them before the app starts.</summary>
+    static class PhoneAssemblies
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Load()
+        {
+            _ = typeof(WelriVik.Droid.MainActivity).Assembly;
+            _ = typeof(Xamarin.Forms.Platform.Android.Platform).Assembly;
+        }
+    }
+
     /// <summary>
     /// From the main menu to a drive, as the user does it on the stand-in phone: find the stick, connect (with the
     /// stick's forced PIN change), list its drives, open one, and lose the link. Each test starts the app afresh
@@ -32,6 +50,9 @@ namespace WelriVik.Tests
             });
             _phone.Shell.Settle();
             _phone.Shell.OnMain(World.Create);
+            // The phone's file helper, also where a test before registered its own.
+            var droidFiles = typeof(WelriVik.Droid.MainActivity).Assembly.GetType("WelriVik.Droid.fileHelper");
+            Xamarin.Forms.DependencyService.RegisterSingleton((WelriVik.Helpers.IFileHelper)Activator.CreateInstance(droidFiles));
             // The definitions the phone has downloaded before, in its definitions folder.
             _phone.Shell.OnMain(() =>
             {
@@ -89,8 +110,10 @@ namespace WelriVik.Tests
         void ConnectToStick()
         {
             _phone.Shell.OnMain(_phone.Phone.LaunchApp);
-            // The menu loads the definitions once the user has granted the permissions.
-            WaitUntil(top => top.Contains("Connect To Drive") && App.DriveDefinitionsList.Count == 2, "main menu with the definitions loaded");
+            // The menu asks for the permissions first, then loads the definitions.
+            WaitUntil(top => top.Contains("Connect To Drive") && App.DriveDefinitionsList.Count == 2
+                             && WelriVik.Helpers.PermissionHelper.CheckAllPermissionsStatus().Result is var granted
+                             && granted.LocationGranted && granted.StorageGranted, "main menu with the permissions granted");
             Do("tap Connect To Drive");
             WaitFor(Stick.Name);
             Do("tap " + Stick.Name);
