@@ -12,61 +12,28 @@ using Xunit;
 
 namespace WelriVik.Tests
 {
-    /// <summary>The simulated radio and the stand-in phone are one each per process: their tests run alone.</summary>
-    [CollectionDefinition("Radio", DisableParallelization = true)]
-    public class RadioCollection
-    {
-    }
-
-    /// <summary>Forms looks for the platform's services ([assembly: Dependency]) once, in the assemblies loaded by
-    /// then: the phone's are loaded before any test, as a phone has them before the app starts.</summary>
-    static class PhoneAssemblies
-    {
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Load()
-        {
-            _ = typeof(WelriVik.Droid.MainActivity).Assembly;
-            _ = typeof(Xamarin.Forms.Platform.Android.Platform).Assembly;
-        }
-    }
-
     /// <summary>
     /// From the main menu to a drive, as the user does it on the stand-in phone: find the stick, connect (with the
     /// stick's forced PIN change), list its drives, open one, and lose the link. Each test starts the app afresh
     /// next to a new locked stick with the E and P drives of the sample definitions (addresses 1 and 2).
     /// </summary>
-    [Collection("Radio")]
-    public class DrivePathTests : IClassFixture<StartTests.PhoneFixture>, IDisposable
+    [Collection("Phone")]
+    public class DrivePathTests
     {
-        readonly StartTests.PhoneFixture _phone;
+        readonly PhoneFixture _phone;
 
-        public DrivePathTests(StartTests.PhoneFixture phone)
+        public DrivePathTests(PhoneFixture phone)
         {
             _phone = phone;
-            _phone.Shell.OnMain(() =>
-            {
-                _phone.Phone.Task.LastOrDefault()?.FinishAffinity();
-                foreach (var dialog in _phone.Phone.Dialogs.ToList()) dialog.Dismiss();
-            });
-            _phone.Shell.Settle();
-            _phone.Shell.OnMain(World.Create);
-            // The phone's file helper, also where a test before registered its own.
-            var droidFiles = typeof(WelriVik.Droid.MainActivity).Assembly.GetType("WelriVik.Droid.fileHelper");
-            Xamarin.Forms.DependencyService.RegisterSingleton((WelriVik.Helpers.IFileHelper)Activator.CreateInstance(droidFiles));
-            // The definitions the phone has downloaded before, in its definitions folder.
-            _phone.Shell.OnMain(() =>
-            {
-                string folder = Android.App.Application.Context.GetExternalFilesDir(null).AbsolutePath + APP_Resource.App_Directory + "/ddfs/";
-                Directory.CreateDirectory(folder);
-                foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "store"), "*.ddfs"))
-                    File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
-            });
-        }
-
-        public void Dispose()
-        {
-            (App.CommsConnection as BLEDevice)?.Disconnect().Wait();
-            App.CommsConnection = null;
+            _phone.Fresh();
+            // The definitions the phone has downloaded before, in its definitions folder, loaded.
+            string folder = Android.App.Application.Context.GetExternalFilesDir(null).AbsolutePath + APP_Resource.App_Directory + "/ddfs/";
+            Directory.CreateDirectory(folder);
+            foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "store"), "*.ddfs"))
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            App.InitTask();
+            App.GetDdFs.Start();
+            App.GetDdFs.Wait();
         }
 
         OptiStickSmart Stick => World.Stick;
@@ -110,9 +77,8 @@ namespace WelriVik.Tests
         void ConnectToStick()
         {
             _phone.Shell.OnMain(_phone.Phone.LaunchApp);
-            // The menu asks for the permissions first, then loads the definitions.
-            WaitUntil(top => top.Contains("Connect To Drive") && App.DriveDefinitionsList.Count == 2
-                             && WelriVik.Helpers.PermissionHelper.CheckAllPermissionsStatus().Result is var granted
+            // The menu asks for the permissions first.
+            WaitUntil(top => top.Contains("Connect To Drive") && WelriVik.Helpers.PermissionHelper.CheckAllPermissionsStatus().Result is var granted
                              && granted.LocationGranted && granted.StorageGranted, "main menu with the permissions granted");
             Do("tap Connect To Drive");
             WaitFor(Stick.Name);
