@@ -78,9 +78,9 @@ namespace WelriVik.Tests
         {
             _phone.Shell.OnMain(_phone.Phone.LaunchApp);
             // The menu asks for the permissions first.
-            WaitUntil(top => top.Contains("Connect To Drive") && WelriVik.Helpers.PermissionHelper.CheckAllPermissionsStatus().Result is var granted
+            WaitUntil(top => top.Contains(Resource.PrimaryScreen_ConnectToDrive_BT) && WelriVik.Helpers.PermissionHelper.CheckAllPermissionsStatus().Result is var granted
                              && granted.LocationGranted && granted.StorageGranted, "main menu with the permissions granted");
-            Do("tap Connect To Drive");
+            Do("tap " + Resource.PrimaryScreen_ConnectToDrive_BT);
             WaitFor(Stick.Name);
             Do("tap " + Stick.Name);
             WaitFor(Resource.PinPadPrompt);
