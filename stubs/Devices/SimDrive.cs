@@ -169,7 +169,7 @@ namespace Devices
                 error = ErrBadIndex;
                 return null;
             }
-            if (p.IsAddress) p.Values[i3] = Address;
+            if (p.IsAddress) p.Values[i3] = p.WithAddress(p.Values[i3], Address);
             return idx + Frame.Hex4(i3 == 0 ? Monitor(p) : p.Values[i3]) + Frame.Hex4(p.Max) + Frame.Hex4(p.Min) + "0000";
         }
 
@@ -195,7 +195,7 @@ namespace Devices
                 return null;
             }
             p.Values[i3] = signed;
-            if (p.IsAddress) Address = signed;
+            if (p.IsAddress) Address = p.AddressIn(signed);
             return f.Payload;
         }
 
@@ -248,7 +248,7 @@ namespace Devices
                     return null;
                 }
                 foreach (var p in Parameters.Where(p => p.BulkIndex >= index * 8 && p.BulkIndex < index * 8 + 8))
-                    words[p.BulkIndex - index * 8] = p.IsAddress ? Address : p.Values[0];
+                    words[p.BulkIndex - index * 8] = p.IsAddress ? p.WithAddress(p.Values[0], Address) : p.Values[0];
             }
             return Frame.Hex2(index) + string.Concat(words.Select(Frame.Hex4));
         }

@@ -107,9 +107,9 @@ namespace Xamarin.Forms.Platform.Android
                 MessagingCenter.Unsubscribe<Page, PromptArguments>(_showing, "Xamarin.SendPrompt");
             }
             _showing = this;
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => OnMain(() => ShowAlert(args)));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (page, args) => OnMain(() => ShowActionSheet(args)));
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, args) => OnMain(() => ShowPrompt(args)));
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, args) => OnMain(page, () => ShowAlert(args)));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (page, args) => OnMain(page, () => ShowActionSheet(args)));
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, args) => OnMain(page, () => ShowPrompt(args)));
         }
 
         /// <summary>The page on the screen: the newest modal page, or else the main page.</summary>
@@ -197,8 +197,12 @@ namespace Xamarin.Forms.Platform.Android
             _activity.AddContentView(LayoutInflater.From(_activity).Inflate(layout, null));
         }
 
-        void OnMain(Action action)
+        /// <summary>Shows a page's dialog; a page of an app loaded before (still subscribed to the app's events) has
+        /// none shown here, as Android shows a dialog in its page's own activity.</summary>
+        void OnMain(Element page, Action action)
         {
+            while (page.Parent != null) page = page.Parent;
+            if (page != _application) return;
             if (Looper.MyLooper() == Looper.MainLooper) action();
             else _main.Post(action);
         }
