@@ -56,6 +56,14 @@ namespace WelriVik.Tests
             });
             string saved = Directory.GetFiles(Path.Combine(_phone.Data, "sdcard"), Path.GetFileName(file), SearchOption.AllDirectories).Single();
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(saved));
+
+            // A file of a type the app does not know is not saved, and the failure is kept for the main menu.
+            string unknown = Path.Combine(_phone.Data, "notes.txt");
+            File.WriteAllText(unknown, "x");
+            _phone.Shell.OnMain(() => _phone.Phone.OpenFile(unknown));
+            _phone.Shell.Settle();
+            Assert.False(App.OpenedByFile.SaveSucess);
+            Assert.Equal("failed", App.OpenedByFile.FileName);
         }
     }
 }
