@@ -1,49 +1,13 @@
-using System.Collections.Generic;
-
 namespace WelriVik.optibus
 {
     /// <summary>
-    /// Writes a list of values from the given indexes on: the parameter read frame with the data
-    /// (four ASCII hex characters a value) added as it is between index3 and the checksum.
+    /// Writes a list of values from the given indexes on: the frame of a single parameter write with the data (four
+    /// ASCII hex characters a value) between index3 and the checksum.
     /// </summary>
-    public class Optibus_ParameterListWrite : OptiBusRequestMessage
+    public class Optibus_ParameterListWrite : OptiBus_Set_ParameterMessage
     {
-        public Optibus_ParameterListWrite(int cmd, int addr, int index1, int index2, int index3, byte[] data) : base(cmd, addr)
+        public Optibus_ParameterListWrite(int cmd, int addr, int index1, int index2, int index3, byte[] data) : base(cmd, addr, index1, index2, index3, data)
         {
-            Message = new List<byte>();
-            var addressBytes = GetAsciiBytes(IntToAddressCommandString(addr));
-            var cmdBytes = GetAsciiBytes(IntToAddressCommandString(cmd));
-            var index1Bytes = GetAsciiBytes(IntToAddressCommandString(index1));
-            var index2Bytes = GetAsciiBytes(IntToAddressCommandString(index2));
-            var index3Bytes = GetAsciiBytes(IntToAddressCommandString(index3));
-
-            Message.Add(StartFlag);
-
-            Message.Add(addressBytes[0]);
-            Message.Add(addressBytes[1]);
-
-            Message.Add(cmdBytes[0]);
-            Message.Add(cmdBytes[1]);
-
-            Message.Add(index1Bytes[0]);
-            Message.Add(index1Bytes[1]);
-            Message.Add(index2Bytes[0]);
-            Message.Add(index2Bytes[1]);
-            Message.Add(index3Bytes[0]);
-            Message.Add(index3Bytes[1]);
-
-            foreach (byte b in data)
-            {
-                Message.Add(b);
-            }
-
-            var checkSumBytes = GetChecksum(Message.ToArray(), 1, Message.Count - 1);
-            Message.Add(checkSumBytes[0]);
-            Message.Add(checkSumBytes[1]);
-
-            Message.Add(EndFlag);
-
-            UpdateMessageType();
         }
     }
 }
