@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -18,7 +17,6 @@ using WelriVik.Screens;
 using Xamarin.Forms;
 using Xunit;
 using DownloadService = WelriVik.Droid.WebReference.DownloadService;
-using Shell = DroidHost.Shell;
 
 namespace WelriVik.Tests
 {
@@ -26,15 +24,48 @@ namespace WelriVik.Tests
     /// The pages that the main menu and the drive menu open (the file manager, the virtual drive setup, the
     /// parameter groups after reading a drive, the NFC error page), used as a user does on the stand-in phone.
     /// </summary>
-    [Collection(MenuPhone.Name)]
+    [Collection("Phone")]
     public class MenuPagesTests
     {
-        readonly MenuPhone _phone;
+        readonly PhoneFixture _phone;
 
-        public MenuPagesTests(MenuPhone phone)
+        /// <summary>
+        /// The phone's storage holds the sample drive definitions and the permissions its user granted before. The
+        /// start pages are not part of these jobs: each test begins at a new main menu.
+        /// </summary>
+        public MenuPagesTests(PhoneFixture phone)
         {
             _phone = phone;
-            _phone.ShowMainMenu();
+            _phone.Fresh();
+            Directory.CreateDirectory(Path.Combine(_phone.Data, "shared_prefs"));
+            File.WriteAllLines(Path.Combine(_phone.Data, "shared_prefs", "granted-permissions.txt"), new[]
+            {
+                "android.permission.ACCESS_COARSE_LOCATION", "android.permission.ACCESS_FINE_LOCATION",
+                "android.permission.READ_EXTERNAL_STORAGE", "android.permission.WRITE_EXTERNAL_STORAGE"
+            });
+            foreach (string file in Directory.GetFiles(DownloadService.StoreFolder, "*.ddfs"))
+                new fileHelper().WriteDdfsFileToPhone(Path.GetFileName(file), File.ReadAllBytes(file));
+            _phone.Shell.OnMain(_phone.Phone.LaunchApp);
+            _phone.Shell.Settle();
+            App.InitTask();
+            App.GetDdFs.Start();
+            App.GetDdFs.Wait();
+            _phone.Shell.OnMain(() => Application.Current.MainPage = new NavigationPage(new MainMenu()));
+            _phone.Shell.Settle();
+        }
+
+        /// <summary>Runs the user's commands, each once the app has settled; returns the screen after the last.</summary>
+        string Run(params string[] commands)
+        {
+            string screen = null;
+            _phone.Shell.OnMain(() => screen = _phone.Shell.Screen.Render());
+            foreach (string command in commands)
+            {
+                _phone.Shell.Execute(command);
+                _phone.Shell.Settle();
+                _phone.Shell.OnMain(() => screen = _phone.Shell.Screen.Render());
+            }
+            return screen;
         }
 
         /// <summary>A parameter file for the sample P drive, as the app writes one, saved on the phone.</summary>
@@ -61,16 +92,16 @@ namespace WelriVik.Tests
         {
             SaveParameterFile("Fan.param");
 
-            Assert.Contains("Fan.param", _phone.Run("tap Manage Files"));
-            string screen = _phone.Run("tap " + ManageParameterFiles.RenameText, "answer Blower", "answer OK");
+            Assert.Contains("Fan.param", Run("tap Manage Files"));
+            string screen = Run("tap " + ManageParameterFiles.RenameText, "answer Blower", "answer OK");
             Assert.Contains("Blower.param", screen);
             Assert.DoesNotContain("Fan.param", screen);
 
-            Assert.DoesNotContain("Blower.param", _phone.Run("tap " + ManageParameterFiles.deleteText, "answer Yes"));
+            Assert.DoesNotContain("Blower.param", Run("tap " + ManageParameterFiles.deleteText, "answer Yes"));
             Assert.DoesNotContain("Blower.param", new fileHelper().GetFiles());
 
             // Back from the file manager is the main menu: the step page between them has gone.
-            Assert.Contains("Manage Files", _phone.Run("back"));
+            Assert.Contains("Manage Files", Run("back"));
         }
 
         [Fact]
@@ -78,10 +109,10 @@ namespace WelriVik.Tests
         {
             SaveParameterFile("Mixer.param");
 
-            _phone.Run("tap Manage Files", "tap Mixer.param");
-            Assert.StartsWith("== DETAILS ==", _phone.Run("wait 1"));
-            _phone.Run("tap Basic parameters", "tap P1-02", "tap Minimum frequency", "answer 12.5", "back", "back", "back", "wait 1.5");
-            Assert.StartsWith("== FILE MANAGER ==", _phone.Run("answer Confirm", "answer Save & Overwrite", "answer OK"));
+            Run("tap Manage Files", "tap Mixer.param");
+            Assert.StartsWith("== DETAILS ==", Run("wait 1"));
+            Run("tap Basic parameters", "tap P1-02", "tap Minimum frequency", "answer 12.5", "back", "back", "back", "wait 1.5");
+            Assert.StartsWith("== FILE MANAGER ==", Run("answer Confirm", "answer Save & Overwrite", "answer OK"));
 
             Assert.Equal(125, FileValue("Mixer.param", 1, 2));
             new fileHelper().Delete("Mixer.param");
@@ -103,19 +134,19 @@ namespace WelriVik.Tests
             string path = Path.Combine(new fileHelper().folderPath(false), "Stick.upgas");
             signed.Serialize(path);
 
-            Assert.Contains("Faster transfers.", _phone.Run("tap Manage Files", "tap Stick.upgas"));
+            Assert.Contains("Faster transfers.", Run("tap Manage Files", "tap Stick.upgas"));
 
             signed.Data = Encoding.UTF8.GetBytes("<FLASH ReleaseNotes='" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Changed.\0")) + "' />");
             signed.Serialize(path);
-            Assert.StartsWith("== FILE MANAGER ==", _phone.Run("back", "tap Stick.upgas"));
+            Assert.StartsWith("== FILE MANAGER ==", Run("back", "tap Stick.upgas"));
             File.Delete(path);
         }
 
         [Fact]
         public void AVirtualDriveIsSavedAsAParameterFile()
         {
-            _phone.Run("tap Manage Files", "tap Create New File", "type #1 Pump", "pick #2 P2-400V", "pick #4 kW", "pick #5 1.5");
-            string screen = _phone.Run("tap Create Parameter Set", "answer Confirm", "answer OK");
+            Run("tap Manage Files", "tap Create New File", "type #1 Pump", "pick #2 P2-400V", "pick #4 kW", "pick #5 1.5");
+            string screen = Run("tap Create Parameter Set", "answer Confirm", "answer OK");
 
             Assert.StartsWith("== FILE MANAGER ==", screen);
             Assert.Contains("Pump.param", screen);
@@ -142,12 +173,12 @@ namespace WelriVik.Tests
                 DriveDetails drive = await new SearchForDriveHelper().GetDriveDetails(1);
                 _phone.Shell.OnMain(() => Application.Current.MainPage.Navigation.PushAsync(new Drive_ModeSelect(drive)));
 
-                Assert.StartsWith("== DETAILS ==", _phone.Run("tap Edit Parameters", "wait 1"));
-                _phone.Run("tap Basic parameters", "tap P1-02", "tap Minimum speed limit", "answer Yes", "answer 10.0", "wait 1");
+                Assert.StartsWith("== DETAILS ==", Run("tap Edit Parameters", "wait 1"));
+                Run("tap Basic parameters", "tap P1-02", "tap Minimum speed limit", "answer Yes", "answer 10.0", "wait 1");
                 Assert.Equal(100, stick.Drives[0].Parameters.Single(p => p.Group == 1 && p.Number == 2).Values[0]);
 
                 // The read's waiting screen has given its place to the groups.
-                Assert.StartsWith("== SELECT DRIVE MODE ==", _phone.Run("back", "back", "back"));
+                Assert.StartsWith("== SELECT DRIVE MODE ==", Run("back", "back", "back"));
             }
             finally
             {
@@ -163,8 +194,8 @@ namespace WelriVik.Tests
             adapter.IsEnabled = false;
             try
             {
-                Assert.StartsWith("== NFC NOT ENABLED ==", _phone.Run("tap Connect Via NFC"));
-                _phone.Run("tap Settings");
+                Assert.StartsWith("== NFC NOT ENABLED ==", Run("tap Connect Via NFC"));
+                Run("tap Settings");
                 Assert.Contains("android.settings.NFC_SETTINGS", _phone.Output.ToString());
             }
             finally
@@ -172,97 +203,5 @@ namespace WelriVik.Tests
                 adapter.IsEnabled = true;
             }
         }
-    }
-
-    /// <summary>
-    /// The phone for these tests, its main thread running for their lifetime: its storage holds the sample drive
-    /// definitions and the permissions its user granted before. The start pages are not part of these jobs: each
-    /// test begins at the main menu.
-    /// </summary>
-    public sealed class MenuPhone : IDisposable
-    {
-        public const string Name = "Menu phone";
-
-        public MenuPhone()
-        {
-            Data = Path.Combine(Path.GetTempPath(), "menu-phone-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(Data, "shared_prefs"));
-            File.WriteAllLines(Path.Combine(Data, "shared_prefs", "granted-permissions.txt"), new[]
-            {
-                "android.permission.ACCESS_COARSE_LOCATION", "android.permission.ACCESS_FINE_LOCATION",
-                "android.permission.READ_EXTERNAL_STORAGE", "android.permission.WRITE_EXTERNAL_STORAGE"
-            });
-            var ready = new ManualResetEventSlim();
-            new Thread(() =>
-            {
-                Phone = Program.Start(Data, Output);
-                ready.Set();
-                Program.RunMainLoop(Phone);
-            }) { IsBackground = true }.Start();
-            ready.Wait();
-            Shell = new Shell(Phone, TextReader.Null, TextWriter.Null);
-            Shell.OnMain(() =>
-            {
-                Forms.Init(Android.App.Application.Context, null);
-                // Other tests may have started Forms' DependencyService before the Android head and platform were
-                // loaded, or left their own file helper in it: the phone's services are those of the Android side.
-                MethodInfo register = typeof(DependencyService).GetMethods().Single(m => m.Name == "Register" && m.GetGenericArguments().Length == 2);
-                foreach (Assembly side in new[] { typeof(WelriVik.Droid.MainActivity).Assembly, typeof(Xamarin.Forms.Platform.Android.FormsAppCompatActivity).Assembly })
-                    foreach (CustomAttributeData dependency in side.GetCustomAttributesData().Where(d => d.AttributeType == typeof(DependencyAttribute)))
-                    {
-                        var implementor = (Type)dependency.ConstructorArguments[0].Value;
-                        foreach (Type service in implementor.GetInterfaces())
-                            register.MakeGenericMethod(service, implementor).Invoke(null, null);
-                    }
-                foreach (string file in Directory.GetFiles(DownloadService.StoreFolder, "*.ddfs"))
-                    new fileHelper().WriteDdfsFileToPhone(Path.GetFileName(file), File.ReadAllBytes(file));
-            });
-            Shell.OnMain(Phone.LaunchApp);
-            Shell.Settle();
-        }
-
-        public string Data { get; }
-
-        public Phone Phone { get; private set; }
-
-        public Shell Shell { get; }
-
-        /// <summary>What the phone has printed (what the system was asked to open...).</summary>
-        public StringWriter Output { get; } = new StringWriter();
-
-        /// <summary>A new main menu, with the drive definitions on the phone loaded.</summary>
-        public void ShowMainMenu()
-        {
-            App.InitTask();
-            App.GetDdFs.Start();
-            App.GetDdFs.Wait();
-            Shell.OnMain(() => Application.Current.MainPage = new NavigationPage(new MainMenu()));
-            Shell.Settle();
-        }
-
-        /// <summary>Runs the user's commands, each once the app has settled; returns the screen after the last.</summary>
-        public string Run(params string[] commands)
-        {
-            string screen = null;
-            Shell.OnMain(() => screen = Shell.Screen.Render());
-            foreach (string command in commands)
-            {
-                Shell.Execute(command);
-                Shell.Settle();
-                Shell.OnMain(() => screen = Shell.Screen.Render());
-            }
-            return screen;
-        }
-
-        public void Dispose()
-        {
-            Shell.OnMain(() => Android.OS.Looper.MainLooper.Quit());
-            Directory.Delete(Data, true);
-        }
-    }
-
-    [CollectionDefinition(MenuPhone.Name, DisableParallelization = true)]
-    public class MenuPhoneCollection : ICollectionFixture<MenuPhone>
-    {
     }
 }

@@ -32,7 +32,7 @@ namespace WelriVik.Tests
             var ready = new ManualResetEventSlim();
             new Thread(() =>
             {
-                Phone = Program.Start(NextFolder(), TextWriter.Null);
+                Phone = Program.Start(NextFolder(), Output);
                 ready.Set();
                 Program.RunMainLoop(Phone);
             }) { IsBackground = true }.Start();
@@ -42,6 +42,9 @@ namespace WelriVik.Tests
         }
 
         public Phone Phone { get; private set; }
+
+        /// <summary>What the phone has printed (what the system was asked to open...).</summary>
+        public StringWriter Output { get; } = new StringWriter();
 
         public Shell Shell { get; }
 
