@@ -29,43 +29,11 @@ namespace WelriVik.Tests
     {
         readonly PhoneFixture _phone;
 
-        /// <summary>
-        /// The phone's storage holds the sample drive definitions and the permissions its user granted before. The
-        /// start pages are not part of these jobs: each test begins at a new main menu.
-        /// </summary>
         public MenuPagesTests(PhoneFixture phone)
         {
             _phone = phone;
             _phone.Fresh();
-            Directory.CreateDirectory(Path.Combine(_phone.Data, "shared_prefs"));
-            File.WriteAllLines(Path.Combine(_phone.Data, "shared_prefs", "granted-permissions.txt"), new[]
-            {
-                "android.permission.ACCESS_COARSE_LOCATION", "android.permission.ACCESS_FINE_LOCATION",
-                "android.permission.READ_EXTERNAL_STORAGE", "android.permission.WRITE_EXTERNAL_STORAGE"
-            });
-            foreach (string file in Directory.GetFiles(DownloadService.StoreFolder, "*.ddfs"))
-                new fileHelper().WriteDdfsFileToPhone(Path.GetFileName(file), File.ReadAllBytes(file));
-            _phone.Shell.OnMain(_phone.Phone.LaunchApp);
-            _phone.Shell.Settle();
-            App.InitTask();
-            App.GetDdFs.Start();
-            App.GetDdFs.Wait();
-            _phone.Shell.OnMain(() => Application.Current.MainPage = new NavigationPage(new MainMenu()));
-            _phone.Shell.Settle();
-        }
-
-        /// <summary>Runs the user's commands, each once the app has settled; returns the screen after the last.</summary>
-        string Run(params string[] commands)
-        {
-            string screen = null;
-            _phone.Shell.OnMain(() => screen = _phone.Shell.Screen.Render());
-            foreach (string command in commands)
-            {
-                _phone.Shell.Execute(command);
-                _phone.Shell.Settle();
-                _phone.Shell.OnMain(() => screen = _phone.Shell.Screen.Render());
-            }
-            return screen;
+            _phone.ShowMainMenu();
         }
 
         /// <summary>A parameter file for the sample P drive, as the app writes one, saved on the phone.</summary>
@@ -92,16 +60,16 @@ namespace WelriVik.Tests
         {
             SaveParameterFile("Fan.param");
 
-            Assert.Contains("Fan.param", Run("tap Manage Files"));
-            string screen = Run("tap " + ManageParameterFiles.RenameText, "answer Blower", "answer OK");
+            Assert.Contains("Fan.param", _phone.Run("tap Manage Files"));
+            string screen = _phone.Run("tap " + ManageParameterFiles.RenameText, "answer Blower", "answer OK");
             Assert.Contains("Blower.param", screen);
             Assert.DoesNotContain("Fan.param", screen);
 
-            Assert.DoesNotContain("Blower.param", Run("tap " + ManageParameterFiles.deleteText, "answer Yes"));
+            Assert.DoesNotContain("Blower.param", _phone.Run("tap " + ManageParameterFiles.deleteText, "answer Yes"));
             Assert.DoesNotContain("Blower.param", new fileHelper().GetFiles());
 
             // Back from the file manager is the main menu: the step page between them has gone.
-            Assert.Contains("Manage Files", Run("back"));
+            Assert.Contains("Manage Files", _phone.Run("back"));
         }
 
         [Fact]
@@ -109,10 +77,10 @@ namespace WelriVik.Tests
         {
             SaveParameterFile("Mixer.param");
 
-            Run("tap Manage Files", "tap Mixer.param");
-            Assert.StartsWith("== DETAILS ==", Run("wait 1"));
-            Run("tap Basic parameters", "tap P1-02", "tap Minimum frequency", "answer 12.5", "back", "back", "back", "wait 1.5");
-            Assert.StartsWith("== FILE MANAGER ==", Run("answer Confirm", "answer Save & Overwrite", "answer OK"));
+            _phone.Run("tap Manage Files", "tap Mixer.param");
+            Assert.StartsWith("== DETAILS ==", _phone.Run("wait 1"));
+            _phone.Run("tap Basic parameters", "tap P1-02", "tap Minimum frequency", "answer 12.5", "back", "back", "back", "wait 1.5");
+            Assert.StartsWith("== FILE MANAGER ==", _phone.Run("answer Confirm", "answer Save & Overwrite", "answer OK"));
 
             Assert.Equal(125, FileValue("Mixer.param", 1, 2));
             new fileHelper().Delete("Mixer.param");
@@ -134,19 +102,19 @@ namespace WelriVik.Tests
             string path = Path.Combine(new fileHelper().folderPath(false), "Stick.upgas");
             signed.Serialize(path);
 
-            Assert.Contains("Faster transfers.", Run("tap Manage Files", "tap Stick.upgas"));
+            Assert.Contains("Faster transfers.", _phone.Run("tap Manage Files", "tap Stick.upgas"));
 
             signed.Data = Encoding.UTF8.GetBytes("<FLASH ReleaseNotes='" + Convert.ToBase64String(Encoding.UTF8.GetBytes("Changed.\0")) + "' />");
             signed.Serialize(path);
-            Assert.StartsWith("== FILE MANAGER ==", Run("back", "tap Stick.upgas"));
+            Assert.StartsWith("== FILE MANAGER ==", _phone.Run("back", "tap Stick.upgas"));
             File.Delete(path);
         }
 
         [Fact]
         public void AVirtualDriveIsSavedAsAParameterFile()
         {
-            Run("tap Manage Files", "tap Create New File", "type #1 Pump", "pick #2 P2-400V", "pick #4 kW", "pick #5 1.5");
-            string screen = Run("tap Create Parameter Set", "answer Confirm", "answer OK");
+            _phone.Run("tap Manage Files", "tap Create New File", "type #1 Pump", "pick #2 P2-400V", "pick #4 kW", "pick #5 1.5");
+            string screen = _phone.Run("tap Create Parameter Set", "answer Confirm", "answer OK");
 
             Assert.StartsWith("== FILE MANAGER ==", screen);
             Assert.Contains("Pump.param", screen);
@@ -173,12 +141,12 @@ namespace WelriVik.Tests
                 DriveDetails drive = await new SearchForDriveHelper().GetDriveDetails(1);
                 _phone.Shell.OnMain(() => Application.Current.MainPage.Navigation.PushAsync(new Drive_ModeSelect(drive)));
 
-                Assert.StartsWith("== DETAILS ==", Run("tap Edit Parameters", "wait 1"));
-                Run("tap Basic parameters", "tap P1-02", "tap Minimum speed limit", "answer Yes", "answer 10.0", "wait 1");
+                Assert.StartsWith("== DETAILS ==", _phone.Run("tap Edit Parameters", "wait 1"));
+                _phone.Run("tap Basic parameters", "tap P1-02", "tap Minimum speed limit", "answer Yes", "answer 10.0", "wait 1");
                 Assert.Equal(100, stick.Drives[0].Parameters.Single(p => p.Group == 1 && p.Number == 2).Values[0]);
 
                 // The read's waiting screen has given its place to the groups.
-                Assert.StartsWith("== SELECT DRIVE MODE ==", Run("back", "back", "back"));
+                Assert.StartsWith("== SELECT DRIVE MODE ==", _phone.Run("back", "back", "back"));
             }
             finally
             {
@@ -194,8 +162,8 @@ namespace WelriVik.Tests
             adapter.IsEnabled = false;
             try
             {
-                Assert.StartsWith("== NFC NOT ENABLED ==", Run("tap Connect Via NFC"));
-                Run("tap Settings");
+                Assert.StartsWith("== NFC NOT ENABLED ==", _phone.Run("tap Connect Via NFC"));
+                _phone.Run("tap Settings");
                 Assert.Contains("android.settings.NFC_SETTINGS", _phone.Output.ToString());
             }
             finally

@@ -4,7 +4,10 @@ using System.Linq;
 using System.Threading;
 using DroidHost;
 using WelriVik.Globalisation;
+using WelriVik.Helpers;
+using WelriVik.Screens;
 using Xunit;
+using DownloadService = WelriVik.Droid.WebReference.DownloadService;
 
 namespace WelriVik.Tests
 {
@@ -73,6 +76,43 @@ namespace WelriVik.Tests
             Phone.HasNfc = true;
             Resource.Culture = Tips_Resource.Culture = null;
             World.Create();
+        }
+
+        /// <summary>
+        /// A new main menu, the start pages passed: the phone's storage holds the sample drive definitions, loaded, and
+        /// the permissions its user granted before.
+        /// </summary>
+        public void ShowMainMenu()
+        {
+            Directory.CreateDirectory(Path.Combine(Data, "shared_prefs"));
+            File.WriteAllLines(Path.Combine(Data, "shared_prefs", "granted-permissions.txt"), new[]
+            {
+                "android.permission.ACCESS_COARSE_LOCATION", "android.permission.ACCESS_FINE_LOCATION",
+                "android.permission.READ_EXTERNAL_STORAGE", "android.permission.WRITE_EXTERNAL_STORAGE"
+            });
+            foreach (string file in Directory.GetFiles(DownloadService.StoreFolder, "*.ddfs"))
+                new fileHelper().WriteDdfsFileToPhone(Path.GetFileName(file), File.ReadAllBytes(file));
+            Shell.OnMain(Phone.LaunchApp);
+            Shell.Settle();
+            App.InitTask();
+            App.GetDdFs.Start();
+            App.GetDdFs.Wait();
+            Shell.OnMain(() => Xamarin.Forms.Application.Current.MainPage = new Xamarin.Forms.NavigationPage(new MainMenu()));
+            Shell.Settle();
+        }
+
+        /// <summary>Runs the user's commands, each once the app has settled; returns the screen after the last.</summary>
+        public string Run(params string[] commands)
+        {
+            string screen = null;
+            Shell.OnMain(() => screen = Shell.Screen.Render());
+            foreach (string command in commands)
+            {
+                Shell.Execute(command);
+                Shell.Settle();
+                Shell.OnMain(() => screen = Shell.Screen.Render());
+            }
+            return screen;
         }
 
         public void Dispose()
