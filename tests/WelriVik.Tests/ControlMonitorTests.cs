@@ -1,103 +1,129 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Devices;
 using WelriVik.Communications;
-using WelriVik.Helpers;
-using WelriVik.optibus;
+using WelriVik.Globalisation;
 using WelriVik.OptibusMessageHelpers;
+using WelriVik.Screens;
 using Xamarin.Forms;
 using Xunit;
+using DownloadService = WelriVik.Droid.WebReference.DownloadService;
 
 namespace WelriVik.Tests
 {
     /// <summary>
-    /// Monitor and control (Drive_ControlMonitor) through the classes the page polls and commands with, against
-    /// the workshop's E drive (address 1) set to keypad control. The page itself needs the phone's window (it
-    /// keeps the screen on while it polls), so it is not run here.
+    /// Monitor and control, opened from the drive menu on the stand-in phone, on the workshop's E drive (address 1).
+    /// The page polls the drive for as long as it is open, so the phone never settles: each command is followed by
+    /// a wait for what it should bring.
     /// </summary>
-    [Collection("Radio")]
-    public class ControlMonitorTests : IDisposable
+    [Collection("Phone")]
+    public class ControlMonitorTests
     {
-        private readonly string _phone = Path.Combine(Path.GetTempPath(), "monitor-" + Guid.NewGuid().ToString("N"));
-        private readonly OptiStickSmart _stick;
-        private readonly SimDrive _simDrive;
-        private readonly OptiBusMessageBuilder _builder = new OptiBusMessageBuilder();
+        private static readonly string MustBeUnlocked = Resource.Generic_OptiStickMustBeUnlocked.Split('\n')[0].Trim();
+        private readonly PhoneFixture _phone;
 
-        static ControlMonitorTests()
+        public ControlMonitorTests(PhoneFixture phone)
         {
-            if (Android.OS.Looper.MainLooper != null) return;
-            var ready = new ManualResetEventSlim();
-            new Thread(() =>
-            {
-                Android.OS.Looper.PrepareMainLooper();
-                ready.Set();
-                Android.OS.Looper.Loop();
-            }) { IsBackground = true }.Start();
-            ready.Wait();
+            _phone = phone;
+            _phone.Fresh();
+            _phone.ShowMainMenu();
         }
 
-        public ControlMonitorTests()
+        private string Screen()
         {
-            Android.App.Instrumentation.Current.DataDirectory = _phone;
-            Forms.Init(Android.App.Application.Context, null);
-            _ = typeof(WelriVik.Droid.MainActivity).Assembly;
+            string screen = null;
+            _phone.Shell.OnMain(() => screen = _phone.Shell.Screen.Render());
+            return screen;
+        }
+
+        private bool OnMain(Func<bool> condition)
+        {
+            bool result = false;
+            _phone.Shell.OnMain(() => result = condition());
+            return result;
+        }
+
+        /// <summary>The user's command on the screen as it is now, then a wait of up to 10 s for its effect (checked
+        /// off the main thread).</summary>
+        private void Do(string command, Func<bool> until)
+        {
+            Screen();
+            _phone.Shell.Execute(command);
+            for (int i = 0; i < 100 && !until(); i++) Thread.Sleep(100);
+            Assert.True(until(), command);
+        }
+
+        private bool Shows(string text) => Screen().Contains(text);
+
+        private bool Enabled(string button) => OnMain(() => _phone.Shell.Screen.Page.FindByName<Button>(button).IsEnabled);
+
+        /// <summary>The stick (locked or not) connected, the drive (in keypad mode) read as the drive list reads it,
+        /// and its menu open; the test runs on the monitor page and leaves it at the end.</summary>
+        private async Task OnMonitorPage(bool stickLocked, Action<OptiStickSmart, SimDrive> test)
+        {
             Radio.Clear();
-            _stick = Workshop.Create(WelriVik.Droid.WebReference.DownloadService.StoreFolder);
-            _simDrive = _stick.Drives.Single(d => d.IsEDrive);
-            _simDrive.ControlMode = 1;
-        }
-
-        public void Dispose()
-        {
-            (App.CommsConnection as BLEDevice)?.Disconnect().Wait();
-            App.CommsConnection = null;
-            Radio.Clear();
-            Directory.Delete(_phone, true);
-        }
-
-        [Fact]
-        public async Task MonitorStartSetSpeedAndStopTheDrive()
-        {
-            Assert.True(await new DDFUpdateHelper().UpdateAndReloadDDFs());
-            await App.GetDdFs;
+            OptiStickSmart stick = Workshop.Create(DownloadService.StoreFolder);
+            stick.Locked = stickLocked;
+            SimDrive drive = stick.Drives.Single(d => d.IsEDrive);
+            drive.ControlMode = 1;
             var discovery = new BLEDeviceDiscovery();
             var found = new TaskCompletionSource<Connection>();
             discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
             discovery.DiscoverDevices();
-            var stick = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            var link = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
             await discovery.StopDiscovery();
-            await stick.Connect();
-            App.CommsConnection = stick;
-            var drive = await new SearchForDriveHelper().GetDriveDetails(1);
-            var monitor = new Drive_ControlMonitorCS { MonitorDefinition = drive.DriveDefinition.monitor[0] };
-
-            // One poll: status (keypad mode, enable input), then the display values (speed scaling, motor speed).
-            async Task<double> Poll()
+            await link.Connect();
+            App.CommsConnection = link;
+            try
             {
-                var status = Assert.IsType<OptibusStatusRequest_E_DriveMessageReply>(
-                    await stick.SendAndReceiveMessage(_builder.StatusAndControlRegRequest_E_drive(drive.Address)));
-                Assert.True(monitor.CheckIfInKeypadMode(status.getControlMode()));
-                Assert.True(status.isEnabled());
-                var display = Assert.IsType<OptiBusInformationMessageReply>(
-                    await stick.SendAndReceiveMessage(_builder.DisplayInformationRequest(drive.Address)));
-                monitor.SpeedRangeScaling = display.getSpeedRangeScaling();
-                monitor.PolePairs = display.getMotorPolePairs();
-                return monitor.ConvertInternalSpeedToActual(display.getMotorSpeed());
+                DriveDetails details = await new SearchForDriveHelper().GetDriveDetails(drive.Address);
+                _phone.Shell.OnMain(() => Application.Current.MainPage.Navigation.PushAsync(new Drive_ModeSelect(details)));
+                _phone.Run("wait 0.5");
+                Do("tap Control & Monitor", () => Shows(Resource.DriveStatus_Stopped));
+                test(stick, drive);
             }
+            finally
+            {
+                _phone.Shell.Execute("back");
+                App.CommsConnection = null;
+                await link.Disconnect();
+                Radio.Clear();
+            }
+        }
 
-            Assert.Equal(0, await Poll());
+        [Fact]
+        public async Task TheDriveIsUnlockedStartedSetToASpeedAndStopped()
+        {
+            await OnMonitorPage(false, (stick, drive) =>
+            {
+                // #8 is the lock button, #2 the speed gauge, #5 and #6 the start and stop buttons.
+                Do("tap #8", () => Shows(Resource.monitorAndControl_unlockWarning));
+                Do("answer " + Resource.Generic_accept, () => Enabled("ControlButton"));
+                Do("tap #2", () => Shows(Resource.MonitorAndControl_SetSpeedReference));
+                // Start sends the reference the page shows, so it waits until the drive's new one shows.
+                Do("answer 600", () => drive.SpeedReference == 600 && Shows("Target: 600 rpm"));
+                Do("tap #5", () => drive.Running && drive.Speed == 600 && Shows("600 rpm"));
+                Do("tap #6", () => !drive.Running && Shows(Resource.DriveStatus_Stopped));
+            });
+        }
 
-            await stick.SendAndReceiveMessage(_builder.DriveControlMessage_Start(drive.Address));
-            await stick.SendAndReceiveMessage(_builder.WriteSpeedReference(drive.Address, monitor.ConvertActualSpeedToInternal(600)));
-            Assert.True(_simDrive.Running);
-            Assert.Equal(600, await Poll());
+        [Fact]
+        public async Task ControlsStayLockedOnALockedStickAndOutsideKeypadMode()
+        {
+            await OnMonitorPage(true, (stick, drive) =>
+            {
+                Do("tap #8", () => Shows(MustBeUnlocked));
+                Do("answer " + Resource.Generic_OkString, () => !Shows(MustBeUnlocked));
 
-            await stick.SendAndReceiveMessage(_builder.DriveControlMessage_Stop(drive.Address));
-            Assert.Equal(0, await Poll());
-            Assert.False(_simDrive.Running);
+                stick.Locked = false;
+                drive.ControlMode = 0;
+                Do("wait 0.5", () => true);
+                Do("tap #8", () => Shows(Resource.OptibusError_0x07));
+                Do("answer " + Resource.Generic_OkString, () => !Shows(Resource.OptibusError_0x07));
+                Assert.False(Enabled("ControlButton"));
+            });
         }
     }
 }

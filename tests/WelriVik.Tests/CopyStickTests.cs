@@ -1,125 +1,113 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Devices;
 using WelriVik.Communications;
-using WelriVik.CopyStick;
+using WelriVik.Globalisation;
 using WelriVik.Helpers;
-using WelriVik.optibus;
-using WelriVik.OptibusMessageHelpers;
-using WelriVik.Screens;
 using Xamarin.Forms;
 using Xunit;
+using DownloadService = WelriVik.Droid.WebReference.DownloadService;
 
 namespace WelriVik.Tests
 {
     /// <summary>
-    /// The stick page's (CopyStickMain) jobs through the classes it calls, against the workshop's stick, which
-    /// holds the E and P data sets of its drives. The P set is used: the sample E drive's type code (0x1110) does
-    /// not fit the E3 stick layout, which keeps only a motor-type nibble of its low byte. The page itself needs the
-    /// phone's window (it keeps the screen on while it works), so it is not run here.
+    /// The stick's page (CopyStickMain), as the connect page opens it, used on the stand-in phone against the
+    /// workshop's stick, which holds the E and P data sets of its drives. The P set's row is #8, its save button #9
+    /// and its long-press actions Clear #10 and Select #11; the rename is the first toolbar item (#20).
     /// </summary>
-    [Collection("Radio")]
-    public class CopyStickTests : IDisposable
+    [Collection("Phone")]
+    public class CopyStickTests
     {
         private const int PSet = 0xF3, PBlocks = 40;
-        private readonly string _phone = Path.Combine(Path.GetTempPath(), "copystick-" + Guid.NewGuid().ToString("N"));
-        private readonly OptiStickSmart _stick;
+        private static readonly string MustBeUnlocked = Resource.Generic_OptiStickMustBeUnlocked.Split('\n')[0].Trim();
+        private readonly PhoneFixture _phone;
 
-        static CopyStickTests()
+        public CopyStickTests(PhoneFixture phone)
         {
-            if (Android.OS.Looper.MainLooper != null) return;
-            var ready = new ManualResetEventSlim();
-            new Thread(() =>
-            {
-                Android.OS.Looper.PrepareMainLooper();
-                ready.Set();
-                Android.OS.Looper.Loop();
-            }) { IsBackground = true }.Start();
-            ready.Wait();
+            _phone = phone;
+            _phone.Fresh();
+            _phone.ShowMainMenu();
         }
 
-        public CopyStickTests()
+        /// <summary>The stick (locked or not) found and connected, and its page open.</summary>
+        private async Task OnStickPage(bool stickLocked, Action<OptiStickSmart> test)
         {
-            Android.App.Instrumentation.Current.DataDirectory = _phone;
-            Forms.Init(Android.App.Application.Context, null);
-            _ = typeof(WelriVik.Droid.MainActivity).Assembly;
             Radio.Clear();
-            _stick = Workshop.Create(WelriVik.Droid.WebReference.DownloadService.StoreFolder);
-        }
-
-        public void Dispose()
-        {
-            (App.CommsConnection as BLEDevice)?.Disconnect().Wait();
-            App.CommsConnection = null;
-            Radio.Clear();
-            Directory.Delete(_phone, true);
-        }
-
-        /// <summary>Definitions downloaded and the stick found and connected, as the page finds it.</summary>
-        private static async Task<CopyStick_MainCS> OpenStick()
-        {
-            Assert.True(await new DDFUpdateHelper().UpdateAndReloadDDFs());
-            await App.GetDdFs;
+            OptiStickSmart stick = Workshop.Create(DownloadService.StoreFolder);
+            stick.Locked = stickLocked;
             var discovery = new BLEDeviceDiscovery();
             var found = new TaskCompletionSource<Connection>();
             discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
             discovery.DiscoverDevices();
-            var stick = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            var link = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
             await discovery.StopDiscovery();
-            await stick.Connect();
-            App.CommsConnection = stick;
-            return new CopyStick_MainCS();
+            await link.Connect();
+            App.CommsConnection = link;
+            try
+            {
+                _phone.Shell.OnMain(() => Application.Current.MainPage.Navigation.PushAsync(new CopyStickMain()));
+                Assert.StartsWith("== OPTISTICK MANAGEMENT ==", _phone.Run("wait 0.5"));
+                test(stick);
+            }
+            finally
+            {
+                App.CommsConnection = null;
+                await link.Disconnect();
+                Radio.Clear();
+            }
         }
 
-        private static int[] Values(DriveDetails drive) =>
-            drive.GroupParameters.SelectMany(g => g.driveParams).Select(p => p.GetInternalCurrent(0)).ToArray();
+        /// <summary>The words of a stored P set that hold parameter values (after the header, before the name).</summary>
+        private static int[] Values(OptiStickSmart stick) => stick.SetWords(PSet, 0, PBlocks).Skip(10).Take(280).ToArray();
 
         [Fact]
-        public async Task DataSetReadToAFileIsWrittenBackAfterTheStickErasedIt()
+        public async Task ADataSetIsReadSavedErasedAndWrittenBackFromItsFile()
         {
-            _stick.Locked = false;
-            var stick = await OpenStick();
+            await OnStickPage(false, stick =>
+            {
+                var stored = Values(stick);
+                Assert.Contains(Resource.Transfer_DataNotSaved, _phone.Run("tap Transfer from Optistick"));
+                _phone.Run("tap #9", "answer pump", "answer " + Resource.Generic_OkString);
+                Assert.NotNull(new fileHelper().readBytes("pump" + Cmn_Resource.fileEx_Parameter));
 
-            var contents = await stick.GetOptistickContents();
-            Assert.Equal(TransferStatus.Success, contents.PDriveStatus);
-            Assert.Equal("Drive 2", contents.PDrive.DriveName.Trim());
-            byte[] file = ParameterSetFileMethods.CompressParameterListToByteArray(contents.PDrive);
+                _phone.Run("tap #10");
+                Assert.False(stick.HasSet(PSet));
 
-            Assert.True(await stick.EraseOptistickData(typeof(CopyStickPDriveDataSet)));
-            Assert.False(_stick.HasSet(PSet));
-
-            var fromFile = new Parameter_Helper().GetDriveFromBytes(file);
-            Assert.True(await stick.SetOptistickContents(new OptistickFileBytes { PDrive = fromFile }));
-            var again = await stick.GetOptistickContents();
-            Assert.Equal(TransferStatus.Success, again.PDriveStatus);
-            Assert.Equal(Values(contents.PDrive), Values(again.PDrive));
+                _phone.Run("tap #11", "answer pump" + Cmn_Resource.fileEx_Parameter);
+                string screen = _phone.Run("tap Transfer to Optistick");
+                Assert.False(screen.Contains("<< dialog"), screen);
+                Assert.Equal(stored, Values(stick));
+                new fileHelper().Delete("pump" + Cmn_Resource.fileEx_Parameter);
+            });
         }
 
         [Fact]
         public async Task RenameWritesTheSticksName()
         {
-            await OpenStick();
-
-            var reply = await App.CommsConnection.SendAndReceiveMessage(new OptiBusMessageBuilder().BluetoothName_Optistick(1, "Pump room 2"));
-
-            Assert.Equal("Pump room 2", Assert.IsType<OptiStick_BluetoothNameMessageReply>(reply).getName().TrimEnd());
-            Assert.Equal("Pump room 2", _stick.Name);
+            await OnStickPage(false, stick =>
+            {
+                _phone.Run("tap #20", "answer Pump room 2", "answer " + Resource.Generic_No_string);
+                Assert.Equal("Pump room 2", stick.Name);
+            });
         }
 
         [Fact]
-        public async Task ALockedStickRefusesWriteAndErase()
+        public async Task ALockedStickRefusesTheUploadAndTheErase()
         {
-            var stored = _stick.SetWords(PSet, 0, PBlocks);
-            var stick = await OpenStick();
-            var contents = await stick.GetOptistickContents();
+            await OnStickPage(true, stick =>
+            {
+                var stored = Values(stick);
+                _phone.Run("tap Transfer from Optistick");
 
-            Assert.False(await stick.SetOptistickContents(new OptistickFileBytes { PDrive = contents.PDrive }));
-            Assert.False(await stick.EraseOptistickData(typeof(CopyStickPDriveDataSet)));
-            Assert.True(((OptistickSmart)App.CommsConnection).IsLocked);
-            Assert.Equal(stored, _stick.SetWords(PSet, 0, PBlocks));
+                string screen = _phone.Run("tap Transfer to Optistick");
+                Assert.True(screen.Contains(MustBeUnlocked), screen);
+                _phone.Run("answer " + Resource.Generic_OkString);
+                Assert.Contains(MustBeUnlocked, _phone.Run("tap #10"));
+                _phone.Run("answer " + Resource.Generic_OkString);
+
+                Assert.Equal(stored, Values(stick));
+            });
         }
     }
 }
