@@ -568,6 +568,7 @@ namespace WelriVik
                     DriveFirmwareVersion = decimal.Parse(firmwareVersion),
                     DriveType = new Parameter_Helper().GetDriveTypeEnum(DDF_functions.ParseHexValue(drive_def.driveTypeCode)),
                     DriveTypeName=drive_def.driveID,
+                    DriveTypeNumber = DDF_functions.ParseHexValue(drive_def.driveTypeCode),
                     DriveRatingCode = drivecodeSelected,
                     IsKw = Selected_isKw,
                     DriveName = DriveNameEntry.Text,

@@ -78,6 +78,8 @@ namespace Devices
         public bool SupportsBulkTransfer;
         public bool SupportsPlc;
         public readonly List<int> RatingCodes = new List<int>();
+        /// <summary>Power of each rating code in kW and HP, as the file gives it.</summary>
+        public readonly Dictionary<int, (decimal kW, decimal HP)> Power = new Dictionary<int, (decimal, decimal)>();
         public readonly List<DriveParameter> Parameters = new List<DriveParameter>();
 
         /// <summary>E drives speak the E protocol family (rating 0x10, sets 0x17/0x18).</summary>
@@ -104,7 +106,9 @@ namespace Devices
             foreach (var code in set.Elements().Where(e => e.Name.LocalName == "driveCode"))
             {
                 var c = ParseInt(Attr(code, "code"));
-                if (c != null) ddf.RatingCodes.Add(c.Value);
+                if (c == null) continue;
+                ddf.RatingCodes.Add(c.Value);
+                ddf.Power[c.Value] = (Number(Attr(code, "power_kW")), Number(Attr(code, "power_HP")));
             }
             foreach (var group in set.Elements().Where(e => e.Name.LocalName == "groups"))
             {
@@ -179,6 +183,9 @@ namespace Devices
         /// <summary>An attribute, or else a child element of that name.</summary>
         static string Value(XElement e, string name) =>
             Attr(e, name) ?? e.Elements().FirstOrDefault(c => c.Name.LocalName == name)?.Value;
+
+        static decimal Number(string text) =>
+            decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out var n) ? n : 0;
 
         /// <summary>Decimal or 0x-hex; null when the text is no plain number (an expression).</summary>
         static int? ParseInt(string text)

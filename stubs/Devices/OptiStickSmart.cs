@@ -299,13 +299,21 @@ namespace Devices
             var words = new int[blocks * 8];
             var def = drive.Definition;
             int fw = (int)(def.FirmwareVersion * 100);
-            // The type code's upper byte; an E set keeps its lower byte in word 9.
-            words[0] = def.DriveTypeCode >> 8;
-            if (e) words[9] = def.DriveTypeCode & 0xFF;
+            int code = def.DriveTypeCode, index = def.DefaultParameterIndex & 0xFF;
+            def.Power.TryGetValue(drive.RatingCode, out var power);
+            int hundredths = (int)((drive.IsKw ? power.kW : power.HP) * 100);
+            // The header as the phone writes it: an E3 set keeps the type code's upper byte in word 0
+            // and its low nibble (motor type) in word 9, other E sets the lower byte in word 0; a P set
+            // the upper byte in word 0 and the whole code in word 2. Power in hundredths of kW or HP.
+            bool e3 = def.CommsProtocol == "E3";
+            words[0] = e && !e3 ? code & 0xFF : code >> 8;
+            if (e3) words[9] = code & 0xF;
             words[1] = drive.RatingCode;
-            words[2] = e ? 0 : def.DriveTypeCode;
+            words[2] = e ? hundredths : code;
+            if (!e) words[8] = hundredths;
             words[3] = words[5] = fw;
-            words[7] = e ? (Math.Max(def.DefaultParameterIndex, 0) & 0xFF) << 8 : Math.Max(def.DefaultParameterIndex, 0);
+            // Default parameter index (low byte, 0xFF none) and units: E index high, low byte 1 for HP; P 0x100 for HP.
+            words[7] = e ? (index << 8) + (drive.IsKw ? 0 : 1) : (drive.IsKw ? 0 : 0x100) + index;
             var defaults = (int[])words.Clone();
             foreach (var p in drive.Parameters.Where(p => p.BulkIndex >= 0 && 10 + p.BulkIndex < words.Length))
             {

@@ -34,7 +34,7 @@ namespace Devices
         {
             var name = Encoding.UTF8.GetBytes(stick.Name);
             var config = new List<byte> { 2, 2 };
-            config.AddRange(Le(stick.SoftwareVersion / 100).Concat(Le(stick.SoftwareVersion % 100)).Concat(Le(stick.SoftwareSvn)).Concat(Le(stick.Status)));
+            config.AddRange(Le(stick.SoftwareVersion).Concat(Le(stick.SoftwareRevision)).Concat(Le(stick.SoftwareSvn)).Concat(Le(stick.Status)));
             config.AddRange(name.Take(20));
             var pin = new List<byte> { 1, 1 };
             pin.AddRange(Encoding.ASCII.GetBytes(stick.Pin));

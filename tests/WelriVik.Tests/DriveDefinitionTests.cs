@@ -32,7 +32,7 @@ namespace WelriVik.Tests
 
             Assert.Equal("E3-230V", ddf.DriveId);
             Assert.Equal(3.10m, ddf.FirmwareVersion);
-            Assert.Equal(0x1110, ddf.DriveTypeCode);
+            Assert.Equal(0x1101, ddf.DriveTypeCode);
             Assert.Equal(1, ddf.DriveFileVersion);
             Assert.Equal("E3-230V", ddf.Definition.driveID);
             Assert.Equal(new[] { "Monitoring", "Basic parameters", "Extended parameters" },

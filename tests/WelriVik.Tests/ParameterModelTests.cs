@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using WelriVik.Communications;
+using WelriVik.CopyStick;
 using WelriVik.OptibusMessageHelpers;
 using WelriVik.Parameter;
 using WelriVik.Screens;
@@ -89,14 +91,14 @@ namespace WelriVik.Tests
             Assert.False(maximum.ShowParameter);
         }
 
-        private static DdfQuickRead LoadSample()
+        private static DdfQuickRead LoadSample(string file = "P2-400V_01_V0240.ddfs")
         {
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "WebReference", "store")))
             {
                 dir = dir.Parent;
             }
-            var sample = new DdfQuickRead(Path.Combine(dir.FullName, "stubs", "WebReference", "store", "P2-400V_01_V0240.ddfs"));
+            var sample = new DdfQuickRead(Path.Combine(dir.FullName, "stubs", "WebReference", "store", file));
             App.DriveDefinitionsList.Clear();
             App.DriveDefinitionsList.Add(sample);
             return sample;
@@ -142,6 +144,33 @@ namespace WelriVik.Tests
             Assert.Equal("Coast to stop", Find(copy, 1, 5).DisplayValue_current);
             Assert.Equal("Even parity, 1 stop bit", ((CompositeParameter)Find(copy, 5, 3)).SubParams[1].DisplayValue_current);
             Assert.Equal("115200", ((CompositeParameter)Find(copy, 5, 3)).SubParams[0].DisplayValue_current);
+        }
+
+        [Theory]
+        [InlineData("E3-230V_01_V0310.ddfs", DriveTypeEnum.Edrive, 0x2203)]
+        [InlineData("P2-400V_01_V0240.ddfs", DriveTypeEnum.Pdrive, 0x2302)]
+        public void SetThroughTheStickImageComesBackAsTheSameDrive(string file, DriveTypeEnum type, int ratingCode)
+        {
+            var sample = LoadSample(file);
+            var drive = new DDF_functions().GetParameterGroupsFromDDF(new DriveDetails
+            {
+                DriveDefinition = sample.Definition, DriveType = type, DriveTypeName = sample.DriveId,
+                DriveTypeNumber = sample.DriveTypeCode, DriveFirmwareVersion = sample.FirmwareVersion,
+                DriveRatingCode = ratingCode, IsKw = true, DriveName = "FAN 2", HasUserDefaultValues = true
+            });
+            Find(drive, 1, 3).SetInternalCurrent(0, 200);
+
+            var image = CopystickTransferArrayFromParamFile.GetValuesToWrite(drive);
+            var read = StickStorage.DriveFromSet(type, image.ParameterValues.Select(w => (int)w).ToList(),
+                image.UserDefaults.Select(w => (int)w).ToList());
+
+            Assert.Equal(TransferStatus.Success, read.Status);
+            Assert.Equal(sample.DriveTypeCode, read.Drive.DriveTypeNumber);
+            Assert.Equal(sample.DriveId, read.Drive.DriveTypeName);
+            Assert.True(read.Drive.IsKw);
+            Assert.Equal(-1, read.Drive.DefaultParameterIndex);
+            Assert.Equal("FAN 2", read.Drive.DriveName);
+            Assert.Equal(200, Find(read.Drive, 1, 3).GetInternalCurrent(0));
         }
 
         [Fact]

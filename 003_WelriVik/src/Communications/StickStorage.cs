@@ -100,7 +100,8 @@ namespace WelriVik.Communications
             int typeCode = e ? DriveCode.GetCorrectDriveCode(values[0], values[9]) : values[2];
             decimal firmware = values[3] / 100m;
             int rating = values[1];
-            int defaultIndex = e ? values[7] >> 8 : values[7] & 0xFF;
+            // The index's low byte: 0xFF is no index (-1).
+            int defaultIndex = (sbyte)(e ? values[7] >> 8 : values[7] & 0xFF);
             bool isKw = e ? (values[7] & 0xFF) == 0 : (values[7] & 0x100) == 0;
             string typeName = DriveTypeCode.GetDriveType(typeCode, firmware, rating, null, defaultIndex);
             var definition = new Parameter_Helper().GetDriveDefinition(typeName, firmware, rating, null, defaultIndex);
@@ -121,7 +122,7 @@ namespace WelriVik.Communications
             var drive = new DriveDetails
             {
                 DriveType = type,
-                DriveTypeNumber = e ? values[0] : typeCode,
+                DriveTypeNumber = typeCode,
                 DriveTypeName = typeName,
                 DriveRatingCode = rating,
                 DriveFirmwareVersion = firmware,

@@ -62,8 +62,8 @@ namespace WelriVik.CopyStick
                 newDriveVals[3] = userDefaults[3] = (ushort)(driveToWrite.DriveFirmwareVersion * 100);
                 newDriveVals[5] = userDefaults[5] = (ushort)(driveToWrite.DriveFirmwareVersion * 100);
                 // ADrive packs the unit flag as 0x100 for HP, then adds the default parameter
-                // index.
-                newDriveVals[7] = userDefaults[7] = (ushort)((driveToWrite.IsKw ? 0 : 0x100) + driveToWrite.DefaultParameterIndex);
+                // index's low byte (no index, -1, gives 0xFF and leaves the unit flag alone).
+                newDriveVals[7] = userDefaults[7] = (ushort)((driveToWrite.IsKw ? 0 : 0x100) + (driveToWrite.DefaultParameterIndex & 0xFF));
                 newDriveVals[8] = userDefaults[8] = (ushort)((driveToWrite.IsKw ? double.Parse(drCodeInfo.power_kW, NumberStyles.Any, CultureInfo.InvariantCulture) : double.Parse(drCodeInfo.power_HP, NumberStyles.Any, CultureInfo.InvariantCulture)) * 100);
             }
             // Add drive parameters

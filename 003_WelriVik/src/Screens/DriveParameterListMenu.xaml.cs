@@ -96,6 +96,8 @@ namespace WelriVik.Screens
                     ManageParameterFiles.SaveEditedFile = _drive;
                     break;
                 case NFC_Main _:
+                    // The NFC page rebuilds the set it writes from the file, so the edit goes there first.
+                    new Helpers.fileHelper().writeBytes(_fileName, set);
                     NFC_Main.SaveEditedFile = Tuple.Create(_fileName, set);
                     break;
                 case Transfer_Data _:
