@@ -43,7 +43,7 @@ namespace WelriVik
                 GL.AttachShader(programHandle, fragmentShaderHandle);
                 GL.LinkProgram(programHandle);
                 int[] linkStatus = new int[]{ 0 };
-                GL.GetProgram(programHandle, ProgramParameter.LinkStatus, out linkStatus[0]);
+                GL.GetProgram(programHandle, (All)ProgramParameter.LinkStatus, out linkStatus[0]);
                 if (linkStatus[0] == 0)
                 {
 					GL.DeleteProgram(programHandle);

@@ -399,7 +399,7 @@ namespace WelriVik.Scope
 			GL.BindBuffer(BufferTarget.ArrayBuffer, 0);
 
 			// Draw
-			GL.DrawArrays(BeginMode.LineStrip, 0, 2);
+			GL.DrawArrays((All)BeginMode.LineStrip, 0, 2);
 
 			// Called here or drawing gets artefacts
 			GL.Finish();
@@ -438,7 +438,7 @@ namespace WelriVik.Scope
 			GL.BindBuffer(BufferTarget.ArrayBuffer, 0);
 
 			// Draw
-			GL.DrawArrays(BeginMode.TriangleStrip, 0, count);
+			GL.DrawArrays((All)BeginMode.TriangleStrip, 0, count);
 
 			// Called here or drawing gets artefacts
 			GL.Finish();
@@ -481,7 +481,7 @@ namespace WelriVik.Scope
 			GL.BindBuffer(BufferTarget.ArrayBuffer, 0);
 
 			// Draw
-			GL.DrawArrays(BeginMode.LineStrip, 0, count);
+			GL.DrawArrays((All)BeginMode.LineStrip, 0, count);
 
 			// Called here or drawing gets artefacts
 			GL.Finish();
@@ -517,7 +517,7 @@ namespace WelriVik.Scope
 			GL.BindBuffer(BufferTarget.ArrayBuffer, 0);
 
 			// Draw
-			GL.DrawArrays(BeginMode.LineStrip, 0, count);
+			GL.DrawArrays((All)BeginMode.LineStrip, 0, count);
 
 			// Called here or drawing gets artefacts
 			GL.Finish();
@@ -642,7 +642,7 @@ namespace WelriVik.Scope
 					// fixed pins the array while GL copies it. The size is in bytes: four floats
 					// are 16 bytes.
 					fixed(float* ptrBuffer = floatBuffer) {
-						GL.BufferData(BufferTarget.ArrayBuffer, (IntPtr)(sizeof(float) * floatBuffer.Length), (IntPtr)ptrBuffer, BufferUsage.StaticDraw);
+						GL.BufferData((All)BufferTarget.ArrayBuffer, (IntPtr)(sizeof(float) * floatBuffer.Length), (IntPtr)ptrBuffer, (All)BufferUsage.StaticDraw);
 					}
 				}
 				GL.BindBuffer(BufferTarget.ArrayBuffer, 0);
