@@ -45,7 +45,7 @@ namespace WelriVik
             public static readonly string OptistickUpdateFile = Cmn_Resource.fileEx_stickFwareUpgrade;
             public static readonly string ExtraFeatureInstallationFile = Cmn_Resource.fileEx_ExtraFeature_Install;
             public static readonly string ExtraFeatureRequestFile = Cmn_Resource.fileEx_ExtraFeature_Request;
-            public static readonly string firmwareDownloadLocation = "Firmware";
+            public static readonly string firmwareDownloadLocation = "/Firmware";
         }
 
         #region drive definitions

@@ -132,9 +132,11 @@ namespace WelriVik.Tests
         }
 
         [Fact]
-        public async Task PlcFileWhoseLicenceHasExpiredIsRefusedAndStaysRefused()
+        public async Task PlcFileForNewerFirmwareOrWhoseLicenceHasExpiredIsRefused()
         {
             var drive = await ConnectTo(2);
+            // Made for firmware 9.00 (hundredths, as the file keeps it); the drive runs 2.40.
+            _plcHelper.WritePLCToFile(drive.DriveTypeName, Program().ToList(), "newer", 900);
             _plcHelper.EncryptionPlcProgram(Program(), "00000000000", drive.DriveTypeName, (int)(drive.DriveFirmwareVersion * 100), 0,
                                             "01/01/2020", 0, out byte[] licensed);
             string file = "licensed" + Cmn_Resource.fileEx_PLC;
@@ -142,6 +144,7 @@ namespace WelriVik.Tests
             _stick.Locked = false;
             var toDrive = new TransferData_setToDrive(drive);
 
+            Assert.False(await toDrive.UploadPLC("newer" + Cmn_Resource.fileEx_PLC, CancellationToken.None));
             Assert.False(await toDrive.UploadPLC(file, CancellationToken.None));
             // The refused file is marked invalid, so a second try is refused too.
             Assert.False(await toDrive.UploadPLC(file, CancellationToken.None));

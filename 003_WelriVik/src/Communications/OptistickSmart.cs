@@ -54,21 +54,21 @@ namespace WelriVik.Communications
             set
             {
                 _deviceStatus = value;
-                IsLocked = Update(IsLocked, (value & 0x01) != 0, UpdateLocked);
-                NetworkMode = Update(NetworkMode, (value & 0x02) != 0, UpdateNetworkMode);
-                EmbeddedMode = Update(EmbeddedMode, (value & 0x40) != 0, UpdateEmbeddedMode);
-                IsBootloaderMode = Update(IsBootloaderMode, (value & 0x80) != 0, UpdateBootloaderMode);
+                Update(IsLocked, (value & 0x01) != 0, v => IsLocked = v, UpdateLocked);
+                Update(NetworkMode, (value & 0x02) != 0, v => NetworkMode = v, UpdateNetworkMode);
+                Update(EmbeddedMode, (value & 0x40) != 0, v => EmbeddedMode = v, UpdateEmbeddedMode);
+                Update(IsBootloaderMode, (value & 0x80) != 0, v => IsBootloaderMode = v, UpdateBootloaderMode);
             }
         }
 
-        private bool Update(bool oldValue, bool newValue, EventHandler changed)
+        /// <summary>Assigns the new state first, so a handler reads it, then raises the event if it changed.</summary>
+        private void Update(bool oldValue, bool newValue, Action<bool> assign, EventHandler changed)
         {
+            assign(newValue);
             if (oldValue != newValue)
             {
                 changed?.Invoke(newValue, EventArgs.Empty);
             }
-
-            return newValue;
         }
 
         protected override void StatusByteReceived(int StatusByte)
@@ -160,7 +160,7 @@ namespace WelriVik.Communications
         {
             if (await SendAndReceiveMessage(_builder.OptiStick_SpecialCommand_RemoteUnlock(action), 1000) is OptistickRemoteUnlockReply reply)
             {
-                IsLocked = Update(IsLocked, reply.LockState != OptistickSmartRemoteUnLock.IsUnlocked, UpdateLocked);
+                Update(IsLocked, reply.LockState != OptistickSmartRemoteUnLock.IsUnlocked, v => IsLocked = v, UpdateLocked);
             }
 
             return IsLocked ? OptistickSmartRemoteUnLock.IsLocked : OptistickSmartRemoteUnLock.IsUnlocked;

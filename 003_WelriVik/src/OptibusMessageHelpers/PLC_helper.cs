@@ -67,7 +67,7 @@ namespace WelriVik.OptibusMessageHelpers
                 return false; // incompatiable drive
             }
             
-            if (myProgramDetails.FirmWare / 100  > (int)(drive.DriveFirmwareVersion * 100) )
+            if (myProgramDetails.FirmWare > (int)(drive.DriveFirmwareVersion * 100) )
             {                
                 return false; // incompatiable drive
             }

@@ -64,13 +64,20 @@ namespace WelriVik.Screens
             }
             DriveHeaderControl.SetupDriveHeader(_drive, App.CommsConnection);
             DriveHeaderControl.InitialiseActionListeners();
+            App.OnConnectionToStickLost += App_ConnectionToStickLost;
             _lockInputs = false;
+        }
+
+        private void App_ConnectionToStickLost(object sender, EventArgs e)
+        {
+            Device.BeginInvokeOnMainThread(async () => await App.HandleConnectionLost(this));
         }
 
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
             DriveHeaderControl.DeinitialiseActionListeners();
+            App.OnConnectionToStickLost -= App_ConnectionToStickLost;
             if (_isOffline)
             {
                 HandBackEdits();
