@@ -47,8 +47,10 @@ namespace Devices
         static readonly Regex IfElse = new Regex(@"^\s*if\s*\(([^)]*)\)\s*\{\s*(-?\d+)\s*;\s*\}\s*else\s*(.*)$", RegexOptions.Singleline);
         static readonly Regex Block = new Regex(@"^\s*\{\s*(-?\d+)\s*;\s*\}\s*$");
 
-        /// <summary>Works out "N", or "if (COND) { N; } else ..." where COND is IS_KW, !IS_KW,
-        /// DRIVE_CODE == N or DRIVE_CODE != N; null for anything else.</summary>
+        static readonly Regex DriveCode = new Regex(@"^DRIVE_CODE(==|!=|>=|<=|>|<)(-?\d+)$");
+
+        /// <summary>Works out "N", or "if (COND) { N; } else ..." where COND is IS_KW, !IS_KW or
+        /// DRIVE_CODE compared (==, !=, >=, <=, >, <) with a number; null for anything else.</summary>
         static int? Evaluate(string text, int ratingCode, bool isKw)
         {
             if (int.TryParse(text.Trim(), out var plain)) return plain;
@@ -60,8 +62,19 @@ namespace Devices
             bool holds;
             if (cond == "IS_KW") holds = isKw;
             else if (cond == "!IS_KW") holds = !isKw;
-            else if (cond.StartsWith("DRIVE_CODE==")) holds = ratingCode == int.Parse(cond.Substring(12));
-            else if (cond.StartsWith("DRIVE_CODE!=")) holds = ratingCode != int.Parse(cond.Substring(12));
+            else if (DriveCode.Match(cond) is Match c && c.Success)
+            {
+                int n = int.Parse(c.Groups[2].Value);
+                switch (c.Groups[1].Value)
+                {
+                    case "==": holds = ratingCode == n; break;
+                    case "!=": holds = ratingCode != n; break;
+                    case ">=": holds = ratingCode >= n; break;
+                    case "<=": holds = ratingCode <= n; break;
+                    case ">": holds = ratingCode > n; break;
+                    default: holds = ratingCode < n; break;
+                }
+            }
             else return null;
             return holds ? int.Parse(m.Groups[2].Value) : Evaluate(m.Groups[3].Value, ratingCode, isKw);
         }

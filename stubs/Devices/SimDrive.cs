@@ -11,6 +11,11 @@ namespace Devices
     public sealed class SimDrive
     {
         public const int ErrNoSuchCommand = 0x05, ErrOutOfRange = 0x08, ErrNoPlc = 0x14, ErrPlcLocked = 0x15, ErrBadIndex = 0x20;
+        /// <summary>Set indexes from 100 hold the user defaults; flags of the special test parameter.</summary>
+        const int UserDefaultSets = 100, SaveUserDefaults = 0x1000, EraseUserDefaults = 0x2000;
+        /// <summary>A PLC program's bytes 2040-2041 hold its lock flag (1 locked).</summary>
+        const int PlcLockFlag = 2040;
+        public const int ExternalTrip = 11;
 
         public SimDrive(DriveDefinitionFile definition, int address, int ratingCode, bool isKw = true, string serial = "12034506708")
         {
@@ -35,15 +40,25 @@ namespace Devices
         public bool Running { get; private set; }
         /// <summary>The enable input (digital input 1) is closed.</summary>
         public bool Enabled { get; set; } = true;
-        /// <summary>Where the speed reference comes from: 0 the terminals, 1 the keypad (forward), 2 the
-        /// keypad (forward and reverse). In keypad mode the reference is the keypad's (digital pot) value.</summary>
-        public int ControlMode { get; set; }
+        /// <summary>Where the speed reference comes from, as the drive's control-mode parameter says: 0 the
+        /// terminals, 1 the keypad (forward), 2 the keypad (forward and reverse). In keypad mode the reference is
+        /// the keypad's (digital pot) value.</summary>
+        public int ControlMode => Parameters.FirstOrDefault(p => p.Name == "Control mode")?.Values[0] ?? 0;
+        /// <summary>The user defaults the drive keeps (saved from its values, or written as sets), or null.</summary>
+        public Dictionary<DriveParameter, int> UserDefaults { get; private set; }
         public int TripCode { get; set; }
         public int SpeedReference { get; private set; }
         /// <summary>Words of the PLC program; null when the drive holds none.</summary>
         public byte[] PlcProgram { get; set; }
         public bool PlcLocked { get; set; }
         public bool ScopeTriggered { get; set; }
+
+        /// <summary>The external trip input opens (host command "trip"): the drive trips and stops.</summary>
+        public void TripExternally()
+        {
+            TripCode = ExternalTrip;
+            Running = false;
+        }
         public int LastDisplayMessage { get; private set; } = -1;
         /// <summary>The word written to the special test parameter (fan, screen, sync, save/erase user defaults).</summary>
         public int TestFlags { get; private set; }
@@ -180,6 +195,8 @@ namespace Devices
             if (i1 == 0 && i2 == 0 && i3 == 0xFF)
             {
                 TestFlags = value;
+                if ((value & SaveUserDefaults) != 0) UserDefaults = Parameters.Where(p => p.BulkIndex >= 0).ToDictionary(p => p, p => p.Values[0]);
+                if ((value & EraseUserDefaults) != 0) UserDefaults = null;
                 return f.Payload;
             }
             var p = Find(i1, i2);
@@ -216,8 +233,9 @@ namespace Devices
             return sb.ToString();
         }
 
-        /// <summary>The parameter set in blocks of eight words by bulk index; 253 and 254 hold the name
-        /// (one character per two hex digits, padded with spaces), 255 the identity block.</summary>
+        /// <summary>The parameter set in blocks of eight words by bulk index, its user defaults from index 100;
+        /// 253 and 254 hold the name (one character per two hex digits, padded with spaces), 255 the identity
+        /// block.</summary>
         string SetRead(int index, out int error)
         {
             error = 0;
@@ -241,14 +259,17 @@ namespace Devices
             }
             else
             {
+                bool user = index >= UserDefaultSets;
+                int set = user ? index - UserDefaultSets : index;
                 int max = Parameters.Select(p => p.BulkIndex).DefaultIfEmpty(-1).Max();
-                if (index * 8 > max)
+                if (set * 8 > max || user && UserDefaults == null)
                 {
                     error = ErrBadIndex;
                     return null;
                 }
-                foreach (var p in Parameters.Where(p => p.BulkIndex >= index * 8 && p.BulkIndex < index * 8 + 8))
-                    words[p.BulkIndex - index * 8] = p.IsAddress ? p.WithAddress(p.Values[0], Address) : p.Values[0];
+                foreach (var p in Parameters.Where(p => p.BulkIndex >= set * 8 && p.BulkIndex < set * 8 + 8))
+                    words[p.BulkIndex - set * 8] = user ? UserDefaults.GetValueOrDefault(p, p.Default)
+                        : p.IsAddress ? p.WithAddress(p.Values[0], Address) : p.Values[0];
             }
             return Frame.Hex2(index) + string.Concat(words.Select(Frame.Hex4));
         }
@@ -270,9 +291,12 @@ namespace Devices
                 error = ErrNoSuchCommand;
                 return null;
             }
+            bool user = index >= UserDefaultSets;
+            int set = user ? index - UserDefaultSets : index;
+            if (user && UserDefaults == null) UserDefaults = Parameters.Where(p => p.BulkIndex >= 0).ToDictionary(p => p, p => p.Default);
             for (int i = 0; i < 8; i++)
             {
-                var p = Parameters.FirstOrDefault(x => x.BulkIndex == index * 8 + i);
+                var p = Parameters.FirstOrDefault(x => x.BulkIndex == set * 8 + i);
                 if (p == null || p.ReadOnly) continue;
                 int value = f.Hex(2 + i * 4, 4);
                 int signed = p.Min < 0 ? (short)value : value;
@@ -281,7 +305,8 @@ namespace Devices
                     error = ErrOutOfRange;
                     return null;
                 }
-                p.Values[0] = signed;
+                if (user) UserDefaults[p] = signed;
+                else p.Values[0] = signed;
             }
             return Frame.Hex2(index);
         }
@@ -299,12 +324,13 @@ namespace Devices
             return Frame.Hex2(index) + Frame.HexBytes(PlcProgram.Skip(index * 16).Take(16).ToArray());
         }
 
-        /// <summary>Blocks arrive in order from 0; block 0 starts a new program. Block 255 erases the program.</summary>
+        /// <summary>Blocks arrive in order from 0; block 0 starts a new program, and a program whose lock flag is
+        /// set is locked once that block arrives. Block 255 erases the program, locked or not.</summary>
         string WritePlc(Frame f, out int error)
         {
             error = 0;
             int index = f.Hex(0, 2);
-            if (!Definition.SupportsPlc || PlcLocked)
+            if (!Definition.SupportsPlc || PlcLocked && index != 255)
             {
                 error = Definition.SupportsPlc ? ErrPlcLocked : ErrNoSuchCommand;
                 return null;
@@ -312,12 +338,14 @@ namespace Devices
             if (index == 255)
             {
                 PlcProgram = null;
+                PlcLocked = false;
                 return Frame.Hex2(index);
             }
             var block = Frame.FromHexBytes(f.Payload.Substring(2, 32));
             var program = index == 0 || PlcProgram == null ? new List<byte>() : PlcProgram.Take(index * 16).ToList();
             program.AddRange(block);
             PlcProgram = program.ToArray();
+            PlcLocked = PlcProgram.Length > PlcLockFlag + 1 && (PlcProgram[PlcLockFlag] << 8 | PlcProgram[PlcLockFlag + 1]) == 1;
             return Frame.Hex2(index);
         }
 

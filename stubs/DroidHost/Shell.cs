@@ -8,6 +8,7 @@
 //   wait <seconds>     let time pass
 //   nfc                hold the phone to the simulated stick's NFC tag (until the next command other than wait)
 //   drop               the simulated stick goes out of Bluetooth range
+//   trip <address>     the drive at that address on the stick's network trips (its external trip input opens)
 //   quit
 using System;
 using System.Diagnostics;
@@ -104,6 +105,10 @@ namespace DroidHost
                     break;
                 case "drop":
                     OnMain(World.Stick.Drop);
+                    break;
+                case "trip":
+                    (World.Stick.Drives.FirstOrDefault(d => d.Address.ToString() == argument)
+                        ?? throw new ArgumentException("no drive at address " + argument)).TripExternally();
                     break;
                 default:
                     throw new ArgumentException("unknown command: " + command);

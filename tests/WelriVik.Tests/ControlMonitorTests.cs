@@ -14,9 +14,9 @@ using DownloadService = WelriVik.Droid.WebReference.DownloadService;
 namespace WelriVik.Tests
 {
     /// <summary>
-    /// Monitor and control, opened from the drive menu on the stand-in phone, on the workshop's E drive (address 1).
-    /// The page polls the drive for as long as it is open, so the phone never settles: each command is followed by
-    /// a wait for what it should bring.
+    /// Monitor and control, opened from the drive menu on the stand-in phone, on the workshop's E drive (address 1),
+    /// whose control mode the user sets in Edit Parameters. The page polls the drive for as long as it is open, so the
+    /// phone never settles: each command is followed by a wait for what it should bring.
     /// </summary>
     [Collection("Phone")]
     public class ControlMonitorTests
@@ -59,15 +59,13 @@ namespace WelriVik.Tests
 
         private bool Enabled(string button) => OnMain(() => _phone.Shell.Screen.Page.FindByName<Button>(button).IsEnabled);
 
-        /// <summary>The stick (locked or not) connected, the drive (in keypad mode) read as the drive list reads it,
-        /// and its menu open; the test runs on the monitor page and leaves it at the end.</summary>
-        private async Task OnMonitorPage(bool stickLocked, Action<OptiStickSmart, SimDrive> test)
+        /// <summary>The workshop's stick (locked, as it comes) connected, the E drive read as the drive list reads
+        /// it, and its menu open; the test starts there and the stick's link ends with it.</summary>
+        private async Task OnDriveMenu(Action<SimDrive> test)
         {
             Radio.Clear();
             OptiStickSmart stick = Workshop.Create(DownloadService.StoreFolder);
-            stick.Locked = stickLocked;
             SimDrive drive = stick.Drives.Single(d => d.IsEDrive);
-            drive.ControlMode = 1;
             var discovery = new BLEDeviceDiscovery();
             var found = new TaskCompletionSource<Connection>();
             discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
@@ -81,8 +79,7 @@ namespace WelriVik.Tests
                 DriveDetails details = await new SearchForDriveHelper().GetDriveDetails(drive.Address);
                 _phone.Shell.OnMain(() => Application.Current.MainPage.Navigation.PushAsync(new Drive_ModeSelect(details)));
                 _phone.Run("wait 0.5");
-                Do("tap Control & Monitor", () => Shows(Resource.DriveStatus_Stopped));
-                test(stick, drive);
+                test(drive);
             }
             finally
             {
@@ -93,12 +90,23 @@ namespace WelriVik.Tests
             }
         }
 
-        [Fact]
-        public async Task TheDriveIsUnlockedStartedSetToASpeedAndStopped()
+        /// <summary>In Edit Parameters the user opens the control mode (P1-12), agrees to unlock the stick, and
+        /// picks an option (or cancels), then goes back to the drive menu.</summary>
+        private void ChooseControlMode(string option)
         {
-            await OnMonitorPage(false, (stick, drive) =>
+            _phone.Run("tap Edit Parameters", "wait 1", "tap Basic parameters", "tap P1-12", "tap Control mode",
+                "answer " + Resource.Generic_Yes_string, "answer " + option, "wait 1");
+            Assert.StartsWith("== SELECT DRIVE MODE ==", _phone.Run("back", "back", "back"));
+        }
+
+        [Fact]
+        public async Task InKeypadModeTheDriveIsUnlockedSetToASpeedStartedStoppedAndResetAfterATrip()
+        {
+            await OnDriveMenu(drive =>
             {
-                // #8 is the lock button, #2 the speed gauge, #5 and #6 the start and stop buttons.
+                ChooseControlMode("Keypad control, forward only");
+                Do("tap Control & Monitor", () => Shows(Resource.DriveStatus_Stopped));
+                // #8 is the lock button, #2 the speed gauge, #5 and #6 the start and stop (or reset) buttons.
                 Do("tap #8", () => Shows(Resource.monitorAndControl_unlockWarning));
                 Do("answer " + Resource.Generic_accept, () => Enabled("ControlButton"));
                 Do("tap #2", () => Shows(Resource.MonitorAndControl_SetSpeedReference));
@@ -106,20 +114,24 @@ namespace WelriVik.Tests
                 Do("answer 600", () => drive.SpeedReference == 600 && Shows("Target: 600 rpm"));
                 Do("tap #5", () => drive.Running && drive.Speed == 600 && Shows("600 rpm"));
                 Do("tap #6", () => !drive.Running && Shows(Resource.DriveStatus_Stopped));
+                Do("trip 1", () => Shows(Resource.Generic_Reset));
+                Do("tap #6", () => drive.TripCode == 0 && Shows(Resource.DriveStatus_Stopped));
             });
         }
 
         [Fact]
         public async Task ControlsStayLockedOnALockedStickAndOutsideKeypadMode()
         {
-            await OnMonitorPage(true, (stick, drive) =>
+            await OnDriveMenu(drive =>
             {
+                Do("tap Control & Monitor", () => Shows(Resource.DriveStatus_Stopped));
                 Do("tap #8", () => Shows(MustBeUnlocked));
                 Do("answer " + Resource.Generic_OkString, () => !Shows(MustBeUnlocked));
+                _phone.Shell.Execute("back");
 
-                stick.Locked = false;
-                drive.ControlMode = 0;
-                Do("wait 0.5", () => true);
+                // The stick unlocked, the drive left in terminal control.
+                ChooseControlMode(Resource.Generic_CancelString);
+                Do("tap Control & Monitor", () => Shows(Resource.DriveStatus_Stopped));
                 Do("tap #8", () => Shows(Resource.OptibusError_0x07));
                 Do("answer " + Resource.Generic_OkString, () => !Shows(Resource.OptibusError_0x07));
                 Assert.False(Enabled("ControlButton"));

@@ -10,6 +10,7 @@ using Devices;
 using DroidHost;
 using WelriVik.Communications;
 using WelriVik.Downloads;
+using WelriVik.Globalisation;
 using WelriVik.Helpers;
 using WelriVik.OptibusMessageHelpers;
 using WelriVik.Parameter;
@@ -36,24 +37,54 @@ namespace WelriVik.Tests
             _phone.ShowMainMenu();
         }
 
+        /// <summary>A drive of a sample definition at its first rating, as the app builds one from its definition.</summary>
+        static DriveDetails SampleDrive(string driveId)
+        {
+            var sample = App.DriveDefinitionsList.Single(d => d.DriveId == driveId);
+            var drive = new DriveDetails
+            {
+                DriveTypeName = driveId, DriveTypeNumber = sample.DriveTypeCode, DriveFirmwareVersion = sample.FirmwareVersion,
+                DriveDefinition = sample.Definition, DriveRatingCode = DDF_functions.ParseHexValue(sample.Definition.paramSet[0].driveCode[0].code)
+            };
+            return new DDF_functions().GetParameterGroupsFromDDF(drive);
+        }
+
         /// <summary>A parameter file for the sample P drive, as the app writes one, saved on the phone.</summary>
         static void SaveParameterFile(string name)
         {
-            var definition = App.DriveDefinitionsList.Single(d => d.DriveId == "P2-400V").Definition;
-            var drive = new DriveDetails
-            {
-                DriveTypeName = "P2-400V", DriveFirmwareVersion = 2.40m, DriveDefinition = definition,
-                DriveRatingCode = DDF_functions.ParseHexValue(definition.paramSet[0].driveCode[0].code)
-            };
-            new DDF_functions().GetParameterGroupsFromDDF(drive);
-            new fileHelper().writeBytes(name, ParameterSetFileMethods.CompressParameterListToByteArray(drive, true));
+            new fileHelper().writeBytes(name, ParameterSetFileMethods.CompressParameterListToByteArray(SampleDrive("P2-400V"), true));
         }
 
-        static int FileValue(string name, int group, int number)
+        static Parameter.Parameter Find(DriveDetails drive, int group, int number) =>
+            drive.GroupParameters.Single(g => g.groupNumber == group).driveParams.Single(p => p.ParameterNumber == number);
+
+        /// <summary>The workshop's stick connected, the drive at the address read as the drive list reads it, and
+        /// its menu open.</summary>
+        async Task OnDriveMenu(int address, Action<SimDrive> test)
         {
-            var drive = new Parameter_Helper().GetDriveFromBytes(new fileHelper().readBytes(name));
-            return drive.GroupParameters.Single(g => g.groupNumber == group).driveParams.Single(p => p.ParameterNumber == number).GetInternalCurrent(0);
+            var discovery = new BLEDeviceDiscovery();
+            var found = new TaskCompletionSource<Connection>();
+            discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
+            discovery.DiscoverDevices();
+            var link = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            await discovery.StopDiscovery();
+            await link.Connect();
+            App.CommsConnection = link;
+            try
+            {
+                DriveDetails drive = await new SearchForDriveHelper().GetDriveDetails(address);
+                _phone.Shell.OnMain(() => Application.Current.MainPage.Navigation.PushAsync(new Drive_ModeSelect(drive)));
+                test(World.Stick.Drives.Single(d => d.Address == address));
+            }
+            finally
+            {
+                App.CommsConnection = null;
+                await link.Disconnect();
+            }
         }
+
+        static int FileValue(string name, int group, int number) =>
+            Find(new Parameter_Helper().GetDriveFromBytes(new fileHelper().readBytes(name)), group, number).GetInternalCurrent(0);
 
         [Fact]
         public void FilesAreListedRenamedAndDeleted()
@@ -127,32 +158,38 @@ namespace WelriVik.Tests
         [Fact]
         public async Task TheDrivesParametersAreReadAndAnEditReachesTheDrive()
         {
-            OptiStickSmart stick = World.Stick;
-            var discovery = new BLEDeviceDiscovery();
-            var found = new TaskCompletionSource<Connection>();
-            discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
-            discovery.DiscoverDevices();
-            var link = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
-            await discovery.StopDiscovery();
-            await link.Connect();
-            App.CommsConnection = link;
-            try
+            await OnDriveMenu(1, drive =>
             {
-                DriveDetails drive = await new SearchForDriveHelper().GetDriveDetails(1);
-                _phone.Shell.OnMain(() => Application.Current.MainPage.Navigation.PushAsync(new Drive_ModeSelect(drive)));
-
                 Assert.StartsWith("== DETAILS ==", _phone.Run("tap Edit Parameters", "wait 1"));
                 _phone.Run("tap Basic parameters", "tap P1-02", "tap Minimum speed limit", "answer Yes", "answer 10.0", "wait 1");
-                Assert.Equal(100, stick.Drives[0].Parameters.Single(p => p.Group == 1 && p.Number == 2).Values[0]);
+                Assert.Equal(100, drive.Parameters.Single(p => p.Group == 1 && p.Number == 2).Values[0]);
 
                 // The read's waiting screen has given its place to the groups.
                 Assert.StartsWith("== SELECT DRIVE MODE ==", _phone.Run("back", "back", "back"));
-            }
-            finally
+            });
+        }
+
+        [Fact]
+        public async Task UserDefaultsAFileGaveTheDriveAreChosenOnTheTransferPage()
+        {
+            // A file of the E drive that carries user defaults: acceleration 20.0 s, its user default 8.0 s.
+            var file = SampleDrive("E3-230V");
+            file.HasUserDefaultValues = true;
+            Find(file, 1, 3).SetInternalCurrent(0, 200);
+            Find(file, 1, 3).SetInternalDefault(0, 80);
+            new fileHelper().writeBytes("Fan.param", ParameterSetFileMethods.CompressParameterListToByteArray(file));
+
+            await OnDriveMenu(1, drive =>
             {
-                App.CommsConnection = null;
-                await link.Disconnect();
-            }
+                var accel = drive.Parameters.Single(p => p.Group == 1 && p.Number == 3);
+                _phone.Run("tap Transfer Data Files", "tap Data Not Selected", "answer Fan.param", "tap Transfer Files to Drive", "answer Yes");
+                Assert.Equal(200, accel.Values[0]);
+
+                // Read back, the drive has user defaults: the parameter row offers them beside the factory defaults.
+                _phone.Run("tap Transfer Files to Phone", "tap Set As User Default");
+                _phone.Run("answer " + Resource.ParameterListMenu_UserDefaultDrive, "answer Yes", "answer OK");
+                Assert.Equal(80, accel.Values[0]);
+            });
         }
 
         [Fact]
