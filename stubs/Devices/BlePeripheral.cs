@@ -77,6 +77,9 @@ namespace Devices
         public bool IsConnected { get; private set; }
         public int Mtu { get; private set; } = 23;
 
+        /// <summary>Whether the device goes on advertising while a phone holds its link (most stop).</summary>
+        public virtual bool AdvertisesWhileConnected => false;
+
         /// <summary>Raised when the link ends without the phone asking (out of range, restart).</summary>
         public event Action LinkLost;
 
@@ -86,10 +89,12 @@ namespace Devices
         public abstract IReadOnlyList<GattService> Services { get; }
 
         /// <summary>Connects the phone. A secure device bonds with its PIN on first contact; a bond whose
-        /// key no longer matches the PIN is refused, as a real chip refuses a stale key.</summary>
+        /// key no longer matches the PIN is refused, as a real chip refuses a stale key. A link the phone
+        /// already holds stays as it is.</summary>
         public ConnectResult Connect()
         {
             if (!InRange || !Radio.AdapterOn) return ConnectResult.OutOfRange;
+            if (IsConnected) return ConnectResult.Connected;
             if (PairingPin != null)
             {
                 var key = Radio.BondKey(Address);

@@ -52,6 +52,8 @@ namespace Devices
         /// <summary>Remote unlock and PIN pairing are switched on (feature bit 0).</summary>
         public bool SecurityEnabled { get; set; } = true;
 
+        /// <summary>Set at the stick itself (the host's unlock and lock) or by the remote unlock; the status
+        /// byte after the next reply tells the phone.</summary>
         public bool Locked { get; set; } = true;
         public bool EmbeddedMode { get; set; }
         public bool BootloaderMode { get; private set; }
@@ -68,6 +70,9 @@ namespace Devices
         public NfcTag Tag { get; }
 
         public override IReadOnlyList<GattService> Services => services;
+
+        /// <summary>The stick goes on advertising while linked, so a phone that still holds its link finds it again.</summary>
+        public override bool AdvertisesWhileConnected => true;
 
         /// <summary>The complete local name: the shown name, one spare byte, brand and checksum as hex
         /// text; the checksum adds up the hex text of every byte before it.</summary>

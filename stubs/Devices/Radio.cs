@@ -35,10 +35,11 @@ namespace Devices
             AdapterOn = true;
         }
 
-        /// <summary>The devices a scan can hear now: powered, in range and advertising.</summary>
+        /// <summary>The devices a scan can hear now: powered, in range and advertising (a linked device only
+        /// when it goes on advertising while linked).</summary>
         public static IReadOnlyList<BlePeripheral> InRange
         {
-            get { lock (peripherals) return peripherals.Where(p => AdapterOn && p.InRange && !p.IsConnected).ToList(); }
+            get { lock (peripherals) return peripherals.Where(p => AdapterOn && p.InRange && (!p.IsConnected || p.AdvertisesWhileConnected)).ToList(); }
         }
 
         public static IReadOnlyList<BlePeripheral> All

@@ -8,6 +8,8 @@
 //   wait <seconds>     let time pass
 //   nfc                hold the phone to the simulated stick's NFC tag (until the next command other than wait)
 //   drop               the simulated stick goes out of Bluetooth range
+//   unlock, lock       the user unlocks (locks) the simulated stick at the stick itself; the app sees it in the
+//                      status byte of the stick's next reply
 //   quit
 using System;
 using System.Diagnostics;
@@ -104,6 +106,10 @@ namespace DroidHost
                     break;
                 case "drop":
                     OnMain(World.Stick.Drop);
+                    break;
+                case "unlock":
+                case "lock":
+                    OnMain(() => World.Stick.Locked = command == "lock");
                     break;
                 default:
                     throw new ArgumentException("unknown command: " + command);

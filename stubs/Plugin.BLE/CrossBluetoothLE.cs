@@ -82,9 +82,12 @@ namespace Plugin.BLE
             return Task.CompletedTask;
         }
 
+        /// <summary>As Plugin.BLE: a device whose link is up is not connected again; its link, services and
+        /// notifications stay as they are.</summary>
         public async Task ConnectToDeviceAsync(IDevice device, ConnectParameters connectParameters = default, CancellationToken cancellationToken = default)
         {
             var d = (Device)device;
+            if (d.State == DeviceState.Connected && d.Peripheral.IsConnected) return;
             d.State = DeviceState.Connecting;
             // A link takes a moment to come up; a cancel during it ends the attempt.
             await Task.Delay(50, cancellationToken);

@@ -158,6 +158,18 @@ namespace WelriVik.Tests
         }
 
         [Fact]
+        public async Task AStickStillLinkedIsFoundAgainAndTheNewConnectionAnswersOnce()
+        {
+            var first = await Connected();
+            var again = await Connected();
+
+            Assert.NotSame(first, again);
+            Assert.True(again.IsConnected);
+            Assert.IsType<OptiBus_Get_ParameterMessageReply>(await again.SendAndReceiveMessage(builder.ReadParameterValue(3, 1, 2, 0)));
+            Assert.IsType<OptiBusIdHandshakeMessageReply>(await again.SendAndReceiveMessage(builder.IdHandshakeMessage(3, 0x40, 0x60, 0x60)));
+        }
+
+        [Fact]
         public async Task AChangedPinMakesTheStoredPairingStale()
         {
             var link = await Connected();

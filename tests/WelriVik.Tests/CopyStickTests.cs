@@ -2,19 +2,20 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Devices;
+using DroidHost;
 using WelriVik.Communications;
 using WelriVik.Globalisation;
 using WelriVik.Helpers;
 using Xamarin.Forms;
 using Xunit;
-using DownloadService = WelriVik.Droid.WebReference.DownloadService;
 
 namespace WelriVik.Tests
 {
     /// <summary>
     /// The stick's page (CopyStickMain), as the connect page opens it, used on the stand-in phone against the
-    /// workshop's stick, which holds the E and P data sets of its drives. The P set's row is #8, its save button #9
-    /// and its long-press actions Clear #10 and Select #11; the rename is the first toolbar item (#20).
+    /// workshop's stick (World.Stick, locked until the user unlocks it at the stick), which holds the E and P data sets
+    /// of its drives. The P set's row is #8, its save button #9 and its long-press actions Clear #10 and Select #11;
+    /// the rename is the first toolbar item (#20).
     /// </summary>
     [Collection("Phone")]
     public class CopyStickTests
@@ -30,12 +31,10 @@ namespace WelriVik.Tests
             _phone.ShowMainMenu();
         }
 
-        /// <summary>The stick (locked or not) found and connected, and its page open.</summary>
-        private async Task OnStickPage(bool stickLocked, Action<OptiStickSmart> test)
+        /// <summary>The stick found and connected, and its page open.</summary>
+        private async Task OnStickPage(Action<OptiStickSmart> test)
         {
-            Radio.Clear();
-            OptiStickSmart stick = Workshop.Create(DownloadService.StoreFolder);
-            stick.Locked = stickLocked;
+            OptiStickSmart stick = World.Stick;
             var discovery = new BLEDeviceDiscovery();
             var found = new TaskCompletionSource<Connection>();
             discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
@@ -64,14 +63,14 @@ namespace WelriVik.Tests
         [Fact]
         public async Task ADataSetIsReadSavedErasedAndWrittenBackFromItsFile()
         {
-            await OnStickPage(false, stick =>
+            await OnStickPage(stick =>
             {
                 var stored = Values(stick);
                 Assert.Contains(Resource.Transfer_DataNotSaved, _phone.Run("tap Transfer from Optistick"));
                 _phone.Run("tap #9", "answer pump", "answer " + Resource.Generic_OkString);
                 Assert.NotNull(new fileHelper().readBytes("pump" + Cmn_Resource.fileEx_Parameter));
 
-                _phone.Run("tap #10");
+                _phone.Run("unlock", "tap #10");
                 Assert.False(stick.HasSet(PSet));
 
                 _phone.Run("tap #11", "answer pump" + Cmn_Resource.fileEx_Parameter);
@@ -85,7 +84,7 @@ namespace WelriVik.Tests
         [Fact]
         public async Task RenameWritesTheSticksName()
         {
-            await OnStickPage(false, stick =>
+            await OnStickPage(stick =>
             {
                 _phone.Run("tap #20", "answer Pump room 2", "answer " + Resource.Generic_No_string);
                 Assert.Equal("Pump room 2", stick.Name);
@@ -95,7 +94,7 @@ namespace WelriVik.Tests
         [Fact]
         public async Task ALockedStickRefusesTheUploadAndTheErase()
         {
-            await OnStickPage(true, stick =>
+            await OnStickPage(stick =>
             {
                 var stored = Values(stick);
                 _phone.Run("tap Transfer from Optistick");
