@@ -8,6 +8,8 @@
 //   wait <seconds>     let time pass
 //   nfc                hold the phone to the simulated stick's NFC tag (until the next command other than wait)
 //   drop               the simulated stick goes out of Bluetooth range
+//   unlock, lock       the user unlocks (locks) the simulated stick at the stick itself; the app sees it in the
+//                      status byte of the stick's next reply
 //   trip <address>     the drive at that address on the stick's network trips (its external trip input opens)
 //   quit
 using System;
@@ -105,6 +107,10 @@ namespace DroidHost
                     break;
                 case "drop":
                     OnMain(World.Stick.Drop);
+                    break;
+                case "unlock":
+                case "lock":
+                    OnMain(() => World.Stick.Locked = command == "lock");
                     break;
                 case "trip":
                     (World.Stick.Drives.FirstOrDefault(d => d.Address.ToString() == argument)
