@@ -1,8 +1,9 @@
 // What the phone's screen shows, as text (DroidHost, see Program.cs): the page on top with its title, visible labels,
-// buttons, entries, pickers, switches, list rows (cells built from the list's ItemTemplate) and toolbar items, then
-// the open dialogs. What can be acted on gets a number (#n) for the commands in Shell.cs. Views whose renderer the app
-// registers (ExportRenderer) are shown through it: a label shows its renderer's Android text, a tap reaches a label
-// as a touch on that view.
+// buttons, image buttons, entries, pickers, switches, list rows (cells built from the list's ItemTemplate, with their
+// controls and progress bars) and toolbar items, then the open dialogs. A row's item appears (the list's ItemAppearing)
+// when the row is first shown and disappears when it leaves the list or the screen. What can be acted on gets a number
+// (#n) for the commands in Shell.cs. Views whose renderer the app registers (ExportRenderer) are shown through it: a
+// label shows its renderer's Android text, a tap reaches a label as a touch on that view.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,6 +28,9 @@ namespace DroidHost
         readonly Phone _phone;
         readonly StringBuilder _text = new StringBuilder();
         Activity _activity;
+        // Per list on the screen: the items whose rows have appeared, with their cells; and those of this drawing.
+        readonly Dictionary<ListView, List<KeyValuePair<object, Cell>>> _appeared = new Dictionary<ListView, List<KeyValuePair<object, Cell>>>();
+        readonly Dictionary<ListView, List<KeyValuePair<object, Cell>>> _shown = new Dictionary<ListView, List<KeyValuePair<object, Cell>>>();
 
         public Screen(Phone phone) { _phone = phone; }
 
@@ -44,10 +48,18 @@ namespace DroidHost
             public Action<string> Pick;
         }
 
-        /// <summary>Draws the screen (on the main thread).</summary>
+        /// <summary>Draws the screen (on the main thread); drawn again when rows that appeared or disappeared changed it.</summary>
         public string Render()
         {
+            for (int pass = 0; pass < 3 && Draw(); pass++) { }
+            return _text.ToString();
+        }
+
+        /// <summary>Draws the screen once, then tells the lists which rows appeared and disappeared; true if any did.</summary>
+        bool Draw()
+        {
             _text.Clear();
+            _shown.Clear();
             Items.Clear();
             Page = null;
             _activity = _phone.Top;
@@ -72,7 +84,39 @@ namespace DroidHost
                 Line("== " + _activity.GetType().Name + " ==");
             }
             foreach (Dialog dialog in _phone.Dialogs.ToList()) RenderDialog(dialog);
-            return _text.ToString();
+            return RaiseAppearing();
+        }
+
+        /// <summary>As Android's list view does: ItemAppearing for an item whose row is newly on the screen,
+        /// ItemDisappearing for one no longer in the list or on the screen (a removed row's cell has lost its item, so
+        /// a cell that carries it tells the list).</summary>
+        bool RaiseAppearing()
+        {
+            bool changed = false;
+            foreach (ListView list in _appeared.Keys.Union(_shown.Keys).ToList())
+            {
+                var gone = _appeared.TryGetValue(list, out var was) ? was.ToList() : new List<KeyValuePair<object, Cell>>();
+                var now = _shown.TryGetValue(list, out var shown) ? shown : new List<KeyValuePair<object, Cell>>();
+                foreach (var row in now)
+                {
+                    int old = gone.FindIndex(r => Equals(r.Key, row.Key));
+                    if (old >= 0) gone.RemoveAt(old);
+                    else
+                    {
+                        ((IListViewController)list).SendCellAppearing(row.Value);
+                        changed = true;
+                    }
+                }
+                foreach (var row in gone)
+                {
+                    Cell cell = Equals(row.Value.BindingContext, row.Key) ? row.Value : new ViewCell { BindingContext = row.Key };
+                    ((IListViewController)list).SendCellDisappearing(cell);
+                    changed = true;
+                }
+                if (now.Count > 0) _appeared[list] = now;
+                else _appeared.Remove(list);
+            }
+            return changed;
         }
 
         void RenderDialog(Dialog dialog)
@@ -99,6 +143,10 @@ namespace DroidHost
                     return;
                 case Button button:
                     Add(button.Text, "[", "]" + (button.IsEnabled ? "" : " (disabled)"), tap: () => Click(button));
+                    return;
+                case ImageButton image:
+                    string file = (image.Source as FileImageSource)?.File ?? (image.Source as UriImageSource)?.Uri?.ToString();
+                    Add(file, "[image" + (string.IsNullOrEmpty(file) ? "" : ": "), "]" + (image.IsEnabled ? "" : " (disabled)"), tap: () => Click(image));
                     return;
                 case Entry entry:
                     Add(entry.Placeholder ?? "", "entry: \"" + entry.Text + "\" ", "", type: t => Type(entry, t));
@@ -151,7 +199,7 @@ namespace DroidHost
                     {
                         int gi = g, ii = i;
                         Cell cell = group[i];
-                        AddRow(cell, () => list.NotifyRowTapped(gi, ii, cell));
+                        AddRow(list, cell, () => list.NotifyRowTapped(gi, ii, cell));
                     }
                 }
                 return;
@@ -160,12 +208,14 @@ namespace DroidHost
             {
                 int index = i;
                 Cell cell = items[i];
-                AddRow(cell, () => list.NotifyRowTapped(index, cell));
+                AddRow(list, cell, () => list.NotifyRowTapped(index, cell));
             }
         }
 
-        void AddRow(Cell cell, Action tap)
+        void AddRow(ListView list, Cell cell, Action tap)
         {
+            if (!_shown.TryGetValue(list, out var shown)) _shown[list] = shown = new List<KeyValuePair<object, Cell>>();
+            if (cell.BindingContext != null) shown.Add(new KeyValuePair<object, Cell>(cell.BindingContext, cell));
             if (!cell.IsEnabled) tap = null;
             Add(string.Join(" | ", CellTexts(cell)), "> ", tap: tap);
             if (cell is ViewCell viewCell) Controls(viewCell.View);
@@ -177,7 +227,8 @@ namespace DroidHost
         void Controls(Element element)
         {
             if (element == null || (element is VisualElement visual && !visual.IsVisible)) return;
-            if (element is Button || element is Entry || element is Switch || element is CheckBox || element is Picker)
+            if (element is Button || element is ImageButton || element is Xamarin.Forms.ProgressBar || element is Entry || element is Switch
+                || element is CheckBox || element is Picker)
             {
                 Walk(element);
                 return;
@@ -248,7 +299,7 @@ namespace DroidHost
             foreach (TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(view);
         }
 
-        static void Click(Button button)
+        static void Click(VisualElement button)
         {
             if (!button.IsEnabled) throw new InvalidOperationException("the button is disabled");
             ((IButtonController)button).SendClicked();

@@ -117,9 +117,9 @@ namespace WelriVik.Tests
             new fileHelper().writeBytes("Changed" + Cmn_Resource.fileEx_Parameter, ParameterSetFileMethods.CompressParameterListToByteArray(drive));
 
             Page();
-            // The P row's context actions follow it: Clear, then Select (list texts as the screen shows them).
+            // The P row's save button and context actions follow it: Clear, then Select (list texts as the screen shows them).
             int row = _shell.Screen.Items.FindIndex(i => i.Text.StartsWith(PTitle()));
-            Do("tap #" + (row + 3));
+            Do("tap #" + (row + 4));
             Do("answer Changed" + Cmn_Resource.fileEx_Parameter);
             Do("tap " + Resource.Optistick_transferToStick);
             Assert.IsType<NFC_Write>(Page());
