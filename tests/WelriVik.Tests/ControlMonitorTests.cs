@@ -9,7 +9,7 @@ using WelriVik.OptibusMessageHelpers;
 using WelriVik.Screens;
 using Xamarin.Forms;
 using Xunit;
-using DownloadService = WelriVik.Droid.WebReference.DownloadService;
+using DroidHost;
 
 namespace WelriVik.Tests
 {
@@ -63,9 +63,7 @@ namespace WelriVik.Tests
         /// it, and its menu open; the test starts there and the stick's link ends with it.</summary>
         private async Task OnDriveMenu(Action<SimDrive> test)
         {
-            Radio.Clear();
-            OptiStickSmart stick = Workshop.Create(DownloadService.StoreFolder);
-            SimDrive drive = stick.Drives.Single(d => d.IsEDrive);
+            SimDrive drive = World.Stick.Drives.Single(d => d.IsEDrive);
             var discovery = new BLEDeviceDiscovery();
             var found = new TaskCompletionSource<Connection>();
             discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
@@ -83,15 +81,15 @@ namespace WelriVik.Tests
             }
             finally
             {
-                _phone.Shell.Execute("back");
+                // The monitor's polling ends with the page, before the link goes.
+                _phone.Run("back", "wait 0.5");
                 App.CommsConnection = null;
                 await link.Disconnect();
-                Radio.Clear();
             }
         }
 
-        /// <summary>In Edit Parameters the user opens the control mode (P1-12), agrees to unlock the stick, and
-        /// picks an option (or cancels), then goes back to the drive menu.</summary>
+        /// <summary>In Edit Parameters the user opens the control mode (P1-12), agrees to unlock a locked stick, and
+        /// picks an option, then goes back to the drive menu.</summary>
         private void ChooseControlMode(string option)
         {
             _phone.Run("tap Edit Parameters", "wait 1", "tap Basic parameters", "tap P1-12", "tap Control mode",
@@ -99,12 +97,14 @@ namespace WelriVik.Tests
             Assert.StartsWith("== SELECT DRIVE MODE ==", _phone.Run("back", "back", "back"));
         }
 
+        private const string Keypad = "Keypad control, forward only";
+
         [Fact]
         public async Task InKeypadModeTheDriveIsUnlockedSetToASpeedStartedStoppedAndResetAfterATrip()
         {
             await OnDriveMenu(drive =>
             {
-                ChooseControlMode("Keypad control, forward only");
+                ChooseControlMode(Keypad);
                 Do("tap Control & Monitor", () => Shows(Resource.DriveStatus_Stopped));
                 // #8 is the lock button, #2 the speed gauge, #5 and #6 the start and stop (or reset) buttons.
                 Do("tap #8", () => Shows(Resource.monitorAndControl_unlockWarning));
@@ -124,13 +124,16 @@ namespace WelriVik.Tests
         {
             await OnDriveMenu(drive =>
             {
+                // Keypad control, then the user locks the stick at the stick.
+                ChooseControlMode(Keypad);
+                _phone.Run("lock");
                 Do("tap Control & Monitor", () => Shows(Resource.DriveStatus_Stopped));
                 Do("tap #8", () => Shows(MustBeUnlocked));
                 Do("answer " + Resource.Generic_OkString, () => !Shows(MustBeUnlocked));
-                _phone.Shell.Execute("back");
+                _phone.Run("back");
 
-                // The stick unlocked, the drive left in terminal control.
-                ChooseControlMode(Resource.Generic_CancelString);
+                // The stick unlocked again, the drive back in terminal control.
+                ChooseControlMode("Terminal control");
                 Do("tap Control & Monitor", () => Shows(Resource.DriveStatus_Stopped));
                 Do("tap #8", () => Shows(Resource.OptibusError_0x07));
                 Do("answer " + Resource.Generic_OkString, () => !Shows(Resource.OptibusError_0x07));

@@ -172,9 +172,14 @@ namespace WelriVik.Tests
         [Fact]
         public async Task UserDefaultsAFileGaveTheDriveAreChosenOnTheTransferPage()
         {
-            // A file of the E drive that carries user defaults: acceleration 20.0 s, its user default 8.0 s.
+            // A file of the E drive at its defaults that carries user defaults: acceleration 20.0 s, its user default 8.0 s.
             var file = SampleDrive("E3-230V");
             file.HasUserDefaultValues = true;
+            foreach (var p in file.GroupParameters.SelectMany(g => g.driveParams))
+            {
+                p.SetToDefault();
+                p.SetInternalDefault(0, p.GetInternalCurrent(0));
+            }
             Find(file, 1, 3).SetInternalCurrent(0, 200);
             Find(file, 1, 3).SetInternalDefault(0, 80);
             new fileHelper().writeBytes("Fan.param", ParameterSetFileMethods.CompressParameterListToByteArray(file));
