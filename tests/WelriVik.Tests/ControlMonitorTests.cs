@@ -64,14 +64,7 @@ namespace WelriVik.Tests
         private async Task OnDriveMenu(Action<SimDrive> test)
         {
             SimDrive drive = World.Stick.Drives.Single(d => d.IsEDrive);
-            var discovery = new BLEDeviceDiscovery();
-            var found = new TaskCompletionSource<Connection>();
-            discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
-            discovery.DiscoverDevices();
-            var link = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
-            await discovery.StopDiscovery();
-            await link.Connect();
-            App.CommsConnection = link;
+            var link = await _phone.ConnectStick();
             try
             {
                 DriveDetails details = await new SearchForDriveHelper().GetDriveDetails(drive.Address);

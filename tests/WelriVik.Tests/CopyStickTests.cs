@@ -35,14 +35,7 @@ namespace WelriVik.Tests
         private async Task OnStickPage(Action<OptiStickSmart> test)
         {
             OptiStickSmart stick = World.Stick;
-            var discovery = new BLEDeviceDiscovery();
-            var found = new TaskCompletionSource<Connection>();
-            discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
-            discovery.DiscoverDevices();
-            var link = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
-            await discovery.StopDiscovery();
-            await link.Connect();
-            App.CommsConnection = link;
+            var link = await _phone.ConnectStick();
             try
             {
                 _phone.Shell.OnMain(() => Application.Current.MainPage.Navigation.PushAsync(new CopyStickMain()));

@@ -62,14 +62,7 @@ namespace WelriVik.Tests
         /// its menu open.</summary>
         async Task OnDriveMenu(int address, Action<SimDrive> test)
         {
-            var discovery = new BLEDeviceDiscovery();
-            var found = new TaskCompletionSource<Connection>();
-            discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
-            discovery.DiscoverDevices();
-            var link = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
-            await discovery.StopDiscovery();
-            await link.Connect();
-            App.CommsConnection = link;
+            var link = await _phone.ConnectStick();
             try
             {
                 DriveDetails drive = await new SearchForDriveHelper().GetDriveDetails(address);

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using WelriVik.Communications;
 using DroidHost;
 using WelriVik.Globalisation;
 using WelriVik.Helpers;
@@ -99,6 +101,20 @@ namespace WelriVik.Tests
             App.GetDdFs.Wait();
             Shell.OnMain(() => Xamarin.Forms.Application.Current.MainPage = new Xamarin.Forms.NavigationPage(new MainMenu()));
             Shell.Settle();
+        }
+
+        /// <summary>The workshop's stick found by a scan and connected: the phone's link (App.CommsConnection).</summary>
+        public async Task<OptistickSmart> ConnectStick()
+        {
+            var discovery = new BLEDeviceDiscovery();
+            var found = new TaskCompletionSource<Connection>();
+            discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
+            discovery.DiscoverDevices();
+            var link = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            await discovery.StopDiscovery();
+            await link.Connect();
+            App.CommsConnection = link;
+            return link;
         }
 
         /// <summary>Runs the user's commands, each once the app has settled; returns the screen after the last.</summary>

@@ -26,9 +26,11 @@ namespace WelriVik.Tests
         private readonly SimDrive _simDrive;
         private readonly ContentPage _page = new ContentPage { IsPlatformEnabled = true };
         private readonly PLC_helper _plcHelper = new PLC_helper();
+        private readonly PhoneFixture _phone;
 
         public TransferTests(PhoneFixture phone)
         {
+            _phone = phone;
             phone.Fresh();
             // The user: names a file when asked, and agrees to each message.
             MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, args) => args.SetResult("pump"));
@@ -49,14 +51,7 @@ namespace WelriVik.Tests
         {
             Assert.True(await new DDFUpdateHelper().UpdateAndReloadDDFs());
             await App.GetDdFs;
-            var discovery = new BLEDeviceDiscovery();
-            var found = new TaskCompletionSource<Connection>();
-            discovery.DiscoveredConnection += (s, e) => found.TrySetResult(e.ConnectionFound);
-            discovery.DiscoverDevices();
-            var stick = (OptistickSmart)await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
-            await discovery.StopDiscovery();
-            await stick.Connect();
-            App.CommsConnection = stick;
+            await _phone.ConnectStick();
             return await new SearchForDriveHelper().GetDriveDetails(address);
         }
 
