@@ -53,6 +53,10 @@ namespace Devices
         public bool PlcLocked { get; set; }
         public bool ScopeTriggered { get; set; }
 
+        /// <summary>User defaults for every parameter of the parameter set, each taken as the given value.</summary>
+        Dictionary<DriveParameter, int> UserDefaultsOf(Func<DriveParameter, int> value) =>
+            Parameters.Where(p => p.BulkIndex >= 0).ToDictionary(p => p, value);
+
         /// <summary>The external trip input opens (host command "trip"): the drive trips and stops.</summary>
         public void TripExternally()
         {
@@ -195,7 +199,7 @@ namespace Devices
             if (i1 == 0 && i2 == 0 && i3 == 0xFF)
             {
                 TestFlags = value;
-                if ((value & SaveUserDefaults) != 0) UserDefaults = Parameters.Where(p => p.BulkIndex >= 0).ToDictionary(p => p, p => p.Values[0]);
+                if ((value & SaveUserDefaults) != 0) UserDefaults = UserDefaultsOf(p => p.Values[0]);
                 if ((value & EraseUserDefaults) != 0) UserDefaults = null;
                 return f.Payload;
             }
@@ -268,7 +272,7 @@ namespace Devices
                     return null;
                 }
                 foreach (var p in Parameters.Where(p => p.BulkIndex >= set * 8 && p.BulkIndex < set * 8 + 8))
-                    words[p.BulkIndex - set * 8] = user ? UserDefaults.GetValueOrDefault(p, p.Default)
+                    words[p.BulkIndex - set * 8] = user ? UserDefaults[p]
                         : p.IsAddress ? p.WithAddress(p.Values[0], Address) : p.Values[0];
             }
             return Frame.Hex2(index) + string.Concat(words.Select(Frame.Hex4));
@@ -293,7 +297,7 @@ namespace Devices
             }
             bool user = index >= UserDefaultSets;
             int set = user ? index - UserDefaultSets : index;
-            if (user && UserDefaults == null) UserDefaults = Parameters.Where(p => p.BulkIndex >= 0).ToDictionary(p => p, p => p.Default);
+            if (user && UserDefaults == null) UserDefaults = UserDefaultsOf(p => p.Default);
             for (int i = 0; i < 8; i++)
             {
                 var p = Parameters.FirstOrDefault(x => x.BulkIndex == set * 8 + i);
