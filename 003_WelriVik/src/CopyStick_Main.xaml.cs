@@ -670,11 +670,12 @@ namespace WelriVik
 
         private async Task CollectDataFromStick(string fileName)
         {
-            // Save icons are cleared first so none shows for data from an earlier read while the
-            // new read is running.
+            // Save icons and saved marks are cleared first so none shows for data from an earlier read
+            // while the new read is running, and data read again is saved before it is edited.
             foreach (var file in OptiStickFileList)
             {
                 file.SaveButtonImage = "";
+                file.IsSaved = false;
             }
 
             RedrawList();

@@ -75,6 +75,20 @@ namespace WelriVik.Tests
         }
 
         [Fact]
+        public async Task ADataSetReadAgainAfterItsSaveMustBeSavedBeforeItIsEdited()
+        {
+            await OnStickPage(stick =>
+            {
+                _phone.Run("tap Transfer from Optistick", "tap #9", "answer job17_Pb", "answer " + Resource.Generic_OkString);
+                _phone.Run("tap Transfer from Optistick");
+                string screen = _phone.Run("tap #8");
+                Assert.True(screen.Contains(Resource.Transfer_SaveBeforeEditWarning.Split('\n')[0].Trim()), screen);
+                _phone.Run("answer " + Resource.Generic_OkString);
+                new fileHelper().Delete("job17_Pb" + Cmn_Resource.fileEx_Parameter);
+            });
+        }
+
+        [Fact]
         public async Task RenameWritesTheSticksName()
         {
             await OnStickPage(stick =>
