@@ -3,10 +3,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Devices;
-using WelriVik.Communications;
 using WelriVik.Globalisation;
-using WelriVik.OptibusMessageHelpers;
-using WelriVik.Screens;
 using Xamarin.Forms;
 using Xunit;
 using DroidHost;
@@ -59,28 +56,6 @@ namespace WelriVik.Tests
 
         private bool Enabled(string button) => OnMain(() => _phone.Shell.Screen.Page.FindByName<Button>(button).IsEnabled);
 
-        /// <summary>The workshop's stick (locked, as it comes) connected, the E drive read as the drive list reads
-        /// it, and its menu open; the test starts there and the stick's link ends with it.</summary>
-        private async Task OnDriveMenu(Action<SimDrive> test)
-        {
-            SimDrive drive = World.Stick.Drives.Single(d => d.IsEDrive);
-            var link = await _phone.ConnectStick();
-            try
-            {
-                DriveDetails details = await new SearchForDriveHelper().GetDriveDetails(drive.Address);
-                _phone.Shell.OnMain(() => Application.Current.MainPage.Navigation.PushAsync(new Drive_ModeSelect(details)));
-                _phone.Run("wait 0.5");
-                test(drive);
-            }
-            finally
-            {
-                // The monitor's polling ends with the page, before the link goes.
-                _phone.Run("back", "wait 0.5");
-                App.CommsConnection = null;
-                await link.Disconnect();
-            }
-        }
-
         /// <summary>In Edit Parameters the user opens the control mode (P1-12), agrees to unlock a locked stick, and
         /// picks an option, then goes back to the drive menu.</summary>
         private void ChooseControlMode(string option)
@@ -95,7 +70,7 @@ namespace WelriVik.Tests
         [Fact]
         public async Task InKeypadModeTheDriveIsUnlockedSetToASpeedStartedStoppedAndResetAfterATrip()
         {
-            await OnDriveMenu(drive =>
+            await _phone.OnDriveMenu(1, drive =>
             {
                 ChooseControlMode(Keypad);
                 Do("tap Control & Monitor", () => Shows(Resource.DriveStatus_Stopped));
@@ -115,7 +90,7 @@ namespace WelriVik.Tests
         [Fact]
         public async Task ControlsStayLockedOnALockedStickAndOutsideKeypadMode()
         {
-            await OnDriveMenu(drive =>
+            await _phone.OnDriveMenu(1, drive =>
             {
                 // Keypad control, then the user locks the stick at the stick.
                 ChooseControlMode(Keypad);

@@ -58,24 +58,6 @@ namespace WelriVik.Tests
         static Parameter.Parameter Find(DriveDetails drive, int group, int number) =>
             drive.GroupParameters.Single(g => g.groupNumber == group).driveParams.Single(p => p.ParameterNumber == number);
 
-        /// <summary>The workshop's stick connected, the drive at the address read as the drive list reads it, and
-        /// its menu open.</summary>
-        async Task OnDriveMenu(int address, Action<SimDrive> test)
-        {
-            var link = await _phone.ConnectStick();
-            try
-            {
-                DriveDetails drive = await new SearchForDriveHelper().GetDriveDetails(address);
-                _phone.Shell.OnMain(() => Application.Current.MainPage.Navigation.PushAsync(new Drive_ModeSelect(drive)));
-                test(World.Stick.Drives.Single(d => d.Address == address));
-            }
-            finally
-            {
-                App.CommsConnection = null;
-                await link.Disconnect();
-            }
-        }
-
         static int FileValue(string name, int group, int number) =>
             Find(new Parameter_Helper().GetDriveFromBytes(new fileHelper().readBytes(name)), group, number).GetInternalCurrent(0);
 
@@ -151,7 +133,7 @@ namespace WelriVik.Tests
         [Fact]
         public async Task TheDrivesParametersAreReadAndAnEditReachesTheDrive()
         {
-            await OnDriveMenu(1, drive =>
+            await _phone.OnDriveMenu(1, drive =>
             {
                 Assert.StartsWith("== DETAILS ==", _phone.Run("tap Edit Parameters", "wait 1"));
                 _phone.Run("tap Basic parameters", "tap P1-02", "tap Minimum speed limit", "answer Yes", "answer 10.0", "wait 1");
@@ -177,7 +159,7 @@ namespace WelriVik.Tests
             Find(file, 1, 3).SetInternalDefault(0, 80);
             new fileHelper().writeBytes("Fan.param", ParameterSetFileMethods.CompressParameterListToByteArray(file));
 
-            await OnDriveMenu(1, drive =>
+            await _phone.OnDriveMenu(1, drive =>
             {
                 var accel = drive.Parameters.Single(p => p.Group == 1 && p.Number == 3);
                 _phone.Run("tap Transfer Data Files", "tap Data Not Selected", "answer Fan.param", "tap Transfer Files to Drive", "answer Yes");

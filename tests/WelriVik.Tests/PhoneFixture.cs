@@ -7,6 +7,7 @@ using WelriVik.Communications;
 using DroidHost;
 using WelriVik.Globalisation;
 using WelriVik.Helpers;
+using WelriVik.OptibusMessageHelpers;
 using WelriVik.Screens;
 using Xunit;
 using DownloadService = WelriVik.Droid.WebReference.DownloadService;
@@ -115,6 +116,27 @@ namespace WelriVik.Tests
             await link.Connect();
             App.CommsConnection = link;
             return link;
+        }
+
+        /// <summary>The workshop's stick connected, the drive at the address read as the drive list reads it, and its
+        /// menu open; the test starts there. The page on top is left before the link ends, so a page that polls the
+        /// drive stops with it.</summary>
+        public async Task OnDriveMenu(int address, Action<Devices.SimDrive> test)
+        {
+            var link = await ConnectStick();
+            try
+            {
+                DriveDetails drive = await new SearchForDriveHelper().GetDriveDetails(address);
+                Shell.OnMain(() => Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new Drive_ModeSelect(drive)));
+                Run("wait 0.5");
+                test(World.Stick.Drives.Single(d => d.Address == address));
+            }
+            finally
+            {
+                Run("back", "wait 0.5");
+                App.CommsConnection = null;
+                await link.Disconnect();
+            }
         }
 
         /// <summary>Runs the user's commands, each once the app has settled; returns the screen after the last.</summary>
