@@ -124,13 +124,13 @@ namespace WelriVik.Droid
         public void writeBytes(string filename,Byte[] bytes)
         {
 
-            // Write failures are swallowed, and the caller gets no sign of them.
-            try{File.WriteAllBytes(GetFilePath(filename), bytes);}catch(System.Exception){ }
+            // Write failures propagate to the caller.
+            File.WriteAllBytes(GetFilePath(filename), bytes);
 
         }
         public void writeBytes(string filename, Byte[] bytes,string folder)
         {
-            try{File.WriteAllBytes(GetFilePath(filename,folder), bytes);}catch(System.Exception){ }
+            File.WriteAllBytes(GetFilePath(filename,folder), bytes);
         }
 
         public Byte[] readBytes(string filename)
