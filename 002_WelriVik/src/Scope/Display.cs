@@ -283,7 +283,7 @@ namespace WelriVik.Scope
 			Matrix4 viewProjectionMatrixXY = CreateViewProjectionMatrix(_displayProperties.TimeWindow, new Range(0, _numYDivisions));
 
 			// Draw traces.
-			for(int traceIndex = 0; traceIndex < _traceValuesHandles.Length; traceIndex++) {
+			for(int traceIndex = 0; _traceValuesHandles != null && traceIndex < _traceValuesHandles.Length; traceIndex++) {
 				if(_displayProperties.TraceProperties[traceIndex].Visible) {
 					Matrix4 modelMatrixScale = Matrix4.Scale(1.0f, _displayProperties.TraceProperties[traceIndex].Scale, 1.0f);
 					Matrix4 modelMatrixTranslate = Matrix4.CreateTranslation(0.0f, _displayProperties.TraceProperties[traceIndex].Offset, 0.0f);
@@ -302,7 +302,7 @@ namespace WelriVik.Scope
 			Matrix4 viewProjectionMatrixXYGrid = CreateViewProjectionMatrix(new Range(0, _numXDivisions), new Range(0, _numYDivisions));
 
 			// Draw the channel offset lines (dashed lines).
-			for(int traceIndex = 0; traceIndex < _traceValuesHandles.Length; traceIndex++) {
+			for(int traceIndex = 0; _traceValuesHandles != null && traceIndex < _traceValuesHandles.Length; traceIndex++) {
 				// An offset line is drawn for every trace, including hidden ones, at the trace's
 				// Offset in Y division units.
 				float traceOffset = _displayProperties.TraceProperties[traceIndex].Offset;
