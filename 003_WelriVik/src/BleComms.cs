@@ -79,7 +79,8 @@ namespace WelriVik
                 {
                     bool charWriteResult = false;
 
-                    int MessageByteLength = actualMtu;
+                    // The ATT header takes 3 bytes of a negotiated MTU; Min_MTU is already a payload size.
+                    int MessageByteLength = actualMtu > Min_MTU ? actualMtu - 3 : actualMtu;
 
                     // Only Android splits writes to the MTU; other platforms pass the whole
                     // message in one write.

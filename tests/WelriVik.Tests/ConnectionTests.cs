@@ -95,6 +95,29 @@ namespace WelriVik.Tests
             Assert.Equal(500, read.UpperLimit);
         }
 
+        /// <summary>A stick whose radio grants no more than the smallest MTU (23 bytes, 20 of them payload).</summary>
+        class SmallMtuStick : OptiStickSmart
+        {
+            public SmallMtuStick() : base("Pump room", new byte[] { 0x00, 0x1E, 0xC0, 0x11, 0x22, 0x33 }, 0x1234) { }
+            public override int MaxMtu => 23;
+        }
+
+        [Fact]
+        public async Task AMessageLongerThanTheSmallestMtuGoesOutInPieces()
+        {
+            Radio.Clear();
+            var small = new SmallMtuStick { Locked = false };
+            small.Drives.Add(drive);
+            Radio.Add(small);
+            var link = await Connected();
+
+            // Set 0 with 100 at the parameter's bulk index (3): a 42-byte frame.
+            var write = builder.ParameterSetWrite_P_drive(3, 0, Encoding.ASCII.GetBytes("000000000000" + "0064" + new string('0', 16)));
+            Assert.NotNull(await link.SendAndReceiveMessage(write));
+            var read = (OptiBus_Get_ParameterMessageReply)await link.SendAndReceiveMessage(builder.ReadParameterValue(3, 1, 2, 0));
+            Assert.Equal(100, read.ParameterValue);
+        }
+
         [Fact]
         public async Task TheStatusByteSetsTheSticksLockState()
         {
