@@ -505,7 +505,8 @@ namespace WelriVik
                                     if (!upload.Item1)
                                     {
                                         STATS = HandleError(upload.Item2, STATS);
-                                        if (!StopOnError)
+                                        LongTask?.Invoke(false, new EventArgs());
+                                        if (StopOnError)
                                             throw new BadOptiBusMessageException($"Error received");
                                     }
                                     else
@@ -520,7 +521,8 @@ namespace WelriVik
                                 else
                                 {
                                     STATS = HandleError("Parameters were not read successfully",STATS);
-                                    if (!StopOnError)
+                                    LongTask?.Invoke(false, new EventArgs());
+                                    if (StopOnError)
                                         throw new BadOptiBusMessageException("Could not read parameters");
                                 }
                             }
