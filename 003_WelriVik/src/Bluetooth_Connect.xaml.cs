@@ -315,7 +315,10 @@ namespace WelriVik
                     }
                     catch (DeviceDiscoverException)
                     {
-                        Failed = true;
+                        if (attempts == 0)
+                        {
+                            Failed = true;
+                        }
 
                         await btDevice.Disconnect();
 
