@@ -279,6 +279,7 @@ namespace WelriVik
                 if (SaveEditedFile != null)
                 {
                     SaveEditedParameterFile(SaveEditedFile.Item1, SaveEditedFile.Item2);
+                    SaveEditedFile = null;
                 }
                 return false; // false stops the timer
             });

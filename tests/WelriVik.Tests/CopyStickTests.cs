@@ -89,6 +89,21 @@ namespace WelriVik.Tests
         }
 
         [Fact]
+        public async Task AnEditedDataSetIsSavedOnceAndNotAgainWhenTheSetIsOpenedLater()
+        {
+            await OnStickPage(stick =>
+            {
+                _phone.Run("tap Transfer from Optistick", "tap #9", "answer pump", "answer " + Resource.Generic_OkString);
+                _phone.Run("tap #8", "tap Basic parameters", "tap P1-02", "tap Minimum frequency", "answer 12.5", "back", "back", "back", "wait 1.5");
+                _phone.Run("answer Confirm", "answer Save & Overwrite", "answer " + Resource.Generic_OkString);
+
+                string screen = _phone.Run("tap #8", "back", "wait 1.5");
+                Assert.False(screen.Contains("<< dialog"), screen);
+                new fileHelper().Delete("pump" + Cmn_Resource.fileEx_Parameter);
+            });
+        }
+
+        [Fact]
         public async Task RenameWritesTheSticksName()
         {
             await OnStickPage(stick =>
