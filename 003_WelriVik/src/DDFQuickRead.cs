@@ -101,6 +101,7 @@ namespace WelriVik
 
         private void GetDDF()
         {
+            if (xmlDoc == null) return;
             DDF_functions ddf_functions = new DDF_functions();
             DriveDefinition driveDef = ddf_functions.GetDriveDefinition(System.Xml.Linq.XDocument.Parse(xmlDoc));
 
