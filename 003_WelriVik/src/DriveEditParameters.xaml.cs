@@ -139,8 +139,7 @@ namespace WelriVik
         }
 
         /// <summary>
-        /// Connection handlers are added on every appearance. Only the stick handler is removed in
-        /// OnDisappearing.
+        /// Connection handlers are added on every appearance and removed in OnDisappearing.
         /// </summary>
         protected override void OnAppearing()
         {
@@ -423,9 +422,7 @@ namespace WelriVik
                     }
                     if (errorMsg.GetErrorMessage() != "")
                     {
-                        // This test is the reverse of the one in the batch read. Nothing on this
-                        // page raises ErrorCount above 2, so this alert does not appear here.
-                        if (ErrorCount > 2)
+                        if (ErrorCount < 2)
                         {
                             await DisplayAlert(WelriVik.Globalisation.Resource.Generic_ErrorString.ToUpper(), errorMsg.GetErrorMessage(), WelriVik.Globalisation.Resource.Generic_OkString);
                             ErrorCount++;
@@ -489,6 +486,7 @@ namespace WelriVik
                 GC.Collect();
             }
             App.OnConnectionToStickLost -= App_ConnectionToStickLost;
+            App.OnConnectionToDriveLost -= App_OnConnectionToDriveLost;
             driveHeaderControl.DeinitialiseActionListeners();
         }
 
@@ -648,7 +646,7 @@ namespace WelriVik
                         UpdateParameter = false;
                         // This waits only for the task to reach its first await. A read may still
                         // be in flight when the write is sent.
-                        updateParameters_Task.Wait();
+                        updateParameters_Task?.Wait();
                     }
                     if (CurrentParameter is ListParameter)
                     {
@@ -658,7 +656,7 @@ namespace WelriVik
                     {
                         await Handle_Range_ParamChange();
                     }
-                    if (!isOffline)
+                    if (!isOffline && updateParameters_Task != null)
                     {
                         await Task.Delay(500);
                         UpdateParameter = true;
