@@ -293,6 +293,7 @@ namespace WelriVik
            
             // Polling repeats until continueWithMessages is cleared by disappearing, by a lost
             // connection or by error code 252.
+            continueWithMessages = true;
             while (continueWithMessages)
             {
                 await GetDataFromDrive(MessageQueue);
@@ -403,9 +404,9 @@ namespace WelriVik
         /// <param name="entryText">The entered speed reference text</param>
         private void SpeedReferenceChanged(string entryText)
         {
-            // The invariant separator is a point, so a comma is always replaced by a point before
-            // parsing. For example, "12,5" becomes "12.5".
-            if (entryText.Contains(",") && System.Globalization.CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator != ",")
+            // When the current culture's decimal separator is not a comma, a comma is replaced by a
+            // point before parsing. For example, "12,5" becomes "12.5".
+            if (entryText.Contains(",") && System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator != ",")
             {
                 entryText = entryText.Replace(',', '.');
             }
@@ -990,6 +991,7 @@ namespace WelriVik
             DirectionControlButton.BackgroundColor = Color.FromHex("#FFe5e5e5");
             lockButton.Image = "Monitor_control_Locked.png";
             DriveControlButtons.IsEnabled = false;
+            isUnLocked = false;
         }
 
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -84,6 +85,17 @@ namespace WelriVik.Tests
                 Do("tap #6", () => !drive.Running && Shows(Resource.DriveStatus_Stopped));
                 Do("trip 1", () => Shows(Resource.Generic_Reset));
                 Do("tap #6", () => drive.TripCode == 0 && Shows(Resource.DriveStatus_Stopped));
+                // Where a comma is the decimal separator, "300,0" is 300 rpm.
+                CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    Do("tap #2", () => Shows(Resource.MonitorAndControl_SetSpeedReference));
+                    Do("answer 300,0", () => drive.SpeedReference == 300);
+                }
+                finally
+                {
+                    CultureInfo.DefaultThreadCurrentCulture = null;
+                }
             });
         }
 
