@@ -74,7 +74,7 @@ namespace WelriVik
         /// <summary>
         /// Each gauge must be created before its init method runs, because those methods write
         /// straight into its bars and labels. intCurrentGauge also calls the CurrentDriveRated
-        /// setter, which writes CurrentGauge.G1.
+        /// setter, which writes CurrentGauge.Maximum and CurrentGauge.txtC.
         /// </summary>
         public driveControlMonitor()
         {
@@ -206,8 +206,8 @@ namespace WelriVik
             this.CurrentGauge.txtB.TextColor = this.CurrentGauge.G2.Color;
             this.CurrentGauge.txtC.Text = formatCurrent(0);
             this.CurrentGauge.txtC.TextColor = Color.FromHex("#FFff0000");
-            // This setter writes CurrentGauge.G1.Value, so CurrentGauge must already exist.
-            // CurrentPeak writes the same G1 value, so whichever setter runs last decides it.
+            // This setter writes CurrentGauge.Maximum, so CurrentGauge must already exist.
+            // CurrentMotorRated writes the same Maximum, so whichever setter runs last decides it.
             this.CurrentDriveRated=150;
 
         }
@@ -297,13 +297,14 @@ namespace WelriVik
         }
 
         /// <summary>
-        /// Writes the same G1 value that CurrentPeak writes, and it does not touch any text.
+        /// Writes the same Maximum and txtC that CurrentMotorRated writes.
         /// </summary>
         public double CurrentDriveRated
         {
             set
             {
-                this.CurrentGauge.G1.Value = value;
+                this.CurrentGauge.Maximum = value;
+                this.CurrentGauge.txtC.Text = formatCurrent(value);
             }
         }
 
