@@ -39,7 +39,7 @@ namespace WelriVik.Helpers
                 if (reply is OptiBusIdHandshakeMessageReply)
                     {
                     }
-                else if (reply is OptiBusErrorMessageReply)
+                else if (reply == null || reply is OptiBusErrorMessageReply)
                     {
                     writeStatus = E_WriteStatus.Error_Comms;
                     }
