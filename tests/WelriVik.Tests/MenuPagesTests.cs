@@ -67,6 +67,9 @@ namespace WelriVik.Tests
             SaveParameterFile("Fan.param");
 
             Assert.Contains("Fan.param", _phone.Run("tap Manage Files"));
+            // Renamed to its own name and overwritten, the file stays.
+            _phone.Run("tap " + ManageParameterFiles.RenameText, "answer Confirm", "answer Save & Overwrite", "answer OK");
+            Assert.Contains("Fan.param", new fileHelper().GetFiles());
             string screen = _phone.Run("tap " + ManageParameterFiles.RenameText, "answer Blower", "answer OK");
             Assert.Contains("Blower.param", screen);
             Assert.DoesNotContain("Fan.param", screen);

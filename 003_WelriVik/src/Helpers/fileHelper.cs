@@ -382,7 +382,8 @@ namespace WelriVik.Helpers
                 bytes,
                 PageBeingUsed);
 
-            if (!string.IsNullOrEmpty(renamedFile))
+            if (!string.IsNullOrEmpty(renamedFile)
+                && !string.Equals(renamedFile, Path.GetFileName(currentFileName), StringComparison.Ordinal))
             {
                 Delete(currentFileName);
             }
