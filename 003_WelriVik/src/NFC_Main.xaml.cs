@@ -337,8 +337,9 @@ namespace WelriVik
                 else if (item.TargetType == typeof(NFC_Write))
                 {
                     // Add in config and then V drive items.
-                    NFC_Main.NdefDetailsList.Add(item_Ndef_ConfigDetails);
-                    if (!App.Features.Supports_Eco)
+                    if (!NFC_Main.NdefDetailsList.Contains(item_Ndef_ConfigDetails))
+                        NFC_Main.NdefDetailsList.Add(item_Ndef_ConfigDetails);
+                    if (!App.Features.Supports_Eco && !NFC_Main.NdefDetailsList.Contains(Item_Ndef_VDrive))
                     {
                         NFC_Main.NdefDetailsList.Add(Item_Ndef_VDrive);
                     }
