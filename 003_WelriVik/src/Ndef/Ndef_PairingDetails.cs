@@ -53,9 +53,9 @@ namespace WelriVik.Ndef
                 int Index = 0;
 
                 // First lets populate the buffer with the ddata
-                encodedData[Index] = 0;
+                encodedData[Index] = VersionSupported;
                 ++Index;
-                encodedData[Index] = 2;
+                encodedData[Index] = 1;
                 ++Index;
 
                 var validNameToCopy = Encoding.UTF8.GetBytes(PairingPin);
@@ -85,7 +85,7 @@ namespace WelriVik.Ndef
         private void PopulateDetails()
         {
             // An empty PIN is shown as "000000".
-            if (PairingPin.Length == 0 || PairingPin == "\0")
+            if (string.IsNullOrEmpty(PairingPin) || PairingPin == "\0")
             {
                 PairingPin = ("000000");
             }
