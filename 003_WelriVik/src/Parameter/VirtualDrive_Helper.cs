@@ -66,7 +66,7 @@ namespace WelriVik.Parameter
                     if (!string.IsNullOrEmpty(driveCode.power_kW))
                     {
                         CurrentInfo.PowerRating = driveCode.power_kW;
-                        if (retVal.Find(x => x.DisplayString.Contains(CurrentInfo.DisplayString))==null)
+                        if (retVal.Find(x => x.DisplayString == CurrentInfo.DisplayString)==null)
                         {   
                             if (!search)
                             {
@@ -83,7 +83,7 @@ namespace WelriVik.Parameter
                     if (!string.IsNullOrEmpty(driveCode.power_HP))
                     {
                         CurrentInfo.PowerRating = driveCode.power_HP;
-                        if (retVal.Find(x => x.DisplayString.Contains(CurrentInfo.DisplayString))==null)
+                        if (retVal.Find(x => x.DisplayString == CurrentInfo.DisplayString)==null)
                         {   
                             if (!search)
                             {
