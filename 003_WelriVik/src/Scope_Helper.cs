@@ -29,6 +29,7 @@ namespace WelriVik
                     var scopeData = ((Optibus_ScopeDataTransferMessage_Reply)ScopeAvailable_MessageRep).getScopeStatus_0xFF();
                     // check scopeData to see if data is ready
                     HasScope = scopeData.Trigger_data_ready;
+                    supportScope = true;
                 }
                 else
                 {
