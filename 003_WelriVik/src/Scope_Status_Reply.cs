@@ -14,9 +14,9 @@ namespace WelriVik
 			Pre_trigger_Buffer_Fill = ((scopeStatus & 0x20) != 0);
 			Trigger_data_ready = ((scopeStatus & 0x8) != 0);
 			Event_Detected = ((scopeStatus & 0x4) != 0);
-			// The mask 0x3 makes this true whenever bit 0 or bit 1 is set, so it overlaps with the
+			// The mask 0x2 makes this true only when bit 1 is set, so it stays apart from the
 			// trigger request flag.
-			Trigger_start = ((scopeStatus & 0x3) != 0);
+			Trigger_start = ((scopeStatus & 0x2) != 0);
 			Trigger_request = ((scopeStatus & 0x1) != 0);
 		}
 
