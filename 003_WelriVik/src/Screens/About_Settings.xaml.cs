@@ -97,9 +97,13 @@ namespace WelriVik.Screens
             {
                 LanguagePicker.Items.Add(l);
             }
-            // If no language matches the saved value, Key.Key is null and First throws.
+            // If no language matches the saved value, Key.Key is null and nothing is selected.
             var Key = App.BrandingData.SupportedLanguageDictonary.FirstOrDefault(pair => pair.Value == Helpers.Settings.DisplayLanguage);
-            LanguagePicker.SelectedItem = LanguagePicker.Items.First(x => x == Key.Key);
+            LanguagePicker.SelectedItem = LanguagePicker.Items.FirstOrDefault(x => x == Key.Key);
+            if (LanguagePicker.SelectedIndex == -1)
+            {
+                RefreshPickers();
+            }
         }
 
         void ConfigureKeyboardPicker()
