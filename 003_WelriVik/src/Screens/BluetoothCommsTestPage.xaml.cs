@@ -254,6 +254,7 @@ namespace WelriVik.Screens
             { MessageData.Text = "Last Error was: " + results.ErrorReceived; }
 
             ControlButton.Text = Resource.Generic_Start;
+            ControlButton.IsEnabled = true;
             RepeatForever.IsEnabled = true;
             StopOnError.IsEnabled = true;
             ParamTransfers.IsEnabled = true;
@@ -282,8 +283,10 @@ namespace WelriVik.Screens
             else
             {
                 // Stopping only requests cancellation; the running test finishes its current
-                // message, and RunMyTest later re-enables all switches and writes the results.
+                // message, and RunMyTest later re-enables the button and all switches and writes
+                // the results.
                 CancelSource.Cancel();
+                ControlButton.IsEnabled = false;
                 RepeatForever.IsEnabled = true;
                 StopOnError.IsEnabled = true;
                 ParamTransfers.IsEnabled = false;
