@@ -58,7 +58,7 @@ namespace WelriVik.Screens
                     _lockInputs = true;
                     // Any running scan is stopped before the update prompt. After the prompt or
                     // update screen, the scan is not restarted here.
-                    _cancelTokenSource.Cancel();
+                    _cancelTokenSource?.Cancel();
                     string s = string.Format(Globalisation.Resource.OptistickUpdateAvailable
                         , Globalisation.BrandingStrings.OptistickSmartName_short
                         , (App.CommsConnection as OptistickSmart)?.StickVersionString
@@ -215,7 +215,7 @@ namespace WelriVik.Screens
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            _cancelTokenSource.Cancel();
+            _cancelTokenSource?.Cancel();
             _preventLock.PreventLock(false);
             BTDeviceHeaderControl.DeinitialiseActionListeners();
             App.OnConnectionToStickLost -= App_ConnectionToStickLost;            
@@ -379,7 +379,8 @@ namespace WelriVik.Screens
             // was unable to stop drive checks from previous iteration, so wait until its done
             while (_lookingForDrives)
             {
-                await Task.Delay(50, ct);
+                if (ct.IsCancellationRequested) return;
+                await Task.Delay(50);
             }
 
             _lookingForDrives = true;
@@ -460,7 +461,7 @@ namespace WelriVik.Screens
         {
             // Cancelling stops any running scan after its current address. Detaching and
             // reattaching ItemsSource rebinds the list before DetectDrives clears and refills it.
-            _cancelTokenSource.Cancel();
+            _cancelTokenSource?.Cancel();
             DriveListView.ItemsSource = null;
             Progress_Searching.IsVisible = _onNetwork;
             Label_Searching.IsVisible = _onNetwork;
