@@ -28,8 +28,9 @@ namespace WelriVik.Screens
             // Returning users who accepted the terms for this exact app version skip the
             // agreement; a version change shows it again. The skip push only happens on Android,
             // so on other platforms the page still builds and waits for a button.
-            if (Settings.AcceptedTerms && Settings.AppVersion == _version.version)
-                if (Device.RuntimePlatform == Device.Android)
+            var skipped = Settings.AcceptedTerms && Settings.AppVersion == _version.version
+                && Device.RuntimePlatform == Device.Android;
+            if (skipped)
                     Navigation.PushModalAsync(
                         new BackButtonInterceptedNavigationPage(new MainMenu())
                         {
@@ -91,7 +92,8 @@ namespace WelriVik.Screens
                     Logger.Error(ex);
                     // A failure while loading the agreement counts as acceptance, so the user is
                     // never blocked on a broken resource.
-                    AcceptButton_Clicked(this, EventArgs.Empty);
+                    if (!skipped)
+                        AcceptButton_Clicked(this, EventArgs.Empty);
                 }
             }
             else
@@ -99,7 +101,8 @@ namespace WelriVik.Screens
                 Logger.Debug("No agreement needed");
                 // No embedded agreement means nothing to accept, so it is recorded as accepted
                 // straight away.
-                AcceptButton_Clicked(this, EventArgs.Empty);
+                if (!skipped)
+                    AcceptButton_Clicked(this, EventArgs.Empty);
             }
         }
 
