@@ -129,7 +129,7 @@ namespace WelriVik.Screens
 
                 int wantedIndex = EditParametersCS.CurrentParameter.BulkTransferIndex;
 
-                if (wantedIndex >= lookupStartOfService && wantedIndex <= lookupEndOfService)
+                if (wantedIndex >= lookupStartOfService && wantedIndex < lookupEndOfService)
                 {
                     int val = bulkReadMsg.GetParameterValue(wantedIndex % 8);
                     EditParametersCS.CurrentParameter.SetInternalCurrent(0, val);
@@ -239,6 +239,10 @@ namespace WelriVik.Screens
             App.OnConnectionToStickLost += App_ConnectionToStickLost;
 
             DriveHeaderControl.InitialiseActionListeners();
+            if (cts.IsCancellationRequested)
+            {
+                cts = new CancellationTokenSource();
+            }
             EditParametersCS.UpdateParameter(cts.Token);
         }
 
@@ -271,11 +275,10 @@ namespace WelriVik.Screens
                     case 0xFB://PARAMETERE_NOT_WRITEABLE_DRIVE_ENABLED
                     case 0xFC://DUPLICATE_VALUES_FOR_DRIVE_ADDRESS_NOT_ALLOWED
                     case 0xFD://VALUE_NOT_ALLOWED_BECAUSE_LEADING_BIT_MISSING
-                        if (errorMsg.ErrorMessage != "" && _errorCount > 2)
+                        if (errorMsg.ErrorMessage != "" && _errorCount < 2)
                         {
-                            await DisplayAlert(Resource.Generic_ErrorString.ToUpper(), errorMsg.ErrorMessage, Resource.Generic_OkString);
-
                             _errorCount++;
+                            await DisplayAlert(Resource.Generic_ErrorString.ToUpper(), errorMsg.ErrorMessage, Resource.Generic_OkString);
                         }
                         break;
                 }
@@ -306,6 +309,7 @@ namespace WelriVik.Screens
             }
 
             App.OnConnectionToStickLost -= App_ConnectionToStickLost;
+            App.OnConnectionToDriveLost -= App_OnConnectionToDriveLost;
             DriveHeaderControl.DeinitialiseActionListeners();
         }
 
