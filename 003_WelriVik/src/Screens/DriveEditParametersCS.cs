@@ -227,7 +227,7 @@ namespace WelriVik.Screens
 
                     byte[] dataBytes = _paramHelper.IntToDataArray(internalCurrent);
 
-                    OptiBusMessage wrmsg = _drive.DriveType == DriveTypeEnum.Edrive
+                    OptiBusMessage wrmsg = _drive.DriveType == DriveTypeEnum.Edrive && CurrentParameter.GroupNumber != 0
                         ? _builder.WriteSingleParameterValue(_drive.Address, CurrentParameter.ParameterNumber, 0, 0, dataBytes)
                         : _builder.WriteSingleParameterValue(_drive.Address, CurrentParameter.GroupNumber, CurrentParameter.ParameterNumber, 0, dataBytes);
 
@@ -238,8 +238,8 @@ namespace WelriVik.Screens
                     if (wrmsg_reply is OptiBus_Set_ParameterMessageReply)
                     {
                         //Get the value to update the UI/internals
-                        OptiBusMessage getMsg = _builder.ReadParameterValue(_drive.Address, _drive.DriveType == DriveTypeEnum.Edrive ? lp.ParameterNumber : lp.GroupNumber,
-                        _drive.DriveType == DriveTypeEnum.Edrive ? 0 : lp.ParameterNumber,0);
+                        OptiBusMessage getMsg = _builder.ReadParameterValue(_drive.Address, _drive.DriveType == DriveTypeEnum.Edrive && lp.GroupNumber != 0 ? lp.ParameterNumber : lp.GroupNumber,
+                        _drive.DriveType == DriveTypeEnum.Edrive && lp.GroupNumber != 0 ? 0 : lp.ParameterNumber,0);
                         getMsg = await App.CommsConnection.SendAndReceiveMessage(getMsg, 1000);
 
                         if (getMsg is OptiBus_Get_ParameterMessageReply)
@@ -321,7 +321,7 @@ namespace WelriVik.Screens
                         // the list case.
                         byte[] fdataBytes = _paramHelper.IntToDataArray(rp.CompositeParam?.GetInternalCurrent(0) ?? rp.GetInternalCurrent(0));
 
-                        OptiBusMessage fwrmsg = _drive.DriveType == DriveTypeEnum.Edrive
+                        OptiBusMessage fwrmsg = _drive.DriveType == DriveTypeEnum.Edrive && rp.GroupNumber != 0
                             ? _builder.WriteSingleParameterValue(_drive.Address, rp.ParameterNumber, 0, 0, fdataBytes)
                             : _builder.WriteSingleParameterValue(_drive.Address, rp.GroupNumber, rp.ParameterNumber, 0, fdataBytes);
 
@@ -350,7 +350,7 @@ namespace WelriVik.Screens
 
                             // This read goes to _drive.Address, which has already been switched to
                             // the new address when the address changed.
-                            OptiBusMessage getMsg2 = _drive.DriveType == DriveTypeEnum.Edrive ? _builder.ReadParameterValue(_drive.Address, rp.ParameterNumber, 0, 0) :
+                            OptiBusMessage getMsg2 = _drive.DriveType == DriveTypeEnum.Edrive && rp.GroupNumber != 0 ? _builder.ReadParameterValue(_drive.Address, rp.ParameterNumber, 0, 0) :
                                _builder.ReadParameterValue(_drive.Address, rp.GroupNumber, rp.ParameterNumber, 0);
 
                             getMsg2 = await App.CommsConnection.SendAndReceiveMessage(getMsg2, 1000);
@@ -382,7 +382,7 @@ namespace WelriVik.Screens
                                 //do a read param message so we get the new address in the drive object
                                 //Update the drive object with the new values
 
-                                OptiBusMessage getMsg = _drive.DriveType == DriveTypeEnum.Edrive
+                                OptiBusMessage getMsg = _drive.DriveType == DriveTypeEnum.Edrive && rp.GroupNumber != 0
                                 ? _builder.ReadParameterValue(_drive.Address, rp.ParameterNumber, 0, 0)
                                 : _builder.ReadParameterValue(_drive.Address, rp.GroupNumber, rp.ParameterNumber, 0);
 
