@@ -487,7 +487,7 @@ namespace WelriVik.Screens
             else
             {
                 // if embedded mode is already not active return 
-                if (!bleDevice.EmbeddedMode && OptiStickEmbedded.IsVisible) return;
+                if (!bleDevice.EmbeddedMode && !OptiStickEmbedded.IsVisible) return;
                 // hide embedded mode icon
                 Device.BeginInvokeOnMainThread(() => { OptiStickEmbedded.IsVisible = false; });
                 bleDevice.EmbeddedMode = false;
