@@ -211,12 +211,17 @@ namespace WelriVik.Screens
                     // The visible rows are copied into a snapshot so the list can change from the
                     // UI thread without disturbing this pass. Replies are matched against the
                     // snapshot, not the live list.
-                    Parameter.Parameter[] parametersToUpdate = new Parameter.Parameter[_updateList.Count];
-                    // Nothing is sent unless at least two rows are visible. With one or zero rows
-                    // the loop only waits a second and checks again.
-                    if (_updateList.Count > 1)
+                    Parameter.Parameter[] parametersToUpdate;
+                    lock (_updateList)
                     {
+                        parametersToUpdate = new Parameter.Parameter[_updateList.Count];
                         _updateList.CopyTo(parametersToUpdate);
+                    }
+
+                    // Nothing is sent unless at least one row is visible. With no rows
+                    // the loop only waits a second and checks again.
+                    if (parametersToUpdate.Length > 0)
+                    {
                         List<OptiBusMessage> updateMessages = new List<OptiBusMessage>();
                         foreach (Parameter.Parameter param in parametersToUpdate)
                         {
@@ -315,20 +320,21 @@ namespace WelriVik.Screens
                             else if (message is OptiBusParameterBulkReadMessageReply bulkReply)
                             {
                                 // The reply covers bulk indexes from its set index times 8. Set 2
-                                // gives 16 to 24, inclusive on both ends as tested below.
+                                // gives 16 to 23, inclusive on both ends as tested below.
                                 int minIndex = bulkReply.GetIndex() * 8;
-                                int maxIndex = minIndex + 8;
-                                // This takes only the first visible parameter in the set's range.
-                                // Other visible members of the same set get nothing from this
-                                // reply.
-                                Parameter.Parameter gp = Array.Find(parametersToUpdate, p => { return p.BulkTransferIndex >= minIndex && !(p.BulkTransferIndex > maxIndex); });
-                                int valueToSet = gp.BulkTransferIndex;
-                                if (minIndex <= valueToSet && valueToSet <= maxIndex)
+                                int maxIndex = minIndex + 7;
+                                // Every visible parameter in the set's range takes its value from
+                                // this reply.
+                                foreach (Parameter.Parameter gp in Array.FindAll(parametersToUpdate, p => { return p.BulkTransferIndex >= minIndex && !(p.BulkTransferIndex > maxIndex); }))
                                 {
-                                    // The slot within the set is the index modulo 8; for example,
-                                    // index 19 gives slot 3.
-                                    int value = bulkReply.GetParameterValue(valueToSet % 8);
-                                    gp.SetInternalCurrent(0, value);
+                                    int valueToSet = gp.BulkTransferIndex;
+                                    if (minIndex <= valueToSet && valueToSet <= maxIndex)
+                                    {
+                                        // The slot within the set is the index modulo 8; for example,
+                                        // index 19 gives slot 3.
+                                        int value = bulkReply.GetParameterValue(valueToSet % 8);
+                                        gp.SetInternalCurrent(0, value);
+                                    }
                                 }
                             }
                         }
@@ -367,12 +373,18 @@ namespace WelriVik.Screens
 
         private void ParameterView_ItemDisappearing(object sender, ItemVisibilityEventArgs e)
         {
-            _updateList.Remove((Parameter.Parameter) e.Item);
+            lock (_updateList)
+            {
+                _updateList.Remove((Parameter.Parameter) e.Item);
+            }
         }
 
         private void ParameterView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
-            _updateList.Add((Parameter.Parameter) e.Item);
+            lock (_updateList)
+            {
+                _updateList.Add((Parameter.Parameter) e.Item);
+            }
         }
 
         protected override void OnDisappearing()
