@@ -126,7 +126,7 @@ namespace WelriVik.Screens
             App.OnConnectionToStickLost += App_ConnectionToStickLost;
 
             // Runs on a pool thread, so _drive is reassigned off the UI thread. An item chosen
-            // before this finishes is built from the earlier _drive. Failures are only logged, and
+            // before this finishes waits for it to complete. Failures are only logged, and
             // _drive keeps its previous value.
             LoadDdfTask = new Task(() =>
             {
@@ -194,6 +194,9 @@ namespace WelriVik.Screens
 
             if (item != null)
             {
+                if (LoadDdfTask != null)
+                    await LoadDdfTask;
+
                 Page pageToPushOnStack = null;
                 string descripForLogging = "";
 
