@@ -463,10 +463,14 @@ namespace WelriVik.Screens
                 // The progress handler is attached only for the duration of SavePLC, so the PLC
                 // bar follows just this transfer's messages.
                 App.CommsConnection.OptibusMessageProgress += CommsConnection_OptibusMessageProgress;
-                _myPLCDetails = await _dataFromDrive.SavePLC(CancelTokenSource.Token);
+                var plcDetails = await _dataFromDrive.SavePLC(CancelTokenSource.Token);
                 App.CommsConnection.OptibusMessageProgress -= CommsConnection_OptibusMessageProgress;
 
-                plcTransferred = _myPLCDetails != null;
+                plcTransferred = plcDetails != null;
+                if (plcTransferred)
+                {
+                    _myPLCDetails = plcDetails;
+                }
                 GetSelectedTransferDetails(_indexOfParameter).Progress_Percentage = 1;
             }
 
