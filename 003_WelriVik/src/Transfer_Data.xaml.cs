@@ -616,7 +616,7 @@ namespace WelriVik
             // is.
             if (doPLC && _drive.SupportsPLC &&
                 (GetSelectedTransferDetails(_indexOfPLC).FileName == "" ||
-                 GetSelectedTransferDetails(_indexOfParameter).FileName == Resource.Transfer_DataNotSaved) ||
+                 GetSelectedTransferDetails(_indexOfPLC).FileName == Resource.Transfer_DataNotSaved) ||
                 GetSelectedTransferDetails(_indexOfPLC).FileName == Resource.OptiStick_FileTransfer_NoFileSelected)
             {
                 transferPlc = await SelectFile_PLC(GetSelectedTransferDetails(_indexOfPLC));
@@ -892,12 +892,15 @@ namespace WelriVik
                     // Firmware is in hundredths, so 123 shows as "1.23". The values come from the
                     // last PLC read this page made. LockFlag 1 shows locked, and any other value
                     // unlocked.
-                    var message = string.Format(Resource.ManageParameter_PLC_popup_1 + "\r\n" +
-                                                Resource.ManageParameter_PLC_popup_2,
-                        string.Format("{0:0.00}", _myPLCDetails.FirmWare / 100.0),
-                        _myPLCDetails.LockFlag == 1 ? Resource.Generic_Locked : Resource.Generic_Unlocked
-                    );
-                    await DisplayAlert(Resource.ManageParameter_PLC_Details, message, Resource.Generic_OkString);
+                    if (_myPLCDetails != null)
+                    {
+                        var message = string.Format(Resource.ManageParameter_PLC_popup_1 + "\r\n" +
+                                                    Resource.ManageParameter_PLC_popup_2,
+                            string.Format("{0:0.00}", _myPLCDetails.FirmWare / 100.0),
+                            _myPLCDetails.LockFlag == 1 ? Resource.Generic_Locked : Resource.Generic_Unlocked
+                        );
+                        await DisplayAlert(Resource.ManageParameter_PLC_Details, message, Resource.Generic_OkString);
+                    }
                 }
                 else if (item.IsSaved && item.ExtraInformation == TransferDataItem.Scope)
                 {
