@@ -280,7 +280,7 @@ namespace WelriVik
             var oldFileBytes = readBytes(currentFileName);
 
             var cover1 = await SaveFile(newFileName, oldFileBytes, PageBeingUsed);
-            if (!string.IsNullOrEmpty(cover1))
+            if (!string.IsNullOrEmpty(cover1) && !string.Equals(cover1, currentFileName, StringComparison.Ordinal))
             {
                 Delete(currentFileName);
             }
