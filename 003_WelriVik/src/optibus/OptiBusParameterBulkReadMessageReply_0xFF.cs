@@ -173,11 +173,11 @@ namespace WelriVik.optibus
         }
 
         /// <summary>
-        /// Reads the single address digit at byte 5, so this depends on the frame address field.
+        /// Reads the top digit of the size word, which holds the drive frame size (0x2203 gives 2).
         /// </summary>
         public int getDriveSize()
         {
-            return AsciiBytesToInt(new byte[] { Message[5] }, 16);
+            return (GetDriveSizeAndIfo & 0xF000) >> 12;
         }
 
         /// <summary>
