@@ -94,7 +94,7 @@ namespace WelriVik.optibus
                 driveTypeString = WelriVik.optibus.DriveTypeCode.GetDriveType(DriveTypeCode, getIOSoftwareVersion(), getDriveSizeAndPowerRating(), isBleSupported, defaultParameterIndex),
                 driveTypeNumber = DriveTypeCode,
                 driveSize = getDriveSize().ToString(),
-                outphase = getPhaseOut().ToString(),
+                outphase = (getPhaseOut() == 0 ? 3 : 1).ToString(),
                 InPhase = getPhaseIn().ToString(),
                 driveEnumType = Screens.DriveTypeEnum.Edrive,
                 iskW = isKW(),
