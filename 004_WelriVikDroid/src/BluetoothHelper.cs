@@ -147,8 +147,8 @@ namespace WelriVik.Droid
                     }
                 }
             }
-            // The handler is added on every call, so repeated calls raise DeviceDiscovered once
-            // per subscription.
+            // The handler is removed before it is added, so repeated calls keep one subscription.
+            BluetoothDeviceReceiver.DeviceFound -= BluetoothDeviceReceiver_DeviceFound;
             BluetoothDeviceReceiver.DeviceFound += BluetoothDeviceReceiver_DeviceFound;
             BTAdapter.StartDiscovery();
             return found.ToArray();
@@ -225,7 +225,9 @@ namespace WelriVik.Droid
             // Non-short-circuit OR; both operands are plain bools, so the result equals ||.
             if (counter > 2 | isError)
             {
-                await _readStream.FlushAsync();
+                var drainBuffer = new byte[512];
+                try { while (_readStream.IsDataAvailable()) { _readStream.Read(drainBuffer, 0, drainBuffer.Length); } }
+                catch { }
             }
             return returnBytes;
         }
@@ -366,7 +368,7 @@ namespace WelriVik.Droid
                 DriveReply = "";
                 startFound = true;
             }
-            DriveReply += fromDrive;
+            DriveReply = fromDrive;
 
             // first get rid of any space at the end..  == \r
             int indexOfEnd = DriveReply.IndexOf("\r", StringComparison.Ordinal);
@@ -382,10 +384,10 @@ namespace WelriVik.Droid
 
                 //Try to get rid of anything that does not belong sitting a the beginning...
                 //we can have corruption  eg C:1,%,11,S.485...0CF8
-                indexPolling = fromDrive.LastIndexOf("%", StringComparison.Ordinal);
-                indexBytesRead = fromDrive.LastIndexOf(",", StringComparison.Ordinal);
-                indexDownload = fromDrive.LastIndexOf(":", StringComparison.Ordinal);
-                indexEpr = fromDrive.LastIndexOf("S", StringComparison.Ordinal);
+                indexPolling = DriveReply.LastIndexOf("%", StringComparison.Ordinal);
+                indexBytesRead = DriveReply.LastIndexOf(",", StringComparison.Ordinal);
+                indexDownload = DriveReply.LastIndexOf(":", StringComparison.Ordinal);
+                indexEpr = DriveReply.LastIndexOf("S", StringComparison.Ordinal);
                 firstIndex = -1;
                 firstIndex = indexPolling;
                 firstIndex = Math.Max(firstIndex, indexBytesRead);
