@@ -73,14 +73,28 @@ namespace WelriVik.Droid.Renderers
             if (slid.hasThumb)
             {
                 // Change Thumb Color
-                BlendModeColorFilter thumb = new BlendModeColorFilter(slid.thumbColor.ToAndroid(), BlendMode.Color);
-                Control.Thumb.SetColorFilter(thumb);
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Q)
+                {
+                    BlendModeColorFilter thumb = new BlendModeColorFilter(slid.thumbColor.ToAndroid(), BlendMode.Color);
+                    Control.Thumb.SetColorFilter(thumb);
+                }
+                else
+                {
+                    Control.Thumb.SetColorFilter(new PorterDuffColorFilter(slid.thumbColor.ToAndroid(), PorterDuff.Mode.SrcIn));
+                }
             }
             else
             {
                 //Hide Thumb
-                BlendModeColorFilter thumb = new BlendModeColorFilter(Xamarin.Forms.Color.Transparent.ToAndroid(), BlendMode.Color);
-                Control.Thumb.SetColorFilter(thumb);
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Q)
+                {
+                    BlendModeColorFilter thumb = new BlendModeColorFilter(Xamarin.Forms.Color.Transparent.ToAndroid(), BlendMode.Color);
+                    Control.Thumb.SetColorFilter(thumb);
+                }
+                else
+                {
+                    Control.Thumb.SetColorFilter(new PorterDuffColorFilter(Xamarin.Forms.Color.Transparent.ToAndroid(), PorterDuff.Mode.SrcIn));
+                }
                 // The filter alone can leave the thumb's shape visible, so the drawable itself is
                 // swapped for a transparent one.
                 Control.SetThumb(new ColorDrawable(Android.Graphics.Color.Transparent));
