@@ -37,8 +37,8 @@ namespace WelriVik.Droid.Renderers
                 {
                     if (e.NewElement.GestureRecognizers.Any(x => x.GetType() == typeof(PressedGestureRecognizer) || x.GetType() == typeof(ReleasedGestureRecognizer)))
                     {
-                        // The touch handler does not set Handled, and it is attached only when a
-                        // Pressed or Released recognizer exists when the element first arrives.
+                        // The touch handler passes touches on when other recognizers exist. It is attached only
+                        // when a Pressed or Released recognizer exists when the element first arrives.
                         Control.Touch += Control_Touch;
                     }
                 }
@@ -51,6 +51,8 @@ namespace WelriVik.Droid.Renderers
             {
                 return;
             }
+
+            e.Handled = Element.GestureRecognizers.All(x => x.GetType() == typeof(PressedGestureRecognizer) || x.GetType() == typeof(ReleasedGestureRecognizer));
 
             // Only Down and Up are handled; Move and Cancel are ignored, so a cancelled touch
             // fires press without release.
