@@ -96,21 +96,12 @@ namespace WelriVik.Droid
         }
         public void writeBytes(string filename, byte[] bytes)
         {
-            try
-            {
-                File.WriteAllBytes(GetFilePath(filename), bytes);
-            }
-            catch { }
-
+            File.WriteAllBytes(GetFilePath(filename), bytes);
 
         }
         public void writeBytes(string filename, byte[] bytes, string folder)
         {
-            try
-            {
-                File.WriteAllBytes(GetFilePath(filename, folder), bytes);
-            }
-            catch { }
+            File.WriteAllBytes(GetFilePath(filename, folder), bytes);
         }
         public byte[] readBytes(string filename)
         {

@@ -104,7 +104,8 @@ namespace WelriVik.Screens
                     break;
                 case NFC_Main _:
                     // The NFC page rebuilds the set it writes from the file, so the edit goes there first.
-                    new Helpers.fileHelper().writeBytes(_fileName, set);
+                    try { new Helpers.fileHelper().writeBytes(_fileName, set); }
+                    catch (Exception e) { Logger.Error(e, "Edited set not written: " + _fileName); }
                     NFC_Main.SaveEditedFile = Tuple.Create(_fileName, set);
                     break;
                 case Transfer_Data _:

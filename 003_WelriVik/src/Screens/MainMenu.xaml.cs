@@ -398,7 +398,8 @@ namespace WelriVik.Screens
                         // example, with namespace "Ns", "Ns.Firmware.f1.upgas" becomes "f1.upgas",
                         // with 12 characters removed.
                         string fileName = resource.Remove(0, firmwarePath.Length + 1);
-                        myFileHelper.writeBytes(fileName, bytes, App.FileTypes.firmwareDownloadLocation);
+                        try { myFileHelper.writeBytes(fileName, bytes, App.FileTypes.firmwareDownloadLocation); }
+                        catch (Exception e) { Logger.Error(e, "Firmware copy not written: " + fileName); }
 					}
 				}
 			}
