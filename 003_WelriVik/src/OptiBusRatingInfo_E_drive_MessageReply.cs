@@ -133,7 +133,7 @@ namespace WelriVik
                 driveTypeString = DriveTypeCode.GetDriveType(getIOSoftwareVersion(), getDriveSizeAndPowerRating(), isBleSupported),
                 driveTypeNumber = DriveTypeCode,
                 driveSize = getDriveSize().ToString(),
-                outphase = getPhaseOut().ToString(),
+                outphase = (getPhaseOut() == 0 ? 3 : 1).ToString(),
                 InPhase = getPhaseIn().ToString(),
                 driveEnumType = DriveTypeEnum.Edrive,
                 iskW = isKW(),

@@ -163,7 +163,7 @@ namespace WelriVik.optibus
 
                 driveTypeNumber = DriveTypeCode,
                 driveSize = getDriveSize().ToString(),
-                outphase = getPhaseOut().ToString(),
+                outphase = (getPhaseOut() == 0 ? 3 : 1).ToString(),
                 InPhase = getPhaseIn().ToString(),
                 driveEnumType = WelriVik.Screens.DriveTypeEnum.Edrive,
                 iskW = GetIsKw,
