@@ -32,7 +32,7 @@ namespace WelriVik
             {
                 var msg = builder.IDHandshakeMessage_Program_IO(0, 2);
                 var reply = await App.CommsConnection.SendAndReceiveMessage(msg, 1000);
-                if (!(reply is OptiBusIdHandshakeMessageReply) && reply is OptiBusErrorMessageReply)
+                if (!(reply is OptiBusIdHandshakeMessageReply) && (reply == null || reply is OptiBusErrorMessageReply))
                 {
                     writeStatus = E_WriteStatus.Error_Comms;
                 }
