@@ -736,11 +736,8 @@ namespace WelriVik
                             await Task.Run(async () =>
                             {
                                 OptiBusMessage changeParameterMessage;
-                                if (drive.DriveType == DriveTypeEnum.Edrive)
+                                if (drive.DriveType == DriveTypeEnum.Edrive && CurrentParameter.GroupNumber != 0)
                                 {
-                                    // Edrive writes put the parameter number first even when the
-                                    // group is 0. Reads use that layout only when the group is not
-                                    // 0.
                                     changeParameterMessage = builder.WriteSingleParameterValue(drive.Address, CurrentParameter.parameterNumber, 0, 0, toBytes);
                                 }
                                 else
@@ -776,7 +773,7 @@ namespace WelriVik
                                     }
                                     // The value is read back after writing so the screen shows
                                     // what the drive actually stored.
-                                    OptiBusMessage readParameterMessage = builder.ReadParameterValue(drive.Address, drive.DriveType == DriveTypeEnum.Edrive ? CurrentParameter.parameterNumber : CurrentParameter.GroupNumber, drive.DriveType == DriveTypeEnum.Edrive ? 0 : CurrentParameter.parameterNumber, 0);
+                                    OptiBusMessage readParameterMessage = builder.ReadParameterValue(drive.Address, drive.DriveType == DriveTypeEnum.Edrive && CurrentParameter.GroupNumber != 0 ? CurrentParameter.parameterNumber : CurrentParameter.GroupNumber, drive.DriveType == DriveTypeEnum.Edrive && CurrentParameter.GroupNumber != 0 ? 0 : CurrentParameter.parameterNumber, 0);
                                     reply = await App.BTComms.SendAndReceiveMessage(readParameterMessage, 1000);
                                     if (reply is OptiBus_Get_ParameterMessageReply)
                                     {
@@ -813,7 +810,7 @@ namespace WelriVik
                                             {
                                                 ReadParameter = builder.ReadParameterValue(drive.Address, CurrentParameter.GroupNumber, CurrentParameter.parameterNumber, 0);
                                             }
-                                            OptiBusMessage readParameterMessage = builder.ReadParameterValue(drive.Address, drive.DriveType == DriveTypeEnum.Edrive ? CurrentParameter.parameterNumber : CurrentParameter.GroupNumber, drive.DriveType == DriveTypeEnum.Edrive ? 0 : CurrentParameter.parameterNumber, 0);
+                                            OptiBusMessage readParameterMessage = builder.ReadParameterValue(drive.Address, drive.DriveType == DriveTypeEnum.Edrive && CurrentParameter.GroupNumber != 0 ? CurrentParameter.parameterNumber : CurrentParameter.GroupNumber, drive.DriveType == DriveTypeEnum.Edrive && CurrentParameter.GroupNumber != 0 ? 0 : CurrentParameter.parameterNumber, 0);
                                             reply = await App.BTComms.SendAndReceiveMessage(readParameterMessage, 1000);
                                             if (reply is OptiBus_Get_ParameterMessageReply)
                                             {
@@ -912,7 +909,7 @@ namespace WelriVik
                         await Task.Run(async () =>
                         {
                             OptiBusMessage changeParameterMessage;
-                            if (drive.DriveType == DriveTypeEnum.Edrive)
+                            if (drive.DriveType == DriveTypeEnum.Edrive && CurrentParameter.GroupNumber != 0)
                             {
                                 changeParameterMessage = builder.WriteSingleParameterValue(drive.Address, CurrentParameter.parameterNumber, 0, 0, toBytes);
                             }
@@ -923,7 +920,7 @@ namespace WelriVik
                             OptiBusMessage reply = await App.BTComms.SendAndReceiveMessage(changeParameterMessage, 1000);
                             if (reply is OptiBus_Set_ParameterMessageReply)
                             {
-                                OptiBusMessage readParameterMessage = builder.ReadParameterValue(drive.Address, drive.DriveType == DriveTypeEnum.Edrive ? CurrentParameter.parameterNumber : CurrentParameter.GroupNumber, drive.DriveType == DriveTypeEnum.Edrive ? 0 : CurrentParameter.parameterNumber, 0);
+                                OptiBusMessage readParameterMessage = builder.ReadParameterValue(drive.Address, drive.DriveType == DriveTypeEnum.Edrive && CurrentParameter.GroupNumber != 0 ? CurrentParameter.parameterNumber : CurrentParameter.GroupNumber, drive.DriveType == DriveTypeEnum.Edrive && CurrentParameter.GroupNumber != 0 ? 0 : CurrentParameter.parameterNumber, 0);
                                 reply = await App.BTComms.SendAndReceiveMessage(readParameterMessage, 1000);
                                 if (reply is OptiBus_Get_ParameterMessageReply)
                                 {

@@ -190,9 +190,8 @@ namespace WelriVik
 
                         var dataarray = _paramHelper.IntToDataArray(val);
 
-                        // On an Edrive the parameter number always goes in the group slot here,
-                        // whatever the group number is.
-                        var writeMessage = _drive.DriveType == DriveTypeEnum.Edrive ?
+                        // On an Edrive a parameter outside group 0 is addressed by its number alone.
+                        var writeMessage = _drive.DriveType == DriveTypeEnum.Edrive && CurrentParameter.GroupNumber != 0 ?
                             _builder.WriteSingleParameterValue(_drive.Address, CurrentParameter.ParameterNumber, 0, 0, dataarray) :
                             _builder.WriteSingleParameterValue(_drive.Address, CurrentParameter.GroupNumber, CurrentParameter.ParameterNumber, 0, dataarray);
                         var message = await App.CommsConnection.SendAndReceiveMessage(writeMessage, 1000);
@@ -202,8 +201,8 @@ namespace WelriVik
                         if (message is OptiBus_Set_ParameterMessageReply)
                         {
                             var readMessage = _builder.ReadParameterValue(_drive.Address,
-                            _drive.DriveType == DriveTypeEnum.Edrive ? lp.ParameterNumber : lp.GroupNumber,
-                            _drive.DriveType == DriveTypeEnum.Edrive ? 0 : lp.ParameterNumber, 0);
+                            _drive.DriveType == DriveTypeEnum.Edrive && lp.GroupNumber != 0 ? lp.ParameterNumber : lp.GroupNumber,
+                            _drive.DriveType == DriveTypeEnum.Edrive && lp.GroupNumber != 0 ? 0 : lp.ParameterNumber, 0);
                             message = await App.CommsConnection.SendAndReceiveMessage(readMessage, 1000);
                             if (message is OptiBus_Get_ParameterMessageReply)
                             {
@@ -279,7 +278,7 @@ namespace WelriVik
                         }
 
                         var dataArray = _paramHelper.IntToDataArray(val2);
-                        var writeMessage = _drive.DriveType == DriveTypeEnum.Edrive ?
+                        var writeMessage = _drive.DriveType == DriveTypeEnum.Edrive && rp.GroupNumber != 0 ?
                             _builder.WriteSingleParameterValue(_drive.Address, rp.ParameterNumber, 0, 0, dataArray) :
                             _builder.WriteSingleParameterValue(_drive.Address, rp.GroupNumber, rp.ParameterNumber, 0, dataArray);
 
@@ -314,8 +313,8 @@ namespace WelriVik
                             }
 
                             var readMessage = _builder.ReadParameterValue(_drive.Address,
-                                _drive.DriveType == DriveTypeEnum.Edrive ? rp.ParameterNumber : rp.GroupNumber,
-                                _drive.DriveType == DriveTypeEnum.Edrive ? 0 : rp.ParameterNumber, 0);
+                                _drive.DriveType == DriveTypeEnum.Edrive && rp.GroupNumber != 0 ? rp.ParameterNumber : rp.GroupNumber,
+                                _drive.DriveType == DriveTypeEnum.Edrive && rp.GroupNumber != 0 ? 0 : rp.ParameterNumber, 0);
                             message = await App.CommsConnection.SendAndReceiveMessage(readMessage, 1000);
 
                             if (message is OptiBus_Get_ParameterMessageReply)
@@ -358,8 +357,8 @@ namespace WelriVik
                                         _builder.ReadParameterValue(_drive.Address, rp.GroupNumber, rp.ParameterNumber, 0);
 
                                     var readMessage = _builder.ReadParameterValue(_drive.Address,
-                                        _drive.DriveType == DriveTypeEnum.Edrive ? rp.ParameterNumber : rp.GroupNumber,
-                                        _drive.DriveType == DriveTypeEnum.Edrive ? 0 : rp.ParameterNumber, 0);
+                                        _drive.DriveType == DriveTypeEnum.Edrive && rp.GroupNumber != 0 ? rp.ParameterNumber : rp.GroupNumber,
+                                        _drive.DriveType == DriveTypeEnum.Edrive && rp.GroupNumber != 0 ? 0 : rp.ParameterNumber, 0);
                                     message = await App.CommsConnection.SendAndReceiveMessage(readMessage, 1000);
 
                                     if (message is OptiBus_Get_ParameterMessageReply)
