@@ -207,6 +207,7 @@ namespace WelriVik
                 MessageData.Text = "Last Error was: " + testStats.ErrorReceived;
             }
             ControlButton.Text = Globalisation.Resource.Generic_Start;
+            ControlButton.IsEnabled = true;
             RepeatForever.IsEnabled = true;
             StopOnError.IsEnabled = true;
             ParamTransfers.IsEnabled = true;
@@ -235,6 +236,7 @@ namespace WelriVik
             else
             {
                 CancelSource.Cancel();
+                ControlButton.IsEnabled = false;
                 RepeatForever.IsEnabled = true;
                 StopOnError.IsEnabled = true;
                 ParamTransfers.IsEnabled = false;

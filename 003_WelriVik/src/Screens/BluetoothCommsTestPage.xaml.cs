@@ -653,14 +653,11 @@ namespace WelriVik.Screens
 
                                         var success = await PH.UploadParametersToDrive(ParametersRead.Item1, Drive, null);
 
-                                        // On a failed write LongTask is not reset to false here,
-                                        // so the activity indicator keeps running until the test
-                                        // ends through the catch blocks or a later successful
-                                        // transfer.
                                         if (!success.Item1)
                                         {
 
                                             STATS = HandleError(success.Item2, STATS);
+                                            LongTask?.Invoke(false, new EventArgs());
                                             if (StopOnError)
                                                 throw new BadOptiBusMessageException("Error received");
 
@@ -686,7 +683,7 @@ namespace WelriVik.Screens
 
                                 {
                                     STATS = HandleError("Parameters were not read successfully", STATS);
-
+                                    LongTask?.Invoke(false, new EventArgs());
                                     if (StopOnError)
                                         throw new BadOptiBusMessageException("Could not read parameters");
 
