@@ -55,10 +55,8 @@ namespace WelriVik
             }
 
             var Key = App.BrandingData.SupportedLanguageDictonary.FirstOrDefault(pair => pair.Value == Helpers.Settings.DisplayLanguage);
-            // First throws if no item matches; when the stored language is not among the
-            // dictionary values, Key is the default pair, so this depends on a matching entry
-            // existing.
-            LanguagePicker.SelectedItem = LanguagePicker.Items.First(x => x == Key.Key);
+            // If no language matches the saved value, Key.Key is null and nothing is selected.
+            LanguagePicker.SelectedItem = LanguagePicker.Items.FirstOrDefault(x => x == Key.Key);
 
             KeyboardPicker.Items.Add(InputType.Default.ToString());
             KeyboardPicker.Items.Add(Resource.Keyboard_DecimalNumber_UserText);
