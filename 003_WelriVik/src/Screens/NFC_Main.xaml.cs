@@ -366,16 +366,17 @@ namespace WelriVik.Screens
 
                 //override app ndef List items
 
-                NdefDetailsList.Add(item_Ndef_ConfigDetails);
-                if (!App.Features.Supports_E)
+                if (!NdefDetailsList.Contains(item_Ndef_ConfigDetails))
+                    NdefDetailsList.Add(item_Ndef_ConfigDetails);
+                if (!App.Features.Supports_E && !NdefDetailsList.Contains(Item_Ndef_EDrive))
                 {
                     NdefDetailsList.Add(Item_Ndef_EDrive);
                 }
-                if (!App.Features.Supports_P)
+                if (!App.Features.Supports_P && !NdefDetailsList.Contains(Item_Ndef_PDrive))
                 {
                     NdefDetailsList.Add(Item_Ndef_PDrive);
                 }
-                if (!App.Features.Supports_Eco)
+                if (!App.Features.Supports_Eco && !NdefDetailsList.Contains(Item_Ndef_VDrive))
                 {
                     NdefDetailsList.Add(Item_Ndef_VDrive);
                 }
