@@ -40,6 +40,7 @@ namespace WelriVik
 
         void Control_Touch(object sender, TouchEventArgs e)
         {
+            e.Handled = Element.GestureRecognizers.All(x => x.GetType() == typeof(PressedGestureRecognizer) || x.GetType() == typeof(ReleasedGestureRecognizer));
             switch (e.Event.Action)
             {
                 case MotionEventActions.Down:
