@@ -124,12 +124,12 @@ namespace WelriVik.Screens
                 // Each bulk reply carries eight values, and its index picks the block. For
                 // example, index 3 starts at 24, and a BulkTransferIndex of 27 is read from slot
                 // 27 % 8 = 3.
-                int lookupStartOfService = bulkReadMsg.GetIndex() * 8;
-                int lookupEndOfService = lookupStartOfService + 8;
+                int blockStartIndex = bulkReadMsg.GetIndex() * 8;
+                int blockEndIndex = blockStartIndex + 8;
 
                 int wantedIndex = EditParametersCS.CurrentParameter.BulkTransferIndex;
 
-                if (wantedIndex >= lookupStartOfService && wantedIndex < lookupEndOfService)
+                if (wantedIndex >= blockStartIndex && wantedIndex < blockEndIndex)
                 {
                     int val = bulkReadMsg.GetParameterValue(wantedIndex % 8);
                     EditParametersCS.CurrentParameter.SetInternalCurrent(0, val);
@@ -196,8 +196,7 @@ namespace WelriVik.Screens
 
         private void OptiStickStatusData_Update_Locked(object sender, EventArgs e)
         {
-            Connection conn = App.CommsConnection;
-            OptistickSmart optistick = conn as OptistickSmart;
+            OptistickSmart optistick = App.CommsConnection as OptistickSmart;
 
             if (optistick == null)
             {

@@ -727,13 +727,13 @@ namespace WelriVik.Screens
             var helper = new fileHelper();
             // A file that cannot be read counts as Other, so it is left out of every parameter
             // list.
-            var tmp = helper.readBytes(fileName);
-            if (tmp == null)
+            var bytes = helper.readBytes(fileName);
+            if (bytes == null)
             {
                 return Optitools_fileType.Other;
             }
-            var tmp2 = ParameterSetFileMethods.DeCompressByteArray(tmp);
-            return ParameterSetFileMethods.GetFileType(tmp2);
+            var file = ParameterSetFileMethods.DeCompressByteArray(bytes);
+            return ParameterSetFileMethods.GetFileType(file);
         }
 
         private async void Save_Button_Clicked(object sender, EventArgs e)

@@ -28,8 +28,7 @@ namespace WelriVik.Screens
         /// </summary>
         public static readonly BindableProperty ParamStyleProperty = BindableProperty.Create("ParamStyle", typeof(ParamStyleEnum), typeof(ParameterGroup_Item_Frame), ParamStyleEnum.Light, BindingMode.TwoWay, null, null, (bindable, oldValue, newValue) => {
             ParameterGroup_Item_Frame parameterGroup = (ParameterGroup_Item_Frame)bindable;
-            ParamStyleEnum ParamStyle = (ParamStyleEnum)newValue;
-            parameterGroup.ParamStyle = ParamStyle;
+            parameterGroup.ParamStyle = (ParamStyleEnum)newValue;
         }, null, null);
 
 		public ParameterGroup_Item_Frame()
