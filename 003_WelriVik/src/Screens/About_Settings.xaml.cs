@@ -224,17 +224,17 @@ namespace WelriVik.Screens
             
             ((ListView)sender).SelectedItem = null;
             
-            var collection = e.SelectedItem as Master_ListView_Item;
+            var item = e.SelectedItem as Master_ListView_Item;
 
-            if (collection != null)
+            if (item != null)
             {
-                if (collection.TargetType == typeof(DownloadPage))
+                if (item.TargetType == typeof(DownloadPage))
                 {
                     Logger.Info("Download page selected");
                     Analytics.TrackEvent("Download ddfs selected from About settings");
                     await Navigation.PushAsync(new DownloadPage());                    
                 }
-                else if(collection.TargetType == typeof(ExtraFeatures))
+                else if(item.TargetType == typeof(ExtraFeatures))
                 {
                     Logger.Info("Remove extra feature selected");
                     var answer = await DisplayAlert(Resource.Generic_Warning, Resource.about_removeExtraFeatureWarning, Resource.Generic_OkString, Resource.Generic_CancelString);
@@ -249,7 +249,7 @@ namespace WelriVik.Screens
                         RefreshMenuOptions();
                     }
                 }
-                else if (collection.TargetType == typeof(App))
+                else if (item.TargetType == typeof(App))
                 {
                     Logger.Info("System app settings opened");
                     Analytics.TrackEvent("System app settings opened");

@@ -613,19 +613,19 @@ namespace WelriVik.Screens
                                 if (ParametersRead.Item2)
 
                                 {
-                                    ulong firmwareCount = 0;
+                                    ulong parameterMessageCount = 0;
 
                                     if (Drive.SupportsBulkTransfer)
 
                                     {
 
                                         if (Drive.DriveType == DriveTypeEnum.Edrive)
-                                            firmwareCount += 13;
+                                            parameterMessageCount += 13;
                                         else
-                                            firmwareCount += 37;
+                                            parameterMessageCount += 37;
 
                                         if(Drive.HasUserDefaultValues)
-                                            firmwareCount*=2;
+                                            parameterMessageCount*=2;
                                     }
 
                                     else
@@ -636,7 +636,7 @@ namespace WelriVik.Screens
                                         {
 
                                             if (!grp.isReadOnlyGroup)
-                                                firmwareCount += (ulong)grp.driveParams.Count;
+                                                parameterMessageCount += (ulong)grp.driveParams.Count;
 
                                         }
                                     }
@@ -647,7 +647,7 @@ namespace WelriVik.Screens
                                         // with defaults adds 26; otherwise one message per
                                         // parameter in each writable group. MaxGroupZeroIndex is
                                         // added on top for the read only.
-                                        NumberOfMsgsSent += firmwareCount+ (ulong)Drive.MaxGroupZeroIndex;
+                                        NumberOfMsgsSent += parameterMessageCount+ (ulong)Drive.MaxGroupZeroIndex;
 
                                         UpdateParameterInfo("Writing parameters");
 
@@ -665,10 +665,10 @@ namespace WelriVik.Screens
 
                                         else
                                         {
-                                            // The write is counted with the same firmwareCount
+                                            // The write is counted with the same parameterMessageCount
                                             // used for the read, so a successful round trip adds 2
-                                            // × firmwareCount + MaxGroupZeroIndex in total.
-                                            NumberOfMsgsSent += firmwareCount;
+                                            // × parameterMessageCount + MaxGroupZeroIndex in total.
+                                            NumberOfMsgsSent += parameterMessageCount;
                                             LongTask?.Invoke(false, new EventArgs());
                                         }
                                     

@@ -496,13 +496,13 @@ namespace WelriVik.Screens
 
             // Parsing uses the invariant culture, so the resource value reads the same whatever
             // the phone's locale.
-            var preReleaseHardware = double.TryParse(Cmn_Resource.Optistick_Min_BTFirmware, NumberStyles.Any,
-                CultureInfo.InvariantCulture, out var minVersionOfBriar);
+            var hasMinBtFirmwareVersion = double.TryParse(Cmn_Resource.Optistick_Min_BTFirmware, NumberStyles.Any,
+                CultureInfo.InvariantCulture, out var minBtFirmwareVersion);
             Logger.Debug($"BlE firmware is {bleFirmwareVersion}");
 
-            if (bleFirmwareVersion != null & bleFirmwareVersion != -1 && preReleaseHardware)
+            if (bleFirmwareVersion != null & bleFirmwareVersion != -1 && hasMinBtFirmwareVersion)
             {
-                if (bleFirmwareVersion < minVersionOfBriar)
+                if (bleFirmwareVersion < minBtFirmwareVersion)
                 {
                     Logger.Warn($"Prerelease stick detected, cannot go any further. Firmware version is v{bleFirmwareVersion}");
                     return BleConnectionStatus.BleChipPreRelease;

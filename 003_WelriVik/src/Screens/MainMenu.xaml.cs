@@ -423,17 +423,17 @@ namespace WelriVik.Screens
 
             string ddfsPath = typeof(Branding).Namespace + ".DDFS";
 
-            string[] phonesDdfs = assembly.GetManifestResourceNames();
+            string[] resourceNames = assembly.GetManifestResourceNames();
 
             // The phone's file list is read once before the loop. Files written during the loop
             // are not added to it.
             var existingDdfsOnPhone = myFileHelper.GetDDFSFiles();
-            foreach (string phoneDdf in phonesDdfs)
+            foreach (string resourceName in resourceNames)
             {
-                if (phoneDdf.Contains(".ddfs"))
+                if (resourceName.Contains(".ddfs"))
                 {
                     byte[] bytes;
-                    using (var stream = assembly.GetManifestResourceStream(phoneDdf))
+                    using (var stream = assembly.GetManifestResourceStream(resourceName))
                     {
                         var length = stream.Length;
                         var bytes2 = new byte[length];
@@ -443,7 +443,7 @@ namespace WelriVik.Screens
 
                     // Strips the prefix in the same way as the firmware copy. For example,
                     // "Ns.DDFS.a.ddfs" becomes "a.ddfs".
-                    string fileName = phoneDdf.Remove(0, ddfsPath.Length + 1);
+                    string fileName = resourceName.Remove(0, ddfsPath.Length + 1);
 
                     bool isNotFoundOnPhone = true;
                     foreach (string existingDdf in existingDdfsOnPhone)

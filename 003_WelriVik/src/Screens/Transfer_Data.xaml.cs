@@ -748,7 +748,7 @@ namespace WelriVik.Screens
             {
                 return;
             }
-            if (sender is Master_ListView_Item_Frame func && func.BindingContext is TransFerDetailsOptions options)
+            if (sender is Master_ListView_Item_Frame frame && frame.BindingContext is TransFerDetailsOptions options)
             {
                 // Scope data is never requested from these options.
                 PerformTransfer(options.SendToDrive, true, true, false);
