@@ -131,36 +131,36 @@ namespace WelriVik.CopyStick
                 userDefaults[driveNameStart + j / 2] += (ushort)(ch * (j % 2 == 0 ? 256 : 1));
                 j++;
             }
-            int user_defaults_crc = 0;
             int parameterCrc = 0;
+            int userDefaultsCrc = 0;
 
             // Section checksum over words 10..120 on Edrive or 10..312 on ADrive, stored in the
             // next word (121 or 313).
             int endOfParams = driveToWrite.DriveType == DriveTypeEnum.Edrive ? DefaultBulkTransferSize + 110 : DefaultBulkTransferSize + 302;
             for (i = DefaultBulkTransferSize; i <= endOfParams; i++)
             {
-                user_defaults_crc += newDriveVals[i];
-                parameterCrc += userDefaults[i];
+                parameterCrc += newDriveVals[i];
+                userDefaultsCrc += userDefaults[i];
             }
 
             // Stored as the complement of the sum, truncated to 16 bits.
-            newDriveVals[endOfParams + 1] = (ushort)(~user_defaults_crc);
-            userDefaults[endOfParams + 1] = (ushort)(~parameterCrc);
+            newDriveVals[endOfParams + 1] = (ushort)(~parameterCrc);
+            userDefaults[endOfParams + 1] = (ushort)(~userDefaultsCrc);
 
             // calculate the overall block crcs
 
-            user_defaults_crc = 0;
             parameterCrc = 0;
+            userDefaultsCrc = 0;
             // Whole-block checksum over every word but the last, which receives it. This runs
             // after the section checksum so that the section checksum is included.
             for (i = 0; i < arrayLength - 1; i++)
             {
-                user_defaults_crc += newDriveVals[i];
-                parameterCrc += userDefaults[i];
+                parameterCrc += newDriveVals[i];
+                userDefaultsCrc += userDefaults[i];
             }
 
-            newDriveVals[arrayLength - 1] = (ushort)(~user_defaults_crc);
-            userDefaults[arrayLength - 1] = (ushort)(~parameterCrc);
+            newDriveVals[arrayLength - 1] = (ushort)(~parameterCrc);
+            userDefaults[arrayLength - 1] = (ushort)(~userDefaultsCrc);
 
             // Both checksums are still computed first. Without user defaults, only the parameter
             // image is returned.

@@ -12,10 +12,10 @@ namespace WelriVik.optibus
             // The four-character speed string is split into its first and second pairs, which are
             // sent in that order.
             string speedStr = IntToSpeedString(speedRef);
-            string speedLow = speedStr.Substring(0, 2);
-            string speedHigh = speedStr.Substring(2, 2);
-            byte[] speedLowBytes = GetAsciiBytes(speedLow);
+            string speedHigh = speedStr.Substring(0, 2);
+            string speedLow = speedStr.Substring(2, 2);
             byte[] speedHighBytes = GetAsciiBytes(speedHigh);
+            byte[] speedLowBytes = GetAsciiBytes(speedLow);
 
             Message.Add(OptiBusMessage.StartFlag);
 
@@ -25,10 +25,10 @@ namespace WelriVik.optibus
             Message.Add(cmdBytes[0]);
             Message.Add(cmdBytes[1]);
 
-            Message.Add(speedLowBytes[0]);
-            Message.Add(speedLowBytes[1]);
             Message.Add(speedHighBytes[0]);
             Message.Add(speedHighBytes[1]);
+            Message.Add(speedLowBytes[0]);
+            Message.Add(speedLowBytes[1]);
 
             // The checksum spans from after the start flag through the speed bytes. Because of
             // that, it must be computed before the checksum and end flag are added.
