@@ -364,32 +364,32 @@ namespace WelriVik.optibus
         /// </summary>
         private int SpecialParameter(bool screen, bool fan, bool sync, bool saveUserDefault, bool eraseUserDefault)
         {
-            int torqueSpeed = 0;
+            int flags = 0;
 
             if (fan)
             {
-                torqueSpeed++;
+                flags++;
 
             }
             if (screen)
             {
-                torqueSpeed += 4;
+                flags += 4;
             }
             if (sync)
             {
-                torqueSpeed += 8;
+                flags += 8;
             }
 
             if (saveUserDefault)
             {
-                torqueSpeed += 0x1000;
+                flags += 0x1000;
             }
             if (eraseUserDefault)
             {
-                torqueSpeed += 0x2000;
+                flags += 0x2000;
             }
 
-            return torqueSpeed;
+            return flags;
         }
 
         /// <summary>

@@ -88,12 +88,12 @@ namespace WelriVik.optibus
 
         public List<byte> GetPlcValues()
         {
-            List<byte> success = new List<byte>();
+            List<byte> plcValues = new List<byte>();
             for (int i = 0; i <= 15; i++)
             {
-                success.Add(GetPlcValue(i));
+                plcValues.Add(GetPlcValue(i));
             }
-            return success;
+            return plcValues;
         }
     }
 }

@@ -102,7 +102,7 @@ namespace WelriVik.optibus
             string mainstatus = "";
             string substatus = "";
 
-            int parameters = getConfigurationRegister();
+            int configuration = getConfigurationRegister();
 
             // Stop
             if (i == 0x0000) mainstatus = Globalisation.Resource.DriveStatus_Stopped;
@@ -118,13 +118,13 @@ namespace WelriVik.optibus
 
             // A configuration register of exactly 1 overrides every other main status with
             // undervolts.
-            if (parameters == 1) mainstatus = Globalisation.Resource.DriveStatus_UnderVolts;
+            if (configuration == 1) mainstatus = Globalisation.Resource.DriveStatus_UnderVolts;
 
             // The sub-status checks foldback first, then the overload bit in the state, then bit 8
             // of the configuration register.
             if ((i & 8) != 0) substatus = Globalisation.Resource.DriveStatus_FoldbackActive;
             else if ((i & 64) != 0) substatus = Globalisation.Resource.DriveStatus_Overload;
-            else if ((parameters & 8) != 0) substatus = Globalisation.Resource.DriveStatus_Overload;
+            else if ((configuration & 8) != 0) substatus = Globalisation.Resource.DriveStatus_Overload;
 
             drvstatus.MainStatus = mainstatus;
             drvstatus.SubStatus = substatus;

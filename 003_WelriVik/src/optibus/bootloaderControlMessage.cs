@@ -9,17 +9,17 @@ namespace WelriVik.optibus
         public OptiStick_BootloaderControl(int cmd, int addr, int Action) : base(cmd, addr)
         {
             Message = new System.Collections.Generic.List<byte>();
-            var strTemp1 = this.GetAsciiBytes(this.IntToAddressCommandString(addr));
-            var strTemp2 = this.GetAsciiBytes(this.IntToAddressCommandString(cmd));
-            var strTemp3 = this.GetAsciiBytes(this.IntToAddressCommandString(Action));
+            var addressBytes = this.GetAsciiBytes(this.IntToAddressCommandString(addr));
+            var cmdBytes = this.GetAsciiBytes(this.IntToAddressCommandString(cmd));
+            var actionBytes = this.GetAsciiBytes(this.IntToAddressCommandString(Action));
 
             Message.Add(CopystickStartFlag); // 1
-            Message.Add(strTemp1[0]); //2
-            Message.Add(strTemp1[1]); //3
-            Message.Add(strTemp2[0]); //4
-            Message.Add(strTemp2[1]); //5
-            Message.Add(strTemp3[0]); //6
-            Message.Add(strTemp3[1]); //7
+            Message.Add(addressBytes[0]); //2
+            Message.Add(addressBytes[1]); //3
+            Message.Add(cmdBytes[0]); //4
+            Message.Add(cmdBytes[1]); //5
+            Message.Add(actionBytes[0]); //6
+            Message.Add(actionBytes[1]); //7
 
             // The checksum covers everything after the start flag, which is bytes 1 to 6 here, so
             // the start flag is never part of the sum.

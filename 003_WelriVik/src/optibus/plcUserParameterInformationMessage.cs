@@ -15,22 +15,22 @@ namespace WelriVik.optibus
         public PLCUserParameterInformation(int cmd, int addr, int index1, int index2) : base(cmd, addr)
         {
             Message = new System.Collections.Generic.List<byte>();
-            var strTemp1 = GetAsciiBytes(IntToAddressCommandString(addr));
-            var strTemp2 = GetAsciiBytes(IntToAddressCommandString(cmd));
-            var strTemp3 = GetAsciiBytes(IntToAddressCommandString(index1));
-            var strTemp4 = GetAsciiBytes(IntToAddressCommandString(index2));
+            var addressBytes = GetAsciiBytes(IntToAddressCommandString(addr));
+            var cmdBytes = GetAsciiBytes(IntToAddressCommandString(cmd));
+            var index1Bytes = GetAsciiBytes(IntToAddressCommandString(index1));
+            var index2Bytes = GetAsciiBytes(IntToAddressCommandString(index2));
 
             // This frame starts with StartFlag rather than the CopystickStartFlag used by the
             // OptiStick requests.
             Message.Add(StartFlag); // 1
-            Message.Add(strTemp1[0]); //2
-            Message.Add(strTemp1[1]); //3
-            Message.Add(strTemp2[0]); //4
-            Message.Add(strTemp2[1]); //5
-            Message.Add(strTemp3[0]); //6
-            Message.Add(strTemp3[1]); //7
-            Message.Add(strTemp4[0]); //8
-            Message.Add(strTemp4[1]); //9
+            Message.Add(addressBytes[0]); //2
+            Message.Add(addressBytes[1]); //3
+            Message.Add(cmdBytes[0]); //4
+            Message.Add(cmdBytes[1]); //5
+            Message.Add(index1Bytes[0]); //6
+            Message.Add(index1Bytes[1]); //7
+            Message.Add(index2Bytes[0]); //8
+            Message.Add(index2Bytes[1]); //9
 
             // The checksum covers the 8 characters from byte 1 to byte 8, which is everything
             // after the start flag.

@@ -12,24 +12,24 @@ namespace WelriVik.optibus
         public OptiStick_SpecialCommands(int cmd, int addr, int SubCommand, Byte[] data) : base(cmd, addr)
         {
             Message = new System.Collections.Generic.List<byte>();
-            var strTemp1 = GetAsciiBytes(IntToAddressCommandString(addr));
-            var strTemp2 = GetAsciiBytes(IntToAddressCommandString(cmd));
-            var strTemp3 = GetAsciiBytes(IntToAddressCommandString(SubCommand));
-            Byte[] strTemp4 = null;
+            var addressBytes = GetAsciiBytes(IntToAddressCommandString(addr));
+            var cmdBytes = GetAsciiBytes(IntToAddressCommandString(cmd));
+            var subCommandBytes = GetAsciiBytes(IntToAddressCommandString(SubCommand));
+            Byte[] dataChars = null;
             if (data != null)
             {
                 // The buffer holds two characters per data byte and is sized from the full data
                 // length.
-                strTemp4 = new Byte[data.Length * 2];
+                dataChars = new Byte[data.Length * 2];
             }
 
             Message.Add(CopystickStartFlag); // 1
-            Message.Add(strTemp1[0]); //2
-            Message.Add(strTemp1[1]); //3
-            Message.Add(strTemp2[0]); //4
-            Message.Add(strTemp2[1]); //5
-            Message.Add(strTemp3[0]); //6
-            Message.Add(strTemp3[1]); //7
+            Message.Add(addressBytes[0]); //2
+            Message.Add(addressBytes[1]); //3
+            Message.Add(cmdBytes[0]); //4
+            Message.Add(cmdBytes[1]); //5
+            Message.Add(subCommandBytes[0]); //6
+            Message.Add(subCommandBytes[1]); //7
 
             int count = 0;
             if (data != null)
@@ -37,10 +37,10 @@ namespace WelriVik.optibus
                 foreach (byte x in data)
                 {
                     char c = (char) x;
-                    var strtemp5 = GetAsciiBytes(IntToAddressCommandString(c));
-                    strTemp4[count] = strtemp5[0];
+                    var charBytes = GetAsciiBytes(IntToAddressCommandString(c));
+                    dataChars[count] = charBytes[0];
                     count++;
-                    strTemp4[count] = strtemp5[1];
+                    dataChars[count] = charBytes[1];
                     count++;
                     // Encoding stops after 20 data bytes (40 characters). The whole buffer is
                     // still appended afterwards, so a longer input leaves zero bytes after the
@@ -49,9 +49,9 @@ namespace WelriVik.optibus
                         break;
                 }
 
-                for (int i = 0; i < strTemp4.Length; i++)
+                for (int i = 0; i < dataChars.Length; i++)
                 {
-                    Message.Add(strTemp4[i]);
+                    Message.Add(dataChars[i]);
                 }
             }
 
