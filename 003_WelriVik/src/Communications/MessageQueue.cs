@@ -12,7 +12,7 @@ namespace WelriVik.Communications
         readonly SemaphoreSlim _queueEvent = new SemaphoreSlim(0);
         readonly ConcurrentQueue<QueueMessage> _queueMessages = new ConcurrentQueue<QueueMessage>();
 
-        Task Task1 { get; set; }
+        Task WorkerTask { get; set; }
         public int QueueLength => _queueMessages.Count;
 
         bool _queueThreadActive = false;
@@ -27,7 +27,7 @@ namespace WelriVik.Communications
         /// </summary>
         public void StartWorker()
         {
-            Task1 = Task.Run(() =>
+            WorkerTask = Task.Run(() =>
             {
                 Worker();
             });      

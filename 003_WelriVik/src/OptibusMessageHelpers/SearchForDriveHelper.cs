@@ -253,21 +253,21 @@ namespace WelriVik.OptibusMessageHelpers
         {
             // The serial number is read from index 30 of the second level, and an empty string is
             // returned when there is no reply.
-            var getDefaultParamIndexMsg = _builder.ReadParameterValue(address, 0, 30, 0);
-            var defaultParameterIndexReply = await App.CommsConnection.SendAndReceiveMessage(getDefaultParamIndexMsg, 1000)
+            var serialNumberMsg = _builder.ReadParameterValue(address, 0, 30, 0);
+            var serialNumberReply = await App.CommsConnection.SendAndReceiveMessage(serialNumberMsg, 1000)
                               as OptiBus_Get_ParameterMessageReply;
-            if (defaultParameterIndexReply == null)
+            if (serialNumberReply == null)
             {
                 return "";
             }
             // The serial is made of zero-padded fields: 2 digits from the value, 4 from the upper
             // limit, 2 from the lower limit, 1 from the boundary and 2 from the display symbol.
             // For example, the parts 12, 345, 6, 7 and 8 give "12034506708".
-            return (defaultParameterIndexReply.ParameterValue & 0xFF).ToString("D2") +
-                                (defaultParameterIndexReply.UpperLimit & 0xFFFF).ToString("D4") +
-                                (defaultParameterIndexReply.LowerLimit & 0xFF).ToString("D2") +
-                                (defaultParameterIndexReply.getBoundary & 0xF).ToString("D1") +
-                                (defaultParameterIndexReply.getDisplaySymbol & 0xFF).ToString("D2");
+            return (serialNumberReply.ParameterValue & 0xFF).ToString("D2") +
+                                (serialNumberReply.UpperLimit & 0xFFFF).ToString("D4") +
+                                (serialNumberReply.LowerLimit & 0xFF).ToString("D2") +
+                                (serialNumberReply.getBoundary & 0xF).ToString("D1") +
+                                (serialNumberReply.getDisplaySymbol & 0xFF).ToString("D2");
 
         }
 
@@ -340,10 +340,10 @@ namespace WelriVik.OptibusMessageHelpers
         /// </summary>
         private async Task<int> GetAddressFromDrive(int address, DriveTypeEnum driveEnumType, DriveDefinition Ddef)
         {
-            const int addressLimit = 85;
-            int returnAddress = addressLimit;
-            int debugTimeout = 0;
-            while (debugTimeout < 3)
+            const int defaultAddress = 85;
+            int returnAddress = defaultAddress;
+            int attempt = 0;
+            while (attempt < 3)
             {
                 int indexLevel1 = 0;
                 int indexLevel2 = 0;
@@ -377,12 +377,12 @@ namespace WelriVik.OptibusMessageHelpers
                     {
                         returnAddress = addrReply.ParameterValue;
                     }
-                    if (returnAddress != addressLimit)
+                    if (returnAddress != defaultAddress)
                     {
                         return returnAddress;
                     }
                 }
-                debugTimeout++;
+                attempt++;
             }
             return returnAddress;
         }
