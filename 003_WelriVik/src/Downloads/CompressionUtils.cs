@@ -68,7 +68,7 @@ namespace WelriVik.Downloads
 				} while (read == OUTPUT_BLOCK_SIZE);
 
 				//place all data into a single array
-				byte[] plain= new byte[(blockList.Count - 1) * 1024 + read];
+				byte[] plain= new byte[(blockList.Count - 1) * OUTPUT_BLOCK_SIZE + read];
 				int offset = 0;
 				for (int i = 0; i < blockList.Count; i++) {
 					byte[] block = ((byte[])blockList[i]);

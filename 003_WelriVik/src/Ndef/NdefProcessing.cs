@@ -18,19 +18,19 @@ namespace WelriVik.Ndef
                     returnDetails = new Ndef_ConfigDetails(data, DataSize);
                     returnDetails.rawData = data;
                     break;
-                case "drive-support-studio.com:DSStk_DtE":
+                case Ndef_Param_EdriveDetails.nDefTypeName:
                     returnDetails = new Ndef_Param_EdriveDetails(data, DataSize);
                     returnDetails.rawData = data;
                     break;
-                case "drive-support-studio.com:DSStk_DtP":
+                case Ndef_Param_PdriveDetails.nDefTypeName:
                     returnDetails = new Ndef_Param_PdriveDetails(data, DataSize);
                     returnDetails.rawData = data;
                     break;
-                case "drive-support-studio.com:DSStk_DtV":
+                case Ndef_Param_VdriveDetails.nDefTypeName:
                     returnDetails = new Ndef_Param_VdriveDetails(data, DataSize);
                     returnDetails.rawData = data;
                     break;
-                case "drive-support-studio.com:DSStk_PLC":
+                case Ndef_PLC_Details.nDefTypeName:
                     returnDetails = new Ndef_PLC_Details(data, DataSize);
                     returnDetails.rawData = data;
                     break;
@@ -61,25 +61,25 @@ namespace WelriVik.Ndef
                 case Ndef_Param_EdriveDetails eDrive:
                     eDrive.Encode();
                     returnValue = new NdefWriteInfo(
-                        System.Text.Encoding.UTF8.GetBytes("drive-support-studio.com:DSStk_DtE"),
+                        System.Text.Encoding.UTF8.GetBytes(Ndef_Param_EdriveDetails.nDefTypeName),
                         eDrive.rawData, nDefTypeEnum.Param_Edrive);
                     break;
                 case Ndef_Param_PdriveDetails pDrive:
                     pDrive.Encode();
                     returnValue = new NdefWriteInfo(
-                        System.Text.Encoding.UTF8.GetBytes("drive-support-studio.com:DSStk_DtP"),
+                        System.Text.Encoding.UTF8.GetBytes(Ndef_Param_PdriveDetails.nDefTypeName),
                         pDrive.rawData, nDefTypeEnum.Param_Pdrive);
                     break;
                 case Ndef_Param_VdriveDetails vDrive:
                     vDrive.Encode();
                     returnValue = new NdefWriteInfo(
-                        System.Text.Encoding.UTF8.GetBytes("drive-support-studio.com:DSStk_DtV"),
+                        System.Text.Encoding.UTF8.GetBytes(Ndef_Param_VdriveDetails.nDefTypeName),
                         vDrive.rawData, nDefTypeEnum.Param_Vdrive);
                     break;
                 case Ndef_PLC_Details plc:
                     plc.Encode();
                     returnValue = new NdefWriteInfo(
-                        System.Text.Encoding.UTF8.GetBytes("drive-support-studio.com:DSStk_PLC"),
+                        System.Text.Encoding.UTF8.GetBytes(Ndef_PLC_Details.nDefTypeName),
                         plc.rawData, nDefTypeEnum.PLC_drive);
                     break;
             }

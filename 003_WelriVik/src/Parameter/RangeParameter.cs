@@ -1024,7 +1024,7 @@ namespace WelriVik.Parameter
         {
             try
             {
-                string[] RangeExtSeperatorArray = new string[] { "," };
+                string[] RangeExtSeperatorArray = new string[] { RangeExtSeperator };
 
                 string[] rangeParts = rangeInUse.Split(RangeExtSeperatorArray, StringSplitOptions.RemoveEmptyEntries);
                 if (testInternalVal >= GetInternalMin(0) && testInternalVal <= GetInternalMax(0))

@@ -27,21 +27,19 @@ namespace WelriVik.optibus
 
         internal int GetDeviceNumber
         {
-            // OldSize is 16, so it is used here as the numeric base and the fields are parsed as
-            // hex.
-            get { return AsciiBytesToInt(new[] {Message[5], Message[6]}, OldSize); }
+            get { return AsciiBytesToInt(new[] {Message[5], Message[6]}, 16); }
         }
 
         internal int GetDriveType
         {
             get
             {
-                if (Message.Count == 16)
-                    return AsciiBytesToInt(new[] {Message[11], Message[12]}, OldSize);
+                if (Message.Count == OldSize)
+                    return AsciiBytesToInt(new[] {Message[11], Message[12]}, 16);
                 // With the 18-byte layout, a code from an unknown family comes back as -1.
-                if (Message.Count == 18)
-                    return DriveCode.GetCorrectDriveCode(AsciiBytesToInt(new[] {Message[11], Message[12]}, OldSize),
-                        AsciiBytesToInt(new[] {Message[13], Message[14]}, OldSize));
+                if (Message.Count == NewSize)
+                    return DriveCode.GetCorrectDriveCode(AsciiBytesToInt(new[] {Message[11], Message[12]}, 16),
+                        AsciiBytesToInt(new[] {Message[13], Message[14]}, 16));
                 throw new BadOptiBusMessageException();
             }
         }
@@ -58,7 +56,7 @@ namespace WelriVik.optibus
         {
             get
             {
-                return AsciiBytesToInt(new[] {Message[7], Message[8], Message[9], Message[10]}, OldSize);
+                return AsciiBytesToInt(new[] {Message[7], Message[8], Message[9], Message[10]}, 16);
             }
         }
     }
