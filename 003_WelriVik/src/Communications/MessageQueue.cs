@@ -88,9 +88,7 @@ namespace WelriVik.Communications
         {
             // Select is lazy and All stops at the first false, so messages after a refused one are
             // never enqueued.
-            bool allQueued = messages.Select(Enqueue).All(isQueued => isQueued);
-
-            return allQueued;
+            return messages.Select(Enqueue).All(isQueued => isQueued);
         }
 
         public QueueMessage Dequeue()

@@ -353,11 +353,10 @@ namespace WelriVik.Helpers
         private static async Task<bool> FileExistsMessage(Page currentPage,
             string newFileName)
         {
-            var respostarenomear = await currentPage.DisplayAlert(Resource.Generic_Warning.ToUpper(),
+            return await currentPage.DisplayAlert(Resource.Generic_Warning.ToUpper(),
                 newFileName + " " + Resource.ManageParameters_NameAlreadyExists,
                 Resource.Generic_Rename,
                 Resource.Generic_Overwrite);
-            return respostarenomear;
         }
 
         /// <summary>

@@ -53,19 +53,19 @@ namespace WelriVik.Ndef
             switch (DataStatus)
                 {
                 case 4:
-                    Title = string.Format((string)Globalisation.Resource.OptiStick_FileType_PLC_P, Globalisation.BrandingStrings.P_DriveName);
+                    Title = string.Format(Globalisation.Resource.OptiStick_FileType_PLC_P, Globalisation.BrandingStrings.P_DriveName);
                     Detail = "Data";
                     break;
                 case 8:
-                    Title = string.Format((string)Globalisation.Resource.OptiStick_FileType_PLC_V, Globalisation.BrandingStrings.Eco_DriveName);
+                    Title = string.Format(Globalisation.Resource.OptiStick_FileType_PLC_V, Globalisation.BrandingStrings.Eco_DriveName);
                     Detail = "Data";
                     break;
                 case 12:
-                    Title = string.Format((string)Globalisation.Resource.OptiStick_FileType_PLC_PV, Globalisation.BrandingStrings.GenericPLC_DriveName);
+                    Title = string.Format(Globalisation.Resource.OptiStick_FileType_PLC_PV, Globalisation.BrandingStrings.GenericPLC_DriveName);
                     Detail = "Data";
                     break;
                 case 0:
-                    Title = string.Format((string)Globalisation.Resource.OptiStick_FileType_PLC_PV, Globalisation.BrandingStrings.GenericPLC_DriveName);
+                    Title = string.Format(Globalisation.Resource.OptiStick_FileType_PLC_PV, Globalisation.BrandingStrings.GenericPLC_DriveName);
                     Detail = "No Data";
                     break;
                 }

@@ -13,7 +13,7 @@ namespace WelriVik.Ndef
         public Ndef_Param_EdriveDetails(byte[] data, int DataSize) : base(data, DataSize)
             {
             nDefEnumerateType = Screens.nDefTypeEnum.Param_Edrive;
-            Title = string.Format((string)Globalisation.Resource.OptiStick_FileType_E_Param, Globalisation.BrandingStrings.E_DriveName);
+            Title = string.Format(Globalisation.Resource.OptiStick_FileType_E_Param, Globalisation.BrandingStrings.E_DriveName);
             IconSource_1 = "Composite_Setting.png";
             IconSource_3 = "Composite_GenDrive.png";
 

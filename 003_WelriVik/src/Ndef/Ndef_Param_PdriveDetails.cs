@@ -13,7 +13,7 @@ namespace WelriVik.Ndef
         public Ndef_Param_PdriveDetails(byte[] data, int DataSize) : base(data, DataSize)
             {
             nDefEnumerateType = Screens.nDefTypeEnum.Param_Pdrive;
-            Title = string.Format((string)Globalisation.Resource.OptiStick_FileType_P_Param, Globalisation.BrandingStrings.P_DriveName);
+            Title = string.Format(Globalisation.Resource.OptiStick_FileType_P_Param, Globalisation.BrandingStrings.P_DriveName);
             IconSource_1 = "Composite_Setting.png";
             IconSource_3 = "Composite_GenDrive.png";
 

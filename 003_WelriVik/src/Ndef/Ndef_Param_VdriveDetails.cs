@@ -13,7 +13,7 @@ namespace WelriVik.Ndef
         public Ndef_Param_VdriveDetails(byte[] data, int DataSize) : base(data, DataSize)
             {
             nDefEnumerateType = Screens.nDefTypeEnum.Param_Vdrive;
-            Title = string.Format((string)Globalisation.Resource.OptiStick_FileType_V_Param, Globalisation.BrandingStrings.Eco_DriveName);
+            Title = string.Format(Globalisation.Resource.OptiStick_FileType_V_Param, Globalisation.BrandingStrings.Eco_DriveName);
             IconSource_1 = "Composite_Setting.png";
             IconSource_3 = "Composite_GenDrive.png";
 

@@ -86,8 +86,7 @@ namespace WelriVik.OptibusMessageHelpers
             // Check its address
             if (address == 85) //default address
             {
-                int l_address = await GetAddressFromDrive(85, ratingInfo.driveEnumType, driveDef);
-                address = l_address;
+                address = await GetAddressFromDrive(85, ratingInfo.driveEnumType, driveDef);
             }
 
             if (driveDef != null)

@@ -114,7 +114,7 @@ namespace WelriVik.optibus
             bool isBleSupported, 
             int driveDefaultIndex)
         {
-            var isRes = new RatingInfoReplyObject
+            return new RatingInfoReplyObject
             {
                 softWareVersion = getIOSoftwareVersion(),
                 driveTypeString = WelriVik.optibus.DriveTypeCode.GetDriveType(DriveTypeCode, getIOSoftwareVersion(), getDriveSizeAndPowerRating(), isBleSupported, driveDefaultIndex),
@@ -126,8 +126,6 @@ namespace WelriVik.optibus
                 voltage = getVoltageRating(),
                 driveCode = getDriveSizeAndPowerRating()
             };
-
-            return isRes;
         }
     }
 }
