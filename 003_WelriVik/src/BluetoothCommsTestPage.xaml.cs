@@ -111,12 +111,12 @@ namespace WelriVik
 
         private void GenerateOptibusSpecialParam(int address, uint number)
         {
-            var ooo = new List<OptiBusMessage>
+            var specialParamMessages = new List<OptiBusMessage>
             {
                 _builder.Optibus_SpecialTestParameter(address, true, false, false, false,false),
                 _builder.Optibus_SpecialTestParameter(address, false, false, false, false,false)
             };
-            _myTest.AddDriveMessageListToTest(ooo, 50);
+            _myTest.AddDriveMessageListToTest(specialParamMessages, 50);
         }
 
         private void GenerateOptiStickInfoMsgs(uint number)

@@ -528,9 +528,9 @@ namespace WelriVik
         /// </summary>
         public void SetupGui()
         {
-            TapGestureRecognizer tap_Junction = new TapGestureRecognizer();
-            tap_Junction.Tapped += ParamOverviewControl_Tapped;
-            ParameterValues.GestureRecognizers.Add(tap_Junction);
+            TapGestureRecognizer tapGesture = new TapGestureRecognizer();
+            tapGesture.Tapped += ParamOverviewControl_Tapped;
+            ParameterValues.GestureRecognizers.Add(tapGesture);
 
             // A writable list parameter hides min and max. A writable range parameter shows all
             // limits. A read-only parameter hides the whole info frame.

@@ -365,9 +365,9 @@ namespace WelriVik
         {
             // we start with this as we have no point in calculation the checksum later so we might as well use it now.
             // has the final output of string and data bytes wrapped around this string.
-            string fuckingErrorMessage = $"{address:X2}FF{errorCodeToRespondWith:X2}0000";
+            string errorText = $"{address:X2}FF{errorCodeToRespondWith:X2}0000";
             // ascii byte represntation of the string we build above.
-            byte[] actualByteBuild = Encoding.ASCII.GetBytes(fuckingErrorMessage);
+            byte[] actualByteBuild = Encoding.ASCII.GetBytes(errorText);
             // hard wire the checksum as we know the type and such. its an easy one
             byte[] checkSum = new OptiBusGenericMessage(0, 0).GetChecksum(actualByteBuild, 0, actualByteBuild.Length);
 

@@ -56,8 +56,7 @@ namespace WelriVik
         public int getDigitalInputStatusInt()
         {
             byte[] b = new byte[] { Message[9], Message[10] };
-            int i = OptiBusMessage.AsciiBytesToInt(b, 16);
-            return i;
+            return OptiBusMessage.AsciiBytesToInt(b, 16);
         }
 
         public string getDigitalInputStatus()

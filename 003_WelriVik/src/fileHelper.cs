@@ -279,13 +279,13 @@ namespace WelriVik
             if (string.IsNullOrEmpty(newFileName)) return "";
             var oldFileBytes = readBytes(currentFileName);
 
-            var cover1 = await SaveFile(newFileName, oldFileBytes, PageBeingUsed);
-            if (!string.IsNullOrEmpty(cover1) && !string.Equals(cover1, currentFileName, StringComparison.Ordinal))
+            var renamedFile = await SaveFile(newFileName, oldFileBytes, PageBeingUsed);
+            if (!string.IsNullOrEmpty(renamedFile) && !string.Equals(renamedFile, currentFileName, StringComparison.Ordinal))
             {
                 Delete(currentFileName);
             }
 
-            return cover1;
+            return renamedFile;
         }
     }
 }

@@ -42,7 +42,7 @@ namespace WelriVik.Droid
             if (DictResults.ContainsKey(friendlyModel))
             {
                 //Get friendly model name (queue, SM-N920P)
-                _NFCgraphicsData = (DeviceHelper_NFC)DictResults[friendlyModel];
+                _NFCgraphicsData = DictResults[friendlyModel];
             }
             else
             {

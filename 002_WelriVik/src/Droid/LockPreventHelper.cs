@@ -30,12 +30,12 @@ namespace WelriVik.Droid
         /// </summary>
         public bool PreventLock(bool PreventLock)
         {
-            Window FFF = MainActivity.Instance.Window;
+            Window window = MainActivity.Instance.Window;
 
             if (PreventLock == true)
-                FFF.SetFlags(WindowManagerFlags.KeepScreenOn, WindowManagerFlags.KeepScreenOn);
+                window.SetFlags(WindowManagerFlags.KeepScreenOn, WindowManagerFlags.KeepScreenOn);
             else
-                FFF.ClearFlags(WindowManagerFlags.KeepScreenOn);
+                window.ClearFlags(WindowManagerFlags.KeepScreenOn);
 
             return PreventLock;
         }
