@@ -38,8 +38,8 @@ namespace WelriVik
 
             await Adapter.StopScanningForDevicesAsync();
 
-            Guid OS_ID = Guid.Parse("00001101-0000-1000-8000-00805F9B34FB");
-            pairList = Adapter.GetSystemConnectedOrPairedDevices(new Guid[] { OS_ID });
+            Guid serialPortUuid = Guid.Parse("00001101-0000-1000-8000-00805F9B34FB");
+            pairList = Adapter.GetSystemConnectedOrPairedDevices(new Guid[] { serialPortUuid });
 
             // Subscribes again on every call without unsubscribing, so repeated discovery adds
             // more handlers.

@@ -361,7 +361,7 @@ namespace WelriVik
 
                 DriveReply = DriveReply + characString;
 
-                int startLocation_OptibusMsg = DriveReply.IndexOf("\r");
+                int endLocation_OptibusMsg = DriveReply.IndexOf("\r");
 
 
                 int startLocationOptiStick = DriveReply.IndexOf("<");
@@ -372,7 +372,7 @@ namespace WelriVik
                 // characters; only with one present is the reply processed and tsc completed.
                 if (startLocationOptiStick != -1 && endLocationOptiStick != -1 && endLocationOptiStick - startLocationOptiStick == 3)
                 {
-                    var subStatus = DriveReply.Substring(startLocation_OptibusMsg + 1);
+                    var subStatus = DriveReply.Substring(endLocation_OptibusMsg + 1);
 
 
                     try
@@ -393,16 +393,16 @@ namespace WelriVik
                         this.PrintDebug(string.Format("Message Decode Exception: {0}", exception_expe.Message));
                     }
 
-                    if (startLocation_OptibusMsg != -1)
+                    if (endLocation_OptibusMsg != -1)
                     {
                         try
                         {
 
                             // Drops anything after the first "\r", so the reply ends at its
                             // terminator.
-                            if (DriveReply.Length != startLocation_OptibusMsg + 1)
+                            if (DriveReply.Length != endLocation_OptibusMsg + 1)
                             {
-                                DriveReply = DriveReply.Remove(startLocation_OptibusMsg +1); // Remove the end of the message
+                                DriveReply = DriveReply.Remove(endLocation_OptibusMsg +1); // Remove the end of the message
                             }
 
                             startLocationPercent = characString.LastIndexOf("%");
@@ -440,9 +440,9 @@ namespace WelriVik
                             this.PrintDebug(string.Format("Message Decode Exception: {0}", exception_expe.Message));
                         }
                     }
-                    else if (startLocation_OptibusMsg != -1)
+                    else if (endLocation_OptibusMsg != -1)
                     {
-                        this.PrintDebug(string.Format("endLocation_OptibusMsg: {0}", startLocation_OptibusMsg));
+                        this.PrintDebug(string.Format("endLocation_OptibusMsg: {0}", endLocation_OptibusMsg));
                     }
                     PrintDebug(string.Format("Read Processed: {0}", DriveReply));
                 }

@@ -183,22 +183,22 @@ namespace WelriVik
         {
             // Mode 0 with an empty name reads the stick's current name; mode 1 below writes a new
             // one.
-            OptiBusMessage FirmwareVersionMessage = builder.BluetoothName_Optistick(0, "");
-            FirmwareVersionMessage = await App.CommsConnection.SendAndReceiveMessage(FirmwareVersionMessage);
-            int MessageLength = 20;
-            string FirmwareVersionString = string.Empty;
+            OptiBusMessage nameMessage = builder.BluetoothName_Optistick(0, "");
+            nameMessage = await App.CommsConnection.SendAndReceiveMessage(nameMessage);
+            int maxNameLength = 20;
+            string stickName = string.Empty;
 
-            if (FirmwareVersionMessage is OptiStick_BluetoothNameMessageReply BluetoothResponse)
+            if (nameMessage is OptiStick_BluetoothNameMessageReply nameReply)
             {
-                FirmwareVersionString = BluetoothResponse.getName().TrimEnd();
+                stickName = nameReply.getName().TrimEnd();
                 // The prompt's maximum input length comes from the stick's reported name length
                 // and stays 20 if the stick gives no name reply.
-                MessageLength = BluetoothResponse.getNameLen;
+                maxNameLength = nameReply.getNameLen;
 
             }
 
             // An empty name is treated as a failed read and only shows an error.
-            if (FirmwareVersionString != string.Empty)
+            if (stickName != string.Empty)
             {
                 UserPromptConfig = new Acr.UserDialogs.PromptConfig();
 
@@ -207,21 +207,21 @@ namespace WelriVik
                 UserPromptConfig.SetMessage(Resource.OptiStick_EnterNewOptiStickName);
                 UserPromptConfig.SetTitle(Resource.OptiStick_ChangeOptiStickName);
                 UserPromptConfig.SetInputMode(Acr.UserDialogs.InputType.Default);
-                UserPromptConfig.SetText(FirmwareVersionString);
-                UserPromptConfig.SetMaxLength(MessageLength);
+                UserPromptConfig.SetText(stickName);
+                UserPromptConfig.SetMaxLength(maxNameLength);
 
                 var result = await Acr.UserDialogs.UserDialogs.Instance.PromptAsync(UserPromptConfig);
 
                 if (result.Ok)
                 {
-                    FirmwareVersionString = result.Text;
+                    stickName = result.Text;
 
-                    FirmwareVersionMessage = builder.BluetoothName_Optistick(1, FirmwareVersionString);
-                    FirmwareVersionMessage = await App.CommsConnection.SendAndReceiveMessage(FirmwareVersionMessage);
+                    nameMessage = builder.BluetoothName_Optistick(1, stickName);
+                    nameMessage = await App.CommsConnection.SendAndReceiveMessage(nameMessage);
 
-                    if (FirmwareVersionMessage is OptiStick_BluetoothNameMessageReply ResultResults)
+                    if (nameMessage is OptiStick_BluetoothNameMessageReply renameReply)
                     {
-                        FirmwareVersionString = ResultResults.getName();
+                        stickName = renameReply.getName();
                     }
 
                     if (await DisplayAlert(Resource.OptiStick_ChangeOptiStickName.ToUpper(), Resource.OptiStick_EnterNewOptiStickName_Restart, Resource.Generic_Yes_string, Resource.Generic_No_string))
@@ -293,9 +293,9 @@ namespace WelriVik
         private async Task SaveEditedParameterFile(string FileName, byte[] FileContents)
         {
 
-            var saveSucceded = await FileHelper.SaveFile(FileName, FileContents, this, FileTypeEnum.Parameter);
+            var savedName = await FileHelper.SaveFile(FileName, FileContents, this, FileTypeEnum.Parameter);
 
-            if (!string.IsNullOrEmpty(saveSucceded))
+            if (!string.IsNullOrEmpty(savedName))
             {
                 foreach (var file in OptiStickFileList)
                 {
@@ -304,7 +304,7 @@ namespace WelriVik
                     if (ItemSelected.TargetType == file.TargetType)
                     {
                         file.Drive = ParameterHelper.GetDriveFromBytes(FileContents);
-                        file.Detail = saveSucceded;
+                        file.Detail = savedName;
                         return;
                     }
                 }
@@ -759,9 +759,9 @@ namespace WelriVik
 
                     if (item.TargetType != typeof(CopyStickPvDrivePLC))
                     {
-                        Parameter_Helper DriveDetailsObtained = new Parameter_Helper();
+                        Parameter_Helper parameterHelper = new Parameter_Helper();
 
-                        var DriveSelected = DriveDetailsObtained.GetDriveFromBytes(FileHelper.readBytes(item.DefaultFileName));
+                        var DriveSelected = parameterHelper.GetDriveFromBytes(FileHelper.readBytes(item.DefaultFileName));
 
                             // Remembered so SaveEditedParameterFile knows which entry the edited
                             // file belongs to.
@@ -993,13 +993,13 @@ namespace WelriVik
                             fileBytes = ParameterSetFileMethods.CompressParameterListToByteArray(item.Drive);
                         }
 
-                        var success = await FileHelper.SaveFile(defaultName, fileBytes, this, fileType);
+                        var savedName = await FileHelper.SaveFile(defaultName, fileBytes, this, fileType);
 
-                        if (!string.IsNullOrEmpty(success))
+                        if (!string.IsNullOrEmpty(savedName))
                         {
-                            item.DefaultFileName = success;
+                            item.DefaultFileName = savedName;
                             item.SaveButtonImage = "confirm.png";
-                            item.Detail = success;
+                            item.Detail = savedName;
                             // IsSaved lets the row be opened for editing.
                             item.IsSaved = true;
 

@@ -103,9 +103,7 @@ namespace WelriVik
         {
             if (xmlDoc == null) return;
             DDF_functions ddf_functions = new DDF_functions();
-            DriveDefinition driveDef = ddf_functions.GetDriveDefinition(System.Xml.Linq.XDocument.Parse(xmlDoc));
-
-            _definition = driveDef;
+            _definition = ddf_functions.GetDriveDefinition(System.Xml.Linq.XDocument.Parse(xmlDoc));
         }
 
         DriveDefinition _definition;

@@ -508,7 +508,7 @@ namespace WelriVik
                         break;
                     }
 
-                    messgaeReply = await App.CommsConnection.SendAndReceiveMessage(((OptiBusMessage)messageQueueCopy[i]), 1000);
+                    messgaeReply = await App.CommsConnection.SendAndReceiveMessage(messageQueueCopy[i], 1000);
 
                     OptiBusGenericMessageReply reply = messgaeReply as OptiBusGenericMessageReply;
                     if (reply != null)

@@ -73,7 +73,7 @@ namespace WelriVik
 
         /// <summary>
         /// Each gauge must be created before its init method runs, because those methods write
-        /// straight into its bars and labels. intCurrentGauge also calls the CurrentDriveRated
+        /// straight into its bars and labels. initCurrentGauge also calls the CurrentDriveRated
         /// setter, which writes CurrentGauge.Maximum and CurrentGauge.txtC.
         /// </summary>
         public driveControlMonitor()
@@ -82,7 +82,7 @@ namespace WelriVik
             initSpeedGauge();
 
             CurrentGauge = new Gauge();
-            intCurrentGauge();
+            initCurrentGauge();
 
             PowerGauge = new Gauge();
             initPowerGauge();
@@ -185,7 +185,7 @@ namespace WelriVik
             this.PowerGauge.txtC.TextColor =  Color.FromHex("#FFff0000");
         }
 
-        private void intCurrentGauge()
+        private void initCurrentGauge()
         {
         //currentGauge
             this.CurrentGauge.G1.Value = 0;

@@ -409,7 +409,7 @@ namespace WelriVik
             var menu = ((MenuItem)sender);
             if (menu.CommandParameter != null)
             {
-                await fHelper.RenameFile(((object)menu.CommandParameter).ToString(), this);
+                await fHelper.RenameFile(menu.CommandParameter.ToString(), this);
                 RefreshList();
             }
         }
@@ -688,7 +688,7 @@ namespace WelriVik
                 case SortByEnum.type:
                     // This cast relies on every item being a FileItem, which holds because
                     // RefreshList adds nothing else.
-                    SortedList = FileList.OrderBy(x => ((FileItem)(Master_ListView_Item)x).FileType).ToList();
+                    SortedList = FileList.OrderBy(x => ((FileItem)x).FileType).ToList();
                     break;
 
                 case SortByEnum.date:
@@ -712,7 +712,7 @@ namespace WelriVik
                 else
                 {
                     FileTypeEnum f = GetFileTypeEnum(_FilterBy);
-                    if (((FileItem)(Master_ListView_Item)n).FileType == f)
+                    if (((FileItem)n).FileType == f)
                     {
                         FileList.Add(n);
                     }
@@ -796,7 +796,7 @@ namespace WelriVik
                     break;
 
                 case SortByEnum.type:
-                    SortedList = FileList.OrderBy(x => ((FileItem)(Master_ListView_Item)x).FileType).ToList();
+                    SortedList = FileList.OrderBy(x => ((FileItem)x).FileType).ToList();
                     break;
 
                 case SortByEnum.date:
@@ -824,7 +824,7 @@ namespace WelriVik
 
                     n.IsVisable = true;
                 }
-                else if (((FileItem)(Master_ListView_Item)n).FileType == f)
+                else if (((FileItem)n).FileType == f)
                 {
                     bool isBlue = count % 2 == 0;
                     count += 1;

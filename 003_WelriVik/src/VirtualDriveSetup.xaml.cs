@@ -381,8 +381,7 @@ namespace WelriVik
 
             if (swareVersionPicker.SelectedIndex != -1)
             {
-                string sv = swareVersionPicker.Items[swareVersionPicker.SelectedIndex];
-                Selected_softwareVersion = sv;
+                Selected_softwareVersion = swareVersionPicker.Items[swareVersionPicker.SelectedIndex];
                 GUI_Enable_Disable(DriveSetupStage.firmWareVersion);
                 PowerUnitPicker.Items.Add(Resource.Generic_kW);
                 PowerUnitPicker.Items.Add(Resource.Generic_HP);
@@ -408,8 +407,7 @@ namespace WelriVik
 
             if (PowerUnitPicker.SelectedIndex != -1)
             {
-                string PU = PowerUnitPicker.Items[PowerUnitPicker.SelectedIndex];                
-                Selected_powerUnit = PU;
+                Selected_powerUnit = PowerUnitPicker.Items[PowerUnitPicker.SelectedIndex];
                 // Compares against the localised kW text, so the unit is found from the display
                 // string, not from the index.
                 Selected_isKw = (Selected_powerUnit == Resource.Generic_kW) ? true : false;
@@ -446,8 +444,7 @@ namespace WelriVik
 
             if (outputPowerPicker.SelectedIndex != -1)
             {
-                string pr = outputPowerPicker.Items[outputPowerPicker.SelectedIndex];
-                Selected_powerRating = pr;
+                Selected_powerRating = outputPowerPicker.Items[outputPowerPicker.SelectedIndex];
                 List<string> sizes = new List<string>();
                 sizes = VirtualDriveHelp.GetDriveSizes(drive_codes, Selected_powerRating, Selected_isKw);
                 GUI_Enable_Disable(DriveSetupStage.powerRating);
@@ -476,8 +473,7 @@ namespace WelriVik
 
             if (sizePicker.SelectedIndex != -1)
             {
-                string si = sizePicker.Items[sizePicker.SelectedIndex];
-                Selected_size = si;
+                Selected_size = sizePicker.Items[sizePicker.SelectedIndex];
                 List<string> voltages = new List<string>();
                 // The size text must parse as an integer; it is parsed again in each later lookup.
                 voltages = VirtualDriveHelp.GetDriveVoltageInfo(drive_codes, Selected_isKw, Selected_powerRating, int.Parse(Selected_size)).Select(v => v.Voltage).Distinct().ToList();
@@ -506,8 +502,7 @@ namespace WelriVik
             List<string> phases = new List<string>();
             if (voltagePicker.SelectedIndex != -1)
             {
-                string vo = voltagePicker.Items[voltagePicker.SelectedIndex];
-                Selected_voltage = vo;
+                Selected_voltage = voltagePicker.Items[voltagePicker.SelectedIndex];
                 phases = VirtualDriveHelp.GetDriveVoltageInfo(drive_codes, Selected_isKw, Selected_powerRating, int.Parse(Selected_size)).Where(v => v.Voltage == Selected_voltage).Select(v => v.IsSinglePhase ? Resource.VirtualDrive_SinglePhase : Resource.VirtualDrive_ThreePhase).ToList();                
                 inputPhasePicker.Items.Clear();
                 foreach (string ph in phases)

@@ -69,7 +69,7 @@ namespace WelriVik.Helpers
 
             // Get File Details
             mySuccess = token.IsCancellationRequested == false;
-            var PhoneFileTypes = new List<string>();
+            var serverFileNames = new List<string>();
 
             // Keeps the SOAP client from sending an "Expect: 100-continue" header and waiting for
             // the server to reply to it.
@@ -90,7 +90,7 @@ namespace WelriVik.Helpers
                     if (mySuccess)
                         foreach (string serverfile in files)
                         {
-                            PhoneFileTypes.Add(serverfile);
+                            serverFileNames.Add(serverfile);
                         }
                 }
                 catch
@@ -101,26 +101,26 @@ namespace WelriVik.Helpers
 
             // need to use try to catch webservice exception
 
-            mySuccess = token.IsCancellationRequested == false && PhoneFileTypes != null && PhoneFileTypes.Count > 0;
+            mySuccess = token.IsCancellationRequested == false && serverFileNames != null && serverFileNames.Count > 0;
             List<string> downloadList = new List<string>();
 
             if (mySuccess == true)
             {
                 // Only names not already present and verified on the phone are downloaded. The
                 // comparison is exact and case-sensitive.
-                foreach (string ServerFile2 in PhoneFileTypes)
+                foreach (string serverFileName in serverFileNames)
                 {
                     bool exists = false;
                     foreach (var localfile in localFileList)
                     {
-                        if (ServerFile2 == localfile)
+                        if (serverFileName == localfile)
                         {
                             exists = true;
                             break;
                         }
                     }
                     if (exists == false)
-                        downloadList.Add(ServerFile2);
+                        downloadList.Add(serverFileName);
                 }
             }
 
@@ -314,7 +314,7 @@ namespace WelriVik.Helpers
 
                 // Get File Details
                 mySuccess = token.IsCancellationRequested == false;
-                var PhoneFileTypes = new List<string>();
+                var serverFileNames = new List<string>();
 
                 System.Net.ServicePointManager.Expect100Continue = false;
 
@@ -331,7 +331,7 @@ namespace WelriVik.Helpers
                         if (mySuccess)
                             foreach (string serverfile in files)
                             {
-                                PhoneFileTypes.Add(serverfile);
+                                serverFileNames.Add(serverfile);
                             }
                     }
                     catch (Exception)
@@ -342,24 +342,24 @@ namespace WelriVik.Helpers
 
                 // need to use try to catch webservice exception
 
-                mySuccess = token.IsCancellationRequested == false && PhoneFileTypes != null && PhoneFileTypes.Count > 0;
+                mySuccess = token.IsCancellationRequested == false && serverFileNames != null && serverFileNames.Count > 0;
                 List<string> downloadList = new List<string>();
 
                 if (mySuccess == true)
                 {
-                    foreach (string ServerFile2 in PhoneFileTypes)
+                    foreach (string serverFileName in serverFileNames)
                     {
                         bool exists = false;
                         foreach (var localfile in localFileList)
                         {
-                            if (ServerFile2 == localfile)
+                            if (serverFileName == localfile)
                             {
                                 exists = true;
                                 break;
                             }
                         }
                         if (exists == false)
-                            downloadList.Add(ServerFile2);
+                            downloadList.Add(serverFileName);
                     }
                 }
 
@@ -398,8 +398,8 @@ namespace WelriVik.Helpers
 
                                     // The server expects the option folder as a rooted path in
                                     // front of the file name.
-                                    var FF = "/" + Globalisation.APP_Resource.OptistickFirmwareFolder_Server + "/" + DownloadFile;
-                                    WebReference.SignedDataTransfer data = optiService.GetOptionFirmwareFile(Company, FF);
+                                    var optionFilePath = "/" + Globalisation.APP_Resource.OptistickFirmwareFolder_Server + "/" + DownloadFile;
+                                    WebReference.SignedDataTransfer data = optiService.GetOptionFirmwareFile(Company, optionFilePath);
                                     d.ShallowCopySignedData = data.ShallowCopySignedData;
                                     d.ShallowCopySignature = data.ShallowCopySignature;
 
@@ -497,7 +497,7 @@ namespace WelriVik.Helpers
 
             // Get File Details
             mySuccess = token.IsCancellationRequested == false;
-            var PhoneFileTypes = new List<string>();
+            var serverFileNames = new List<string>();
 
             System.Net.ServicePointManager.Expect100Continue = false;
 
@@ -514,7 +514,7 @@ namespace WelriVik.Helpers
                     if (mySuccess)
                         foreach (WebReference.DefinitionFileDetails serverfile in files)
                         {
-                            PhoneFileTypes.Add(serverfile.filename);
+                            serverFileNames.Add(serverfile.filename);
                         }
                 }
                 catch
@@ -525,24 +525,24 @@ namespace WelriVik.Helpers
 
             // need to use try to catch webservice exception
 
-            mySuccess = token.IsCancellationRequested == false && PhoneFileTypes != null && PhoneFileTypes.Count > 0;
+            mySuccess = token.IsCancellationRequested == false && serverFileNames != null && serverFileNames.Count > 0;
             List<string> downloadList = new List<string>();
 
             if (mySuccess == true)
             {
-                foreach (string ServerFile2 in PhoneFileTypes)
+                foreach (string serverFileName in serverFileNames)
                 {
                     bool exists = false;
                     foreach (var localfile in localFileList)
                     {
-                        if (ServerFile2 == localfile)
+                        if (serverFileName == localfile)
                         {
                             exists = true;
                             break;
                         }
                     }
                     if (exists == false)
-                        downloadList.Add(ServerFile2);
+                        downloadList.Add(serverFileName);
                 }
             }
 
