@@ -254,7 +254,7 @@ namespace WelriVik.Droid
             if (isAndroid23OrLess) return true;
             var locMgr = Application.Context.GetSystemService(Context.LocationService) as LocationManager;
 
-            bool isGpsEnabled = false;
+            bool isNetworkProviderEnabled = false;
             bool isLocationEnabled = false;
             try
             {
@@ -269,14 +269,14 @@ namespace WelriVik.Droid
             try
             {
                 // Checks the network provider, not GPS, despite the variable name.
-                isGpsEnabled = locMgr.IsProviderEnabled(LocationManager.NetworkProvider);
+                isNetworkProviderEnabled = locMgr.IsProviderEnabled(LocationManager.NetworkProvider);
             }
             catch (Exception)
             {
             }
 
 
-            return isGpsEnabled && isLocationEnabled;
+            return isNetworkProviderEnabled && isLocationEnabled;
         }
 
         /// <summary>

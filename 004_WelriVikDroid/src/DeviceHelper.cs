@@ -42,8 +42,7 @@ namespace WelriVik.Droid
 
             // Throws when CrossDeviceInfo is unsupported, because GetDeviceInfo then returns null.
             var model = GetDeviceInfo().Model;
-            var ret = temp.ContainsKey(model) ? temp[model] : new DeviceHelper_NFC(true, 0, 0, 0, 0, false, false) ;//use defaults.
-            return ret;
+            return temp.ContainsKey(model) ? temp[model] : new DeviceHelper_NFC(true, 0, 0, 0, 0, false, false) ;//use defaults.
         }
     }
 }

@@ -49,9 +49,9 @@ namespace WelriVik.Droid
 
         private void RenderHTML()
         {
-            var view1 = (HtmlFormattedLabel)Element;
-            if (view1?.Text == null) return;
-            var text = view1.Text.Trim();
+            var formattedLabel = (HtmlFormattedLabel)Element;
+            if (formattedLabel?.Text == null) return;
+            var text = formattedLabel.Text.Trim();
             if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.N)
             {
                 // From API 24 FromHtml needs a mode flag; ModeLegacy keeps the older parsing.

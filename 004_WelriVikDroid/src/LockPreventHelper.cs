@@ -14,7 +14,7 @@ namespace WelriVik.Droid
         {
 
             // Runs against MainActivity.Instance, so it must be set and called on the UI thread.
-            Window window = ((Android.App.Activity)MainActivity.Instance).Window;
+            Window window = MainActivity.Instance.Window;
             if (PreventLock)
             {
 

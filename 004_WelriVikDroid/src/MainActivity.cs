@@ -109,8 +109,8 @@ namespace WelriVik.Droid
             {
                 // Runs on every launch, before any shared file is handled; failures are ignored so
                 // startup is not stopped.
-                fileHelper stuff = new fileHelper();
-                stuff.CopyFilesFromOldLocationToNew();
+                fileHelper fh = new fileHelper();
+                fh.CopyFilesFromOldLocationToNew();
             }
             catch { }
 
@@ -166,7 +166,7 @@ namespace WelriVik.Droid
             // Register for the Bluetooth PAIRING REQUEST event
             var BTPairingRequestReceiver = new incomingPairRequestReceiver();
             // The literal is the pairing request action of BluetoothDevice.
-            RegisterReceiver(BTPairingRequestReceiver, new IntentFilter("android.bluetooth.device.action.PAIRING_REQUEST"));
+            RegisterReceiver(BTPairingRequestReceiver, new IntentFilter(BluetoothDevice.ActionPairingRequest));
             
 
             // Forms code gets these platform implementations through DependencyService; they exist
@@ -450,8 +450,7 @@ namespace WelriVik.Droid
             if (ndefMessage == null) { return false; }
 
             // Write to the tag
-            bool result = TryAndWriteToTag(tag, ndefMessage);
-            return result;
+            return TryAndWriteToTag(tag, ndefMessage);
         }
 
         /// <summary>
@@ -667,13 +666,13 @@ namespace WelriVik.Droid
 
                 if (MainMenu.Navigation.NavigationStack.Count > 1)
                 {
-                    IReadOnlyList<Page> atack = MainMenu.Navigation.NavigationStack;
-                    atack[atack.Count - 1].SendBackButtonPressed();
+                    IReadOnlyList<Page> stackBeforeBack = MainMenu.Navigation.NavigationStack;
+                    stackBeforeBack[stackBeforeBack.Count - 1].SendBackButtonPressed();
 
                     // Read again after SendBackButtonPressed so the pop acts on whatever page is
                     // on top at that point.
-                    IReadOnlyList<Page> btack = MainMenu.Navigation.NavigationStack;
-                    btack[btack.Count - 1].Navigation.PopAsync();
+                    IReadOnlyList<Page> stackAfterBack = MainMenu.Navigation.NavigationStack;
+                    stackAfterBack[stackAfterBack.Count - 1].Navigation.PopAsync();
                 }
                 else
                 {
@@ -853,7 +852,7 @@ namespace WelriVik.Droid
                         Config.Encode();
 
                         //with NFC the mime type is important, the convention is important
-                        byte[] mimeBytes = Encoding.UTF8.GetBytes("drive-support-studio.com:DSStk_Cfg");
+                        byte[] mimeBytes = Encoding.UTF8.GetBytes(Ndef_ConfigDetails.nDefTypeName);
                         nfcHelper.record_Config = new NdefRecord(NdefRecord.TnfExternalType, mimeBytes, new byte[] { }, Config.rawData);
                     }
 
@@ -863,7 +862,7 @@ namespace WelriVik.Droid
                         paramE.Encode();
 
                         //with NFC the mime type is important, the convention is important
-                        byte[] mimeBytes = Encoding.UTF8.GetBytes("drive-support-studio.com:DSStk_DtE");
+                        byte[] mimeBytes = Encoding.UTF8.GetBytes(Ndef_Param_EdriveDetails.nDefTypeName);
                         nfcHelper.record_E = new NdefRecord(NdefRecord.TnfExternalType, mimeBytes, new byte[] { }, paramE.rawData);
                     }
 
@@ -873,7 +872,7 @@ namespace WelriVik.Droid
                         paramP.Encode();
 
                         //with NFC the mime type is important, the convention is important
-                        byte[] mimeBytes = Encoding.UTF8.GetBytes("drive-support-studio.com:DSStk_DtP");
+                        byte[] mimeBytes = Encoding.UTF8.GetBytes(Ndef_Param_PdriveDetails.nDefTypeName);
                         nfcHelper.record_P = new NdefRecord(NdefRecord.TnfExternalType, mimeBytes, new byte[] { }, paramP.rawData);
                     }
 
@@ -883,7 +882,7 @@ namespace WelriVik.Droid
                         paramV.Encode();
 
                         //with NFC the mime type is important, the convention is important
-                        byte[] mimeBytes = Encoding.UTF8.GetBytes("drive-support-studio.com:DSStk_DtV");
+                        byte[] mimeBytes = Encoding.UTF8.GetBytes(Ndef_Param_VdriveDetails.nDefTypeName);
                         nfcHelper.record_V = new NdefRecord(NdefRecord.TnfExternalType, mimeBytes, new byte[] { }, paramV.rawData);
                     }
 
@@ -893,7 +892,7 @@ namespace WelriVik.Droid
                         plc.Encode();
 
                         //with NFC the mime type is important, the convention is important
-                        byte[] mimeBytes = Encoding.UTF8.GetBytes("drive-support-studio.com:DSStk_PLC");
+                        byte[] mimeBytes = Encoding.UTF8.GetBytes(Ndef_PLC_Details.nDefTypeName);
                         nfcHelper.record_PLC = new NdefRecord(NdefRecord.TnfExternalType, mimeBytes, new byte[] { }, plc.rawData);
                     }
                 }

@@ -20,7 +20,6 @@ namespace WelriVik.Droid
             base.OnElementChanged(e);
 
             // Change the keyboard settings
-            var Control = base.Control as EditText;
             // Applied after base.OnElementChanged, which supplies the control, and again on every
             // element change.
             Control.InputType = Android.Text.InputTypes.NumberFlagDecimal | Android.Text.InputTypes.ClassNumber | Android.Text.InputTypes.NumberFlagSigned;

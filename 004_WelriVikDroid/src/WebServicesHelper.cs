@@ -28,9 +28,7 @@ namespace WelriVik.Droid
             var service = new DownloadService();
             service.Url = FileURL;
 
-            var response = service.GetFirmwareFileList(Company, keyVersion);
-                        
-            return response;
+            return service.GetFirmwareFileList(Company, keyVersion);
         }
 
         public SignedDataTransfer DownloadDriveFirmwareFile(string Company, string File)
@@ -60,9 +58,7 @@ namespace WelriVik.Droid
             var service = new DownloadService();
             service.Url = FileURL;
 
-            var response = service.GetOptionFirmwareFileList(Company, OptionName, keyVersion);
-
-            return response;
+            return service.GetOptionFirmwareFileList(Company, OptionName, keyVersion);
         }
 
         public SignedDataTransfer DownloadOptionFirmwareFile(string Company, string OptionName, string File)
@@ -90,11 +86,11 @@ namespace WelriVik.Droid
             
             var service = new DownloadService();
             service.Url = FileURL;
-            var test = service.GetDefinitionFileList(Company, keyVersion);
+            var definitionFiles = service.GetDefinitionFileList(Company, keyVersion);
 
             // A null reply from the service gives an empty array, never null. Only each entry's
             // filename is kept.
-            var fileArray = test != null ? test.Select(dfd => dfd.filename).ToList() : new string[] { }.ToList();
+            var fileArray = definitionFiles != null ? definitionFiles.Select(definitionFile => definitionFile.filename).ToList() : new string[] { }.ToList();
             service.Dispose();
             return fileArray.ToArray();
         }

@@ -53,7 +53,7 @@ namespace WelriVik.Droid.Helpers
 
                 // API 31 and later use the split runtime Bluetooth permissions; location is added
                 // only when requested.
-                if (sdkInt >= 31)
+                if (sdkInt >= (int)BuildVersionCodes.S)
                 {
                     if (_scan)
                     {
@@ -82,7 +82,7 @@ namespace WelriVik.Droid.Helpers
                     perms.Add((global::Android.Manifest.Permission.Bluetooth, true));
 
                     // API 29 and 30 need fine location; earlier levels take coarse.
-                    if (sdkInt >= 29)
+                    if (sdkInt >= (int)BuildVersionCodes.Q)
                     {
                         perms.Add((global::Android.Manifest.Permission.AccessFineLocation, true));
                     }

@@ -47,40 +47,40 @@ namespace WelriVik.Droid.Renderers
             }
         }
 
-        private void Setup(CustomSlider slid)
+        private void Setup(CustomSlider slider)
         {
             //Change Progress bar
-            Control.ProgressDrawable.SetColorFilter(new PorterDuffColorFilter(slid.ProgressColor.ToAndroid(), PorterDuff.Mode.SrcIn));
+            Control.ProgressDrawable.SetColorFilter(new PorterDuffColorFilter(slider.ProgressColor.ToAndroid(), PorterDuff.Mode.SrcIn));
 
             //Change Secondary Progress
-            Control.SecondaryProgress = slid.secondaryProgressValue;
-            Control.SecondaryProgressTintList = ColorStateList.ValueOf(slid.SecondaryColor.ToAndroid());
+            Control.SecondaryProgress = slider.secondaryProgressValue;
+            Control.SecondaryProgressTintList = ColorStateList.ValueOf(slider.SecondaryColor.ToAndroid());
             Control.SecondaryProgressTintMode = PorterDuff.Mode.SrcIn;
 
 #pragma warning disable 618
             // Both the colour filter and the tint list carry the progress colour, so either path
             // shows the same colour.
-            Control.ProgressTintList = ColorStateList.ValueOf(slid.ProgressColor.ToAndroid());
+            Control.ProgressTintList = ColorStateList.ValueOf(slider.ProgressColor.ToAndroid());
 #pragma warning restore 618
 
             Control.ProgressTintMode = PorterDuff.Mode.SrcIn;
 
-            Control.ProgressBackgroundTintList = ColorStateList.ValueOf(slid.backgroundProgressBarColor.ToAndroid());
+            Control.ProgressBackgroundTintList = ColorStateList.ValueOf(slider.backgroundProgressBarColor.ToAndroid());
             Control.ProgressBackgroundTintMode = PorterDuff.Mode.SrcIn;
 
             // A slider switched to no thumb keeps the transparent drawable; a later change back to
             // hasThumb only tints that drawable and does not restore the original thumb.
-            if (slid.hasThumb)
+            if (slider.hasThumb)
             {
                 // Change Thumb Color
                 if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Q)
                 {
-                    BlendModeColorFilter thumb = new BlendModeColorFilter(slid.thumbColor.ToAndroid(), BlendMode.Color);
+                    BlendModeColorFilter thumb = new BlendModeColorFilter(slider.thumbColor.ToAndroid(), BlendMode.Color);
                     Control.Thumb.SetColorFilter(thumb);
                 }
                 else
                 {
-                    Control.Thumb.SetColorFilter(new PorterDuffColorFilter(slid.thumbColor.ToAndroid(), PorterDuff.Mode.SrcIn));
+                    Control.Thumb.SetColorFilter(new PorterDuffColorFilter(slider.thumbColor.ToAndroid(), PorterDuff.Mode.SrcIn));
                 }
             }
             else
