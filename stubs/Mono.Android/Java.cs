@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android, the Android API as .NET sees it (Android.*, Java.*, AndroidX.*), for running the
-// Android head (004_WelriVikDroid) on a machine with no Android. Only the members that 004, the other stand-ins and
+// Android head (WelriVik.Droid) on a machine with no Android. Only the members that the head, the other stand-ins and
 // the host (stubs/DroidHost) call are here, each doing its work in plain .NET: the phone's storage is a folder, the
 // main thread is a Looper run by the host, and what Android itself would do (start activities, deliver broadcasts and
 // tags, show dialogs) goes through Android.App.Instrumentation, which the host sets.

@@ -4,7 +4,7 @@ namespace WelriVik
 {
     /// <summary>
     /// A Label whose Text is simple HTML (&lt;b&gt;, &lt;i&gt;, &lt;br/&gt;...). The Android
-    /// renderer (004 HtmlFormattedLabelRenderer) draws it as formatted text.
+    /// renderer (WelriVik.Droid HtmlFormattedLabelRenderer) draws it as formatted text.
     /// </summary>
     public class HtmlFormattedLabel : Label
     {
