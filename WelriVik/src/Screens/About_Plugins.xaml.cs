@@ -25,8 +25,8 @@ namespace WelriVik.Screens
         {
             //Build list of installed packages
             var assembly = typeof(App).GetTypeInfo().Assembly;
-            var xamResource = assembly.GetManifestResourceNames();
-            var resource = xamResource.FirstOrDefault(r => r.Contains("InstalledPackages.csv"));
+            var resourceNames = assembly.GetManifestResourceNames();
+            var resource = resourceNames.FirstOrDefault(r => r.Contains("InstalledPackages.csv"));
 
             // When the embedded list is missing, Plugins stays as it was, which is null on first
             // use, and the list shows no rows.
@@ -34,7 +34,7 @@ namespace WelriVik.Screens
             {
                 // Skip(1) drops the CSV header row. The stream is opened only when enumeration
                 // starts and is disposed once ToList finishes.
-                var fullPluginXamList = ReadLines(() => assembly.GetManifestResourceStream(resource), Encoding.UTF8)
+                var allPlugins = ReadLines(() => assembly.GetManifestResourceStream(resource), Encoding.UTF8)
                         .Skip(1)
                         .Select(Plugin_Details.FromCsv)
                         .ToList();
@@ -44,30 +44,30 @@ namespace WelriVik.Screens
 
                 // Walks backwards so RemoveAt(i) leaves the indices still to visit unchanged; a
                 // forward loop would skip the entry after each removal.
-                for (int i = fullPluginXamList.Count - 1; i >= 0; i--)
+                for (int i = allPlugins.Count - 1; i >= 0; i--)
                 {
 
                     // A Microsoft test comes first, so an author containing both "Microsoft" and
                     // "Xamarin" lands in the Microsoft group. Author must be non-null here or
                     // Contains throws.
-                    if (fullPluginXamList[i].Author.Contains("Microsoft"))
+                    if (allPlugins[i].Author.Contains("Microsoft"))
                     {
                         // Grouped packages are shown under their group name with no version, so
                         // several packages of one group can later collapse into one row.
-                        fullPluginXamList[i].Plugin = fullPluginXamList[i].PluginGroup;
+                        allPlugins[i].Plugin = allPlugins[i].PluginGroup;
 
-                        fullPluginXamList[i].Version = "";
-                        pluginMicrosoftList.Add(fullPluginXamList[i]);
-                        fullPluginXamList.RemoveAt(i);
+                        allPlugins[i].Version = "";
+                        pluginMicrosoftList.Add(allPlugins[i]);
+                        allPlugins.RemoveAt(i);
 
                     }
-                    else if (fullPluginXamList[i].Author.Contains("Xamarin"))
+                    else if (allPlugins[i].Author.Contains("Xamarin"))
                     {
-                        fullPluginXamList[i].Plugin = fullPluginXamList[i].PluginGroup;
+                        allPlugins[i].Plugin = allPlugins[i].PluginGroup;
 
-                        fullPluginXamList[i].Version = "";
-                        pluginXamList.Add(fullPluginXamList[i]);
-                        fullPluginXamList.RemoveAt(i);
+                        allPlugins[i].Version = "";
+                        pluginXamList.Add(allPlugins[i]);
+                        allPlugins.RemoveAt(i);
                     }
                 }
                 // Collapses each vendor list to one entry per distinct LicenceUrl, keeping the
@@ -77,12 +77,12 @@ namespace WelriVik.Screens
                 pluginMicrosoftList = Distinct(pluginMicrosoftList);
 
                 // Grouped entries are appended after the ungrouped ones, Microsoft before Xamarin.
-                fullPluginXamList.AddRange(pluginMicrosoftList);
-                fullPluginXamList.AddRange(pluginXamList);
+                allPlugins.AddRange(pluginMicrosoftList);
+                allPlugins.AddRange(pluginXamList);
 
                 // Plugins and plugin_Header are static and bound through x:Static, so they must be
                 // set before InitializeComponent reads them.
-                Plugins = new System.Collections.ObjectModel.ObservableCollection<Plugin_Details>(fullPluginXamList);
+                Plugins = new System.Collections.ObjectModel.ObservableCollection<Plugin_Details>(allPlugins);
             }
             
 
@@ -123,19 +123,19 @@ namespace WelriVik.Screens
             }
         }
 
-        private static List<Plugin_Details> Distinct(IEnumerable<Plugin_Details> pluginXamList)
+        private static List<Plugin_Details> Distinct(IEnumerable<Plugin_Details> plugins)
         {
-            List<Plugin_Details> pluginXamListTemp = new List<Plugin_Details>();
+            List<Plugin_Details> distinctPlugins = new List<Plugin_Details>();
 
-            // The Where is lazy and checks pluginXamListTemp as it grows, so an item is dropped
+            // The Where is lazy and checks distinctPlugins as it grows, so an item is dropped
             // when an earlier kept item has the same LicenceUrl. For example, URLs A, B, A give A,
             // B. This is O(n²), which is acceptable for short lists.
-            foreach (var plugin in pluginXamList.Where(plugin => pluginXamListTemp.All(s => s.LicenceUrl != plugin.LicenceUrl)))
+            foreach (var plugin in plugins.Where(plugin => distinctPlugins.All(s => s.LicenceUrl != plugin.LicenceUrl)))
             {
-                pluginXamListTemp.Add(plugin);
+                distinctPlugins.Add(plugin);
             }
 
-            return pluginXamListTemp;
+            return distinctPlugins;
         }
 
         protected override void OnAppearing()

@@ -9,11 +9,11 @@ namespace WelriVik.Screens
     {
         bool _run;
         bool _wait;
-        int _discoverDevicesRunning;
+        int _startCount;
 
         public busyIndicatorControl()
         {
-            _discoverDevicesRunning = 0;
+            _startCount = 0;
         }
 
         public async Task Start(Image Icon, String StaticImage, String RotatingImage, Int32 speed, Int32 initalWait, Boolean clockwise)
@@ -25,8 +25,8 @@ namespace WelriVik.Screens
 
             // Each start takes a new number, and the spinning loop exits once a newer start bumps
             // it.
-            _discoverDevicesRunning++;
-            Int32 myDiscoverDevicesRunning = _discoverDevicesRunning;
+            _startCount++;
+            Int32 myStartCount = _startCount;
 
             Icon.Rotation = 0.0;
             Icon.Source = StaticImage;
@@ -41,7 +41,7 @@ namespace WelriVik.Screens
             {
                 Icon.Source = RotatingImage;
 
-                while (_run && (_discoverDevicesRunning == myDiscoverDevicesRunning))
+                while (_run && (_startCount == myStartCount))
                 {
                     // While paused, polls every 100 ms without turning.
                     if (_wait)
