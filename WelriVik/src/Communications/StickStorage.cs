@@ -96,13 +96,13 @@ namespace WelriVik.Communications
         /// </summary>
         internal static ParameterSetReadResult DriveFromSet(DriveTypeEnum type, List<int> values, List<int> defaults)
         {
-            bool e = type == DriveTypeEnum.Edrive;
-            int typeCode = e ? DriveCode.GetCorrectDriveCode(values[0], values[9]) : values[2];
+            bool isEDrive = type == DriveTypeEnum.Edrive;
+            int typeCode = isEDrive ? DriveCode.GetCorrectDriveCode(values[0], values[9]) : values[2];
             decimal firmware = values[3] / 100m;
             int rating = values[1];
             // The index's low byte: 0xFF is no index (-1).
-            int defaultIndex = (sbyte)(e ? values[7] >> 8 : values[7] & 0xFF);
-            bool isKw = e ? (values[7] & 0xFF) == 0 : (values[7] & 0x100) == 0;
+            int defaultIndex = (sbyte)(isEDrive ? values[7] >> 8 : values[7] & 0xFF);
+            bool isKw = isEDrive ? (values[7] & 0xFF) == 0 : (values[7] & 0x100) == 0;
             string typeName = DriveTypeCode.GetDriveType(typeCode, firmware, rating, null, defaultIndex);
             var definition = new Parameter_Helper().GetDriveDefinition(typeName, firmware, rating, null, defaultIndex);
             if (definition == null)
@@ -111,7 +111,7 @@ namespace WelriVik.Communications
             }
 
             var name = new StringBuilder();
-            for (int i = e ? 101 : 290; i <= (e ? 116 : 305); i++)
+            for (int i = isEDrive ? 101 : 290; i <= (isEDrive ? 116 : 305); i++)
             {
                 foreach (var c in new[] { (char)(values[i] >> 8), (char)(values[i] & 0xFF) })
                 {

@@ -15,8 +15,8 @@ namespace WelriVik.CopyStick
         /// </summary>
         internal static TransferValuesToWrite GetValuesToWrite(DriveDetails driveToWrite)
         {
-            var dd = new SearchForDriveHelper();
-            var drCodeInfo = dd.GetDriveCodeInfo(driveToWrite.DriveDefinition, driveToWrite.DriveRatingCode);
+            var searchHelper = new SearchForDriveHelper();
+            var drCodeInfo = searchHelper.GetDriveCodeInfo(driveToWrite.DriveDefinition, driveToWrite.DriveRatingCode);
 
             int drRatingCode = driveToWrite.DriveRatingCode;
 

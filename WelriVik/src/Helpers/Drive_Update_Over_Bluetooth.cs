@@ -34,8 +34,8 @@ namespace WelriVik.Helpers
             //  Issue ID Handshake and check reply
             if (writeStatus == E_WriteStatus.InProgress)
                 {
-                var msg1 = builder.IDHandshakeMessage_Program_IO(0, 2);
-                var reply = await App.CommsConnection.SendAndReceiveMessage(msg1, 1000);
+                var handshakeMessage = builder.IDHandshakeMessage_Program_IO(0, 2);
+                var reply = await App.CommsConnection.SendAndReceiveMessage(handshakeMessage, 1000);
                 if (reply is OptiBusIdHandshakeMessageReply)
                     {
                     }
@@ -63,8 +63,8 @@ namespace WelriVik.Helpers
                             DateTime Time1;
                             Time1 = DateTime.UtcNow;
                             sTime = Time1.ToString("MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
-                            var msg3 = builder.Firmware_Program_IOMessage(line);
-                            var reply = await App.CommsConnection.SendAndReceiveMessage(msg3, 1000);
+                            var lineMessage = builder.Firmware_Program_IOMessage(line);
+                            var reply = await App.CommsConnection.SendAndReceiveMessage(lineMessage, 1000);
                             if (reply is OptiBus_DriveFirmware_Message_Reply)
                                 {
                                 lineNumber++;
@@ -100,8 +100,8 @@ namespace WelriVik.Helpers
                             DateTime Time1;
                             Time1 = DateTime.UtcNow;
                             sTime = Time1.ToString("MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
-                            var msg3 = builder.Firmware_Program_IOMessage(line);
-                            var reply = await App.CommsConnection.SendAndReceiveMessage(msg3, 1000);
+                            var lineMessage = builder.Firmware_Program_IOMessage(line);
+                            var reply = await App.CommsConnection.SendAndReceiveMessage(lineMessage, 1000);
                             if (reply is OptiBus_DriveFirmware_Message_Reply)
                                 {
                                 lineNumber++;

@@ -109,13 +109,13 @@ namespace WelriVik.OptibusMessageHelpers
                                                         driveCodeObject.voltage_kW.ToString()
                                                         : driveCodeObject.voltage_HP.ToString();
 
-                var outPower = ratingInfo.iskW
+                var powerUnit = ratingInfo.iskW
                                   ? Globalisation.Resource.Generic_kW
                                   : Globalisation.Resource.Generic_HP;
                 // Bit 0x40 of the rating code marks single phase input. For example, code 0x4A
                 // gives "1", and 0x0A gives "3".
                 var detail = GenerateDetail(ratingInfo.voltage, ((DDF_functions.ParseHexValue(driveCodeObject.code) & 0x40) != 0 ? 1 : 3).ToString(),
-                                                                outputPowerDouble.ToString("0.##"), outPower);
+                                                                outputPowerDouble.ToString("0.##"), powerUnit);
 
                 string driveName = "";
                 // Only the first parameter set decides whether the name is read by bulk transfer;
@@ -304,20 +304,20 @@ namespace WelriVik.OptibusMessageHelpers
             string voltage;
             string inPhase = ((DDF_functions.ParseHexValue(driveCodeObject.code) & 0x40) != 0 ? 1 : 3).ToString();
             string outputPower;
-            string outPower;
+            string powerUnit;
             if (drive.IsKw)
             {
                 voltage = driveCodeObject.voltage_kW.ToString();
                 outputPower = driveCodeObject.power_kW;
-                outPower = drive.PowerUnit;
+                powerUnit = drive.PowerUnit;
             }
             else
             {
                 voltage = driveCodeObject.voltage_HP.ToString();
                 outputPower = driveCodeObject.power_HP;
-                outPower = drive.PowerUnit;
+                powerUnit = drive.PowerUnit;
             }
-            return GenerateDetail(voltage, inPhase, outputPower, outPower);
+            return GenerateDetail(voltage, inPhase, outputPower, powerUnit);
         }
 
         /// <summary>
@@ -522,8 +522,8 @@ namespace WelriVik.OptibusMessageHelpers
             }
             foreach (var msg in msgs)
             {
-                var nc = await App.CommsConnection.SendAndReceiveMessage(msg, 1000);
-                if (nc is OptiBusParameterBulkReadMessageReply driveIdStringChunk)
+                var reply = await App.CommsConnection.SendAndReceiveMessage(msg, 1000);
+                if (reply is OptiBusParameterBulkReadMessageReply driveIdStringChunk)
                 {
                     returnID += new Parameter_Helper().GetString(driveIdStringChunk.GetRawData());
                 }

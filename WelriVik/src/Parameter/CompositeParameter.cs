@@ -217,10 +217,10 @@ namespace WelriVik.Parameter {
             for (Int32 i = 0; i < SubParams.Length; i++) {
                 // Mask of bitWidth ones, e.g. width 3 gives 2^3 - 1 = 7; the 0.001 guards against
                 // Math.Pow landing just below the whole number before truncation.
-                var value = (int)(Math.Pow(2, _definition.components[i].bitWidth) + 0.001) - 1;
+                var mask = (int)(Math.Pow(2, _definition.components[i].bitWidth) + 0.001) - 1;
                 // Each sub-value is masked to its width then moved to its shift, e.g. value 5,
                 // width 3, shift 4 gives 5 << 4 = 80.
-                var valueShifted = (SubParams[i].RawCurrentValue & value) << _definition.components[i].bitShift;
+                var valueShifted = (SubParams[i].RawCurrentValue & mask) << _definition.components[i].bitShift;
                 valueSum += valueShifted;
             }
             // The packed sum is cut to 16 bits, so fields reaching bit 15 make the stored value
@@ -231,8 +231,8 @@ namespace WelriVik.Parameter {
         private void RecalculateCompositeDDFDefaultValue() {
             Int32 valueSum = 0;
             for (Int32 i = 0; i < SubParams.Length; i++) {
-                var value = (int)(Math.Pow(2, _definition.components[i].bitWidth) + 0.001) - 1;
-                var valueShifted = (SubParams[i].RawDDFDefaultValue & value) << _definition.components[i].bitShift;
+                var mask = (int)(Math.Pow(2, _definition.components[i].bitWidth) + 0.001) - 1;
+                var valueShifted = (SubParams[i].RawDDFDefaultValue & mask) << _definition.components[i].bitShift;
                 valueSum += valueShifted;
             }
             this.RawDDFDefaultValue = (Int16)(valueSum);
@@ -241,11 +241,11 @@ namespace WelriVik.Parameter {
         private void SetSubParameterInternalValues() {
             Int32 passedValue = _RawCurrentValue;
             for (Int32 i = 0; i < SubParams.Length; i++) {
-                var value = (int)(Math.Pow(2, _definition.components[i].bitWidth) + 0.001) - 1;
+                var mask = (int)(Math.Pow(2, _definition.components[i].bitWidth) + 0.001) - 1;
                 // Reverse of the packing: shift the field down then mask, e.g. 80 >> 4 & 7 = 5.
                 // Components are read by index, so SubParams must stay in the same order as
                 // definition.components.
-                var newValue = ((passedValue >> _definition.components[i].bitShift) & value);
+                var newValue = ((passedValue >> _definition.components[i].bitShift) & mask);
                 // SetInternalCurrent is used rather than the RawCurrentValue setter, so this
                 // composite is not written back in turn.
                 this.SubParams[i].SetInternalCurrent(0, (Int16)newValue);
@@ -255,8 +255,8 @@ namespace WelriVik.Parameter {
         private void SetSubParameterUserDefValues(Int32 value) {
             Int32 passedValue = value;
             for (Int32 i = 0; i < SubParams.Length; i++) {
-                var bitValue = (int)(Math.Pow(2, _definition.components[i].bitWidth) + 0.001) - 1;
-                var newValue = ((passedValue >> _definition.components[i].bitShift) & bitValue);
+                var mask = (int)(Math.Pow(2, _definition.components[i].bitWidth) + 0.001) - 1;
+                var newValue = ((passedValue >> _definition.components[i].bitShift) & mask);
                 this.SubParams[i].RawUserDefaultValue = (Int16)newValue;
             }
         }
@@ -264,8 +264,8 @@ namespace WelriVik.Parameter {
         private Int32 GetCompositeUserDefValue() {
             Int32 valueSum = 0;
             for (Int32 i = 0; i < SubParams.Length; i++) {
-                var value = (int)(Math.Pow(2, _definition.components[i].bitWidth) + 0.001) - 1;
-                var valueShifted = (SubParams[i].RawUserDefaultValue & value) << _definition.components[i].bitShift;
+                var mask = (int)(Math.Pow(2, _definition.components[i].bitWidth) + 0.001) - 1;
+                var valueShifted = (SubParams[i].RawUserDefaultValue & mask) << _definition.components[i].bitShift;
                 valueSum += valueShifted;
             }
             // The default is rebuilt from the sub-parameters on each read rather than stored, so

@@ -15,8 +15,8 @@ namespace WelriVik.Parameter
         {
             var typeName = new List<string>();
 
-            var shortedList = App.DriveDefinitionsList.OrderBy(o => o.Filename).ToList();
-            foreach (var dt in shortedList)
+            var sortedList = App.DriveDefinitionsList.OrderBy(o => o.Filename).ToList();
+            foreach (var dt in sortedList)
             {
                 if (!typeName.Contains(dt.DriveId))
                     typeName.Add(dt.DriveId);

@@ -103,10 +103,10 @@ namespace WelriVik.optibus
                 // A bulk read at index 0xFF carries drive identity data instead of parameter
                 // values, so it is parsed again as the 0xFF type.
                 case 0x17:
-                    var temp = new OptiBusParameterBulkReadMessageReply(supplied);
-                    if (temp.GetIndex() != 0xFF)
+                    var eBulkRead = new OptiBusParameterBulkReadMessageReply(supplied);
+                    if (eBulkRead.GetIndex() != 0xFF)
                     {
-                        return temp;
+                        return eBulkRead;
                     }
                     return new OptiBusParameterBulkReadMessageReply_0xFF(supplied);
 
@@ -128,10 +128,10 @@ namespace WelriVik.optibus
                     return new OptibusDisplayValue_P_Drive_MessageReply(supplied);
 
                 case 0x27:
-                    var temp1 = new OptiBusParameterBulkReadMessageReply(supplied);
-                    if (temp1.GetIndex() != 0xFF)
+                    var pBulkRead = new OptiBusParameterBulkReadMessageReply(supplied);
+                    if (pBulkRead.GetIndex() != 0xFF)
                     {
-                        return temp1;
+                        return pBulkRead;
                     }
                     return new OptiBusParameterBulkReadMessageReply_0xFF(supplied);
 
@@ -199,9 +199,9 @@ namespace WelriVik.optibus
                 // Special stick commands share control code 0xE9 and are split by sub-command;
                 // sub-command 0x03 and unknown ones return null, so callers must check for null.
                 case 0xE9:
-                    var temp3 = new OptiStick_SpecialCommandsMessageReply(supplied);
+                    var specialReply = new OptiStick_SpecialCommandsMessageReply(supplied);
 
-                    switch (temp3.GetSubCommand)
+                    switch (specialReply.GetSubCommand)
                     {
                         case 0x01:
                             return new OptiStick_SpecialCommand_UserInterfaceControl_MessageReply(supplied);
