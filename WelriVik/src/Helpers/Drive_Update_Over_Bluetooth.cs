@@ -59,10 +59,6 @@ namespace WelriVik.Helpers
                         {
                         if (line.StartsWith(":"))
                             {
-                            string sTime;
-                            DateTime Time1;
-                            Time1 = DateTime.UtcNow;
-                            sTime = Time1.ToString("MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
                             var lineMessage = builder.Firmware_Program_IOMessage(line);
                             var reply = await App.CommsConnection.SendAndReceiveMessage(lineMessage, 1000);
                             if (reply is OptiBus_DriveFirmware_Message_Reply)
@@ -96,10 +92,6 @@ namespace WelriVik.Helpers
                         {
                         if (line.StartsWith("S"))
                             {
-                            string sTime;
-                            DateTime Time1;
-                            Time1 = DateTime.UtcNow;
-                            sTime = Time1.ToString("MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
                             var lineMessage = builder.Firmware_Program_IOMessage(line);
                             var reply = await App.CommsConnection.SendAndReceiveMessage(lineMessage, 1000);
                             if (reply is OptiBus_DriveFirmware_Message_Reply)

@@ -70,9 +70,7 @@ namespace WelriVik.Helpers
 
             CancelTokenSource = new CancellationTokenSource();
 
-            var res = await WSH.DownloadOptistickFirmware(APP_Resource.CompanyName,APP_Resource.DDF_URL,APP_Resource.RSA_PublicKey,CancelTokenSource.Token);
-
-            return (res == UpdateStatusEnum.Finished);
+            return await WSH.DownloadOptistickFirmware(APP_Resource.CompanyName,APP_Resource.DDF_URL,APP_Resource.RSA_PublicKey,CancelTokenSource.Token) == UpdateStatusEnum.Finished;
         }
 
         /// <summary>
@@ -86,9 +84,7 @@ namespace WelriVik.Helpers
 
             CancelTokenSource = new CancellationTokenSource();
 
-            var res = await WSH.DownloadDriveFirmware(APP_Resource.CompanyName,APP_Resource.DDF_URL,APP_Resource.RSA_PublicKey,CancelTokenSource.Token);
-
-            return (res == UpdateStatusEnum.Finished);
+            return await WSH.DownloadDriveFirmware(APP_Resource.CompanyName,APP_Resource.DDF_URL,APP_Resource.RSA_PublicKey,CancelTokenSource.Token) == UpdateStatusEnum.Finished;
         }
     }
 }

@@ -148,8 +148,7 @@ namespace WelriVik.Helpers
             // Only Android is checked; every other platform reports both permissions as granted.
             if (Device.RuntimePlatform == Device.Android)
             {
-                var status = await CheckStoragePermissionsAsync();
-                isStorageOk = status == PermissionStatus.Granted;
+                isStorageOk = await CheckStoragePermissionsAsync() == PermissionStatus.Granted;
                 isLocationOk = await CheckLocationPermissionsAsync() == PermissionStatus.Granted;
             }
             else

@@ -119,8 +119,7 @@ namespace WelriVik.Helpers
         /// </summary>
         public bool DoesFileExist(string filename)
         {
-            var filenames = GetFiles();
-            return filenames.Contains(filename);
+            return GetFiles().Contains(filename);
         }
 
         /// <summary>

@@ -40,9 +40,7 @@ namespace WelriVik.OptibusMessageHelpers
             
             if (compressedBytes == null) return null;
 
-            PLCDetails programDetail = DecompressBytesToPLCProg(compressedBytes);
-
-            return programDetail;              
+            return DecompressBytesToPLCProg(compressedBytes);
         }
 
         internal PLCDetails DecompressBytesToPLCProg(byte[] compressedBytes)
@@ -166,8 +164,7 @@ namespace WelriVik.OptibusMessageHelpers
                     fileName += Cmn_Resource.fileEx_PLC;
                 }
                 byte[] byteArray = _fileHelper.Exists(fileName) ? _fileHelper.readBytes(fileName) : compressedBytes;
-                byte[] byteInf = ParameterSetFileMethods.DecompressByteArray(byteArray);
-                return byteInf;
+                return ParameterSetFileMethods.DecompressByteArray(byteArray);
             }
             catch
             {
@@ -179,9 +176,7 @@ namespace WelriVik.OptibusMessageHelpers
         internal byte[] CompressPLCToBytes(string drivetype, List<byte> plc, int firmwareVersion, int license = 0)
         {            
             byte[] byteInf = GetdataBytesForFile(drivetype, plc, firmwareVersion, license);
-            byte[] data = ParameterSetFileMethods.CompressByteArr(byteInf);
-
-            return data;
+            return ParameterSetFileMethods.CompressByteArr(byteInf);
         }
 
         internal byte[] CompressPLCToBytes(DriveDetails drive, List<byte> plc)

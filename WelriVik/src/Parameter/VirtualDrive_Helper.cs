@@ -45,8 +45,7 @@ namespace WelriVik.Parameter
 
         public driveCodeType[] GetDriveCodes(DriveDefinition driveDef)
         {
-            driveCodeType[] codes = driveDef.paramSet[0].driveCode;
-            return codes;
+            return driveDef.paramSet[0].driveCode;
         }
 
         public List<PowerInfo> GetPowerRating(driveCodeType[] codes, bool isKw,string InputVoltage ="",bool IsSinglePhaseIn=false)

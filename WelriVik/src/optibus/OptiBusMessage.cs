@@ -139,8 +139,7 @@ namespace WelriVik.optibus
 
     internal byte[] GetAsciiBytes(int num)
     {
-      var str = num.ToString("X2");
-      return GetAsciiBytes(str);
+      return GetAsciiBytes(num.ToString("X2"));
     }
 
     protected byte[] GetAsciiBytes(string s)

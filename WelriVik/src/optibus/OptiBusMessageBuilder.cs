@@ -287,8 +287,7 @@ namespace WelriVik.optibus
         {
             // Each character becomes its UTF-8 bytes; the protocol is ASCII, so non-ASCII
             // characters would add extra bytes.
-            List<byte> asAscii = Encoding.UTF8.GetBytes(message).ToList();
-            return BuildMessage(asAscii);
+            return BuildMessage(Encoding.UTF8.GetBytes(message).ToList());
         }
 
         public OptiBusMessage IdHandshakeMessage(int address, int deviceNumber, int randomNumber1, int randomNumber2)

@@ -372,12 +372,10 @@ namespace WelriVik.optibus
         public OptiStick_SpecialCommand_SpecialFeatures_MessageReply(List<byte> message) : base(message)
         {
             // The action is parsed from the reply but only the flags are exposed.
-            byte[] Temp_Action = new byte[] { message[7], message[8] };
-            this.Action = (byte)OptiBusMessage.AsciiBytesToInt(Temp_Action, 16);
+            this.Action = (byte)OptiBusMessage.AsciiBytesToInt(new byte[] { message[7], message[8] }, 16);
 
-            byte[] temp_flags = new byte[] { message[9], message[10], message[11], message[12] };
             // The flags are four hex characters in bytes 9 to 12, giving 0 to 0xFFFF.
-            this.Flags = (UInt16)OptiBusMessage.AsciiBytesToInt(temp_flags, 16);
+            this.Flags = (UInt16)OptiBusMessage.AsciiBytesToInt(new byte[] { message[9], message[10], message[11], message[12] }, 16);
         }
 
 
