@@ -47,6 +47,20 @@ namespace WelriVik.Droid.Renderers
             }
         }
 
+        /// <summary>The blend-mode filter exists from Android 10 (API 29); older phones get the same colour as a
+        /// Porter-Duff filter.</summary>
+        private void SetThumbColor(Android.Graphics.Color color)
+        {
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Q)
+            {
+                Control.Thumb.SetColorFilter(new BlendModeColorFilter(color, BlendMode.Color));
+            }
+            else
+            {
+                Control.Thumb.SetColorFilter(new PorterDuffColorFilter(color, PorterDuff.Mode.SrcIn));
+            }
+        }
+
         private void Setup(CustomSlider slider)
         {
             //Change Progress bar
@@ -73,28 +87,12 @@ namespace WelriVik.Droid.Renderers
             if (slider.hasThumb)
             {
                 // Change Thumb Color
-                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Q)
-                {
-                    BlendModeColorFilter thumb = new BlendModeColorFilter(slider.thumbColor.ToAndroid(), BlendMode.Color);
-                    Control.Thumb.SetColorFilter(thumb);
-                }
-                else
-                {
-                    Control.Thumb.SetColorFilter(new PorterDuffColorFilter(slider.thumbColor.ToAndroid(), PorterDuff.Mode.SrcIn));
-                }
+                SetThumbColor(slider.thumbColor.ToAndroid());
             }
             else
             {
                 //Hide Thumb
-                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Q)
-                {
-                    BlendModeColorFilter thumb = new BlendModeColorFilter(Xamarin.Forms.Color.Transparent.ToAndroid(), BlendMode.Color);
-                    Control.Thumb.SetColorFilter(thumb);
-                }
-                else
-                {
-                    Control.Thumb.SetColorFilter(new PorterDuffColorFilter(Xamarin.Forms.Color.Transparent.ToAndroid(), PorterDuff.Mode.SrcIn));
-                }
+                SetThumbColor(Xamarin.Forms.Color.Transparent.ToAndroid());
                 // The filter alone can leave the thumb's shape visible, so the drawable itself is
                 // swapped for a transparent one.
                 Control.SetThumb(new ColorDrawable(Android.Graphics.Color.Transparent));
