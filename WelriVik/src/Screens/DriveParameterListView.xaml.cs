@@ -320,21 +320,17 @@ namespace WelriVik.Screens
                             else if (message is OptiBusParameterBulkReadMessageReply bulkReply)
                             {
                                 // The reply covers bulk indexes from its set index times 8. Set 2
-                                // gives 16 to 23, inclusive on both ends as tested below.
+                                // gives 16 to 23, inclusive on both ends.
                                 int minIndex = bulkReply.GetIndex() * 8;
                                 int maxIndex = minIndex + 7;
                                 // Every visible parameter in the set's range takes its value from
                                 // this reply.
                                 foreach (Parameter.Parameter gp in Array.FindAll(parametersToUpdate, p => { return p.BulkTransferIndex >= minIndex && !(p.BulkTransferIndex > maxIndex); }))
                                 {
-                                    int valueToSet = gp.BulkTransferIndex;
-                                    if (minIndex <= valueToSet && valueToSet <= maxIndex)
-                                    {
-                                        // The slot within the set is the index modulo 8; for example,
-                                        // index 19 gives slot 3.
-                                        int value = bulkReply.GetParameterValue(valueToSet % 8);
-                                        gp.SetInternalCurrent(0, value);
-                                    }
+                                    // The slot within the set is the index modulo 8; for example,
+                                    // index 19 gives slot 3.
+                                    int value = bulkReply.GetParameterValue(gp.BulkTransferIndex % 8);
+                                    gp.SetInternalCurrent(0, value);
                                 }
                             }
                         }
