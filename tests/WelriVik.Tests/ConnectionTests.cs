@@ -119,6 +119,19 @@ namespace WelriVik.Tests
         }
 
         [Fact]
+        public async Task ARequestThatFailsBeforeTheQueueRunsStillAnswersItsCaller()
+        {
+            // No start and no connection: the request throws in the worker.
+            var queue = new MessageQueue();
+            var done = new TaskCompletionSource<OptibusQueueResponse>();
+            Assert.True(queue.Enqueue(new OptibusQueueMessage(done, builder.ReadParameterValue(3, 1, 2, 0), 1000)));
+
+            var response = await done.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Null(response.Msg);
+            Assert.NotNull(response.Exception);
+        }
+
+        [Fact]
         public async Task TheStatusByteSetsTheSticksLockState()
         {
             var link = await Connected();

@@ -151,16 +151,12 @@ namespace WelriVik.Communications
         {
             try
             {
-                // Waits for the reply with a fixed value of 1000, not the message's TimeOut.
-                var result = await Connection.Request(msg.Msg, 1000);
+                var result = await Connection.Request(msg.Msg, msg.TimeOut);
                 msg.CompletionSource.SetResult(new OptibusQueueResponse(msg, result));
             }
             catch (Exception ex)
             {
-                // Errors are only reported while running; in other states the caller's task is
-                // left uncompleted.
-                if (State == QueueState.Running)
-                    msg.CompletionSource.SetResult(new OptibusQueueResponse(msg, null) { Exception = ex });
+                msg.CompletionSource.SetResult(new OptibusQueueResponse(msg, null) { Exception = ex });
             }
         }
 
@@ -183,11 +179,12 @@ namespace WelriVik.Communications
         }
 
         /// <summary>
-        /// Removes pending messages without completing their tasks, so those callers keep waiting.
+        /// Removes pending messages; each request's caller gets an empty reply instead of waiting.
         /// </summary>
         public void Clear()
         {
-            _queueMessages.Clear();
+            while (_queueMessages.TryDequeue(out var message))
+                (message as OptibusQueueMessage)?.CompletionSource.SetResult(new OptibusQueueResponse(message, null));
         }
     }
 }
