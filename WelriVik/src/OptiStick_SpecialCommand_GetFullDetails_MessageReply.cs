@@ -15,12 +15,15 @@ namespace WelriVik
 		public OptiStick_SpecialCommand_GetFullDetails_MessageReply(List<byte> message)
 			: base(message)
 		{
-			// The constructor reads bytes 35 and 36 directly and casts the connection to
-			// OptistickSmart. Any other connection type throws InvalidCastException here.
+			// The constructor reads bytes 35 and 36 directly; only an OptistickSmart connection
+			// takes the status, other connection types are left alone.
 			int status =
 				optibus.OptiBusMessage.AsciiBytesToInt(new[] {
 					message[35], message[36]}, 16);
-			((OptistickSmart)App.CommsConnection).DeviceStatus = status;
+			if (App.CommsConnection is OptistickSmart)
+			{
+				((OptistickSmart)App.CommsConnection).DeviceStatus = status;
+			}
 		}
 		protected override void CheckLength()
 		{

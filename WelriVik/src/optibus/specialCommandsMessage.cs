@@ -115,10 +115,13 @@ namespace WelriVik.optibus
         public OptiStick_SpecialCommand_GetFullDetails_MessageReply(List<byte> message) : base(message)
         {
             // The status byte is read from the raw list during construction and pushed to the
-            // shared connection. The cast throws if App.CommsConnection is not an OptistickSmart.
+            // shared connection when it is an OptistickSmart; other connection types are left alone.
             int temp_status1 = OptiBusMessage.AsciiBytesToInt(new byte[] { message[35], message[36] }, 16);
 
-            ((WelriVik.Communications.OptistickSmart)App.CommsConnection).DeviceStatus = temp_status1;
+            if (App.CommsConnection is WelriVik.Communications.OptistickSmart)
+            {
+                ((WelriVik.Communications.OptistickSmart)App.CommsConnection).DeviceStatus = temp_status1;
+            }
         }
 
 
