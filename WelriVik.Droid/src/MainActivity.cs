@@ -381,7 +381,7 @@ namespace WelriVik.Droid
         /// Builds one message from the five shared static records in the fixed order Config, E, P,
         /// V, PLC. A record not set by this call keeps the value from an earlier write or
         /// CreateNFCDataFiles. Returns false when the tag extra cannot be read or no message
-        /// exists.
+        /// can be built from the records.
         /// </summary>
         private bool WriteNdefs(Intent intent, NdefDetailsCollection localNdefList)
         {
@@ -440,11 +440,10 @@ namespace WelriVik.Droid
 
                 try
                 {
-                    // If the constructor throws, the previous message in the field is kept and
-                    // written instead.
                     ndefMessage = new NdefMessage(theNfcList.ToArray());
                 }
-                catch { }
+                // A message that cannot be built is not replaced by an earlier one.
+                catch { ndefMessage = null; }
             }
 
             if (ndefMessage == null) { return false; }
@@ -455,7 +454,7 @@ namespace WelriVik.Droid
 
         /// <summary>
         /// If the tag extra cannot be read the target list is left untouched; otherwise it is
-        /// cleared, and a tag without NDEF data leaves it empty.
+        /// cleared, and a tag without NDEF data, or one taken away during the read, leaves it empty.
         /// </summary>
         private void ReadNdefs(Intent intent, NdefDetailsCollection targetNdefList)
         {
@@ -470,9 +469,14 @@ namespace WelriVik.Droid
             //retrieve data
             Android.Nfc.Tech.Ndef ndef = Android.Nfc.Tech.Ndef.Get(tag);
             // Ndef.Get returns null for tags that do not support NDEF, hence the null-conditional
-            // calls.
-            ndef?.Connect();
-            NdefMessage message = ndef?.NdefMessage;
+            // calls. A tag taken away during the read gives no message.
+            NdefMessage message = null;
+            try
+            {
+                ndef?.Connect();
+                message = ndef?.NdefMessage;
+            }
+            catch { }
             ndef?.Close();
 
             targetNdefList.Clear();

@@ -86,6 +86,16 @@ namespace WelriVik.Tests
             Do("tap " + Resource.PrimaryScreen_ConnectToOptiStick_NFC);
             Assert.IsType<NFC_Read>(Page());
 
+            // The tag is taken away before it is read: nothing is read, and the page waits for the tag again.
+            _shell.OnMain(() =>
+            {
+                Android.Nfc.Tag gone = World.HoldTagToPhone();
+                World.TakeTagAway();
+                Android.Nfc.NfcAdapter.GetDefaultAdapter(Application.Context).DispatchTag(gone);
+            });
+            _shell.Settle();
+            Assert.Equal(Resource.NFCRead_NofilesFoundDialog, ((AlertDialog)_phone.Phone.Dialogs.Last()).Message);
+            Do("answer " + Resource.Generic_OkString);
             Do("nfc");
 
             Assert.IsType<NFC_Main>(Page());
