@@ -259,6 +259,7 @@ namespace WelriVik
             // Subscribed on each appearance and removed in OnDisappearing and before a rename
             // restart, so it is attached only while the page is visible.
             App.OnConnectionToStickLost += App_ConnectionToStickLost;
+            StickContents.ForwardProgress(true);
 
             base.OnAppearing();
 
@@ -945,8 +946,7 @@ namespace WelriVik
             driveHeaderControl.DeinitialiseActionListeners();
 
             App.OnConnectionToStickLost -= App_ConnectionToStickLost;
-
-
+            StickContents.ForwardProgress(false);
         }
 
         private void ScreenSelectionsIsEnabled(bool IsEnabled)

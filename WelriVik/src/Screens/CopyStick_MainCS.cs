@@ -35,9 +35,20 @@ namespace WelriVik.Screens
                     throw new Exception("Comms object is not an optistick");
             }
 
-            // Subscribes to the shared connection and never unsubscribes, so every instance keeps
-            // receiving progress for as long as App.CommsConnection lives.
+            // Subscribes to the shared connection; ForwardProgress stops it while the page is hidden.
             App.CommsConnection.OptibusMessageProgress += Optistick_OptibusMessageProgress;
+        }
+
+        /// <summary>
+        /// Starts again (true) or stops (false) forwarding the connection's progress, so a page that
+        /// is left is not kept and updated by a connection that lives on.
+        /// </summary>
+        internal void ForwardProgress(bool forward)
+        {
+            var connection = (Connection)_genericOptistick;
+            connection.OptibusMessageProgress -= Optistick_OptibusMessageProgress;
+            if (forward)
+                connection.OptibusMessageProgress += Optistick_OptibusMessageProgress;
         }
 
 
