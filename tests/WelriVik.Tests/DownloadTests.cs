@@ -86,6 +86,12 @@ namespace WelriVik.Tests
         {
             await Download();
             File.Move(Path.Combine(_store, EDrive), Path.Combine(_store, "E3-230V_02_V0310.ddfs"));
+            // The newer file cannot be written (a folder holds its name): the run fails and the older file stays.
+            string blocked = Path.Combine(Path.GetDirectoryName(new fileHelper().GetDDFSFiles().First()), "E3-230V_02_V0310.ddfs");
+            Directory.CreateDirectory(blocked);
+            Assert.False(await new DDFUpdateHelper().UpdateAndReloadDDFs());
+            Assert.Contains(EDrive, PhoneDefinitions());
+            Directory.Delete(blocked);
 
             Assert.Equal(1, await Download());
 

@@ -176,7 +176,8 @@ namespace WelriVik.Helpers
                             }
 
                             // Remove Old File - I am assuming that the most recent should replace all older files.
-                            if (localFileList != null)
+                            // Not after a failed write, so the phone keeps its older copy.
+                            if (mySuccess && localFileList != null)
                             {
                                 foreach (var OldFile in localFileList)
                                 {
@@ -237,9 +238,6 @@ namespace WelriVik.Helpers
                     {
                         mySuccess = true;
                     }
-                    // Any write failure recorded in the loop is overwritten here, so only an
-                    // exception reaching the outer catch ends in ErrorUnknown.
-                    mySuccess = true;
                 }
                 else
                     mySuccess = false;
@@ -426,7 +424,6 @@ namespace WelriVik.Helpers
                         {
                             mySuccess = true;
                         }
-                        mySuccess = true;
                     }
                     else
                         mySuccess = false;
@@ -593,7 +590,8 @@ namespace WelriVik.Helpers
 
                             // Remove Old File - I am assuming that the most recent should replace all older files.
                             
-                            if (localFileList != null)
+                            // Not after a failed write, so the phone keeps its older copy.
+                            if (mySuccess && localFileList != null)
                             {
                                 foreach (var OldFile in localFileList)
                                 {
@@ -639,7 +637,6 @@ namespace WelriVik.Helpers
                     {
                         mySuccess = true;
                     }
-                    mySuccess = true;
                 }
                 else
                     mySuccess = false;
