@@ -297,12 +297,8 @@ namespace WelriVik
             }
             catch
             {
-                // A link that is not fully set up has no characteristic, so IsConnected is false.
-                if (character != null)
-                {
-                    character.ValueUpdated -= Character_ValueUpdated;
-                    character = null;
-                }
+                // A link that is not fully set up keeps no characteristic.
+                ReleaseCharacteristic();
             }
         }
 

@@ -84,11 +84,7 @@ namespace WelriVik
             RSSITimerControl(false);
             queue?.Enqueue(new QueueStopMessage());
             queue = null;
-            if (character != null)
-            {
-                character.ValueUpdated -= Character_ValueUpdated;
-                character = null;
-            }
+            ReleaseCharacteristic();
 
             try
             {
@@ -96,6 +92,16 @@ namespace WelriVik
             }
             catch
             {
+            }
+        }
+
+        /// <summary>Stops listening to the characteristic and drops it, so IsConnected is false.</summary>
+        private void ReleaseCharacteristic()
+        {
+            if (character != null)
+            {
+                character.ValueUpdated -= Character_ValueUpdated;
+                character = null;
             }
         }
 
